@@ -1,0 +1,17 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Common;
+using garraTec.action;
+
+namespace garraTec.module.link
+{
+    public partial class editclass : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+    }
+}

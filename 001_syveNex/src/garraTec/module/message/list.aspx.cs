@@ -1,0 +1,19 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Common;
+using garraTec.action;
+using garraTec.dao;
+using garraTec.service;
+
+namespace garraTec.module.message
+{
+    public partial class list : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+    }
+}

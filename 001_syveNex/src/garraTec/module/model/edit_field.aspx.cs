@@ -1,0 +1,24 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Common;
+using garraTec.action;
+using garraTec.dao;
+
+namespace garraTec.module.model
+{
+    public partial class edit_field : System.Web.UI.Page
+    {
+        public int model_id;
+        public int id;
+        public string name;
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            name = KRequest.GetQueryString("name");
+            model_id = KRequest.GetQueryInt("model_id");
+            id = KRequest.GetQueryInt("id");
+
+        }
+    }
+}

@@ -1,0 +1,595 @@
+using System;
+using System.Data;
+using System.Text;
+using System.Web;
+using System.Collections.Generic;
+using Common;
+using DBUtility;
+using Newtonsoft.Json;
+
+namespace ui.page
+{
+    public class ArticlePage : BasePage
+    {
+        protected int id;
+        protected model.s_content model;
+
+        protected override void ShowPage()
+        {
+            // ShowArticle is attached to Init, so the article is loaded and decorated before any
+            // later page stage reads the model.
+            this.Init += new EventHandler(ShowArticle);
+        }
+
+        private void ShowArticle(object sender, EventArgs e)
+        {
+            string template, pic, strOrder, categoryName, title, seotitle, content;
+            List<model.s_content> modelList;
+            DataRow[] dr;
+            DataTable dt;
+            DataTable dtlink;
+            string linkWord, linkUrl;
+
+            id = KRequest.GetQueryInt(LookupText2(1884));
+            strOrder = CityInitial();
+            catid = KRequest.GetQueryInt(LookupText2(11846));
+
+            modelList = new List<model.s_content>();
+            modelList.Add(model);
+            topid = label.Gettopid(catid, dtcategory);
+            categoryName = label.Getcatname(catid, dtcategory);
+
+            // The first argument is the filter by article id and orderBySql is the sort. When
+            // nothing matches, Response.Redirect ends the response by default, so the lines below
+            // never run for a missing article.
+            dr = dtcontent.Select(LookupText2(1898) + id, orderBySql);
+            if (dr.Length == 0)
+            {
+                this.Response.Redirect(LookupText2(37282) + Utils.UrlEncode(LookupText2(37314)));
+            }
+
+            template = DbHelperSQL.Query(LookupText2(37330) + id).Tables[0].Rows[0][LookupText2(7894)].ToString();
+            template = template.Replace(LookupText2(36742), LookupText2(36770) + imgurl + LookupText2(36784));
+
+            if (dr.Length == 0)
+            {
+                HttpContext.Current.Response.Redirect(LookupText2(37282) + Utils.UrlEncode(LookupText2(37556)));
+                return;
+            }
+
+            dt = RowsToTable(dr);
+            modelList = new Common.ModelHandler<model.s_content>().FillModel(dt);
+            model = modelList[0];
+            // yuantitle keeps the title before the city and order text are added. The SEO title,
+            // relatedcity and relatedservice all build from this undecorated value.
+            model.yuantitle = model.title;
+
+            title = model.title;
+            pic = model.thumb;
+            if (!string.IsNullOrEmpty(cityname))
+            {
+                title = cityname + title;
+            }
+            if (!string.IsNullOrEmpty(strOrder))
+            {
+                title = title + strOrder;
+            }
+            // A thumb is prefixed with imgurl only when it lacks the marker text. This keeps a
+            // thumb that already carries it from being prefixed a second time.
+            if (!pic.Contains(LookupText2(8424)))
+            {
+                model.thumb = imgurl + pic;
+            }
+            model.title = title;
+
+            if (requestCity == LookupText2(932))
+            {
+                model.content = template + LookupText2(37428) + id + LookupText2(37486);
+            }
+            else
+            {
+                model.content = template;
+            }
+            model.catname = categoryName;
+
+            // SEO title order of precedence. An explicit seotitle wins outright. Otherwise
+            // preendword is put in front when preendWordtype is 0, and at the end for any other
+            // value. The city is then prepended either way, and the company name is always
+            // appended.
+            seotitle = model.yuantitle;
+            if (!string.IsNullOrEmpty(model.seotitle))
+            {
+                seotitle = model.seotitle;
+            }
+            else if (!string.IsNullOrEmpty(model.preendword))
+            {
+                if (model.preendWordtype == 0)
+                {
+                    seotitle = model.preendword + seotitle;
+                }
+                else
+                {
+                    seotitle = seotitle + model.preendword;
+                }
+            }
+            if (!string.IsNullOrEmpty(cityname))
+            {
+                seotitle = cityname + LookupText2(36734) + seotitle;
+            }
+            model.seotitle = seotitle + LookupText2(29414) + BasePage.site.order_company;
+
+            content = model.content;
+            // Keyword linking runs only when neilian is exactly 1 and there is content. Returning
+            // here leaves model.content as set above.
+            if (model.neilian != 1 || string.IsNullOrEmpty(content))
+            {
+                return;
+            }
+
+            dtlink = Utils.cachetodt(LookupText2(37528));
+            int iCount = 0;
+            while (iCount < dtlink.Rows.Count)
+            {
+                linkWord = dtlink.Rows[iCount][LookupText2(2878)].ToString();
+                linkUrl = dtlink.Rows[iCount][LookupText2(1932)].ToString();
+                // This is checked before each keyword row. The loop stops once the content holds
+                // exactly two occurrences of the marker, so later keywords are not linked after
+                // that point.
+                if (CountOccurrences(content, LookupText2(34972)) == 2)
+                {
+                    break;
+                }
+                // A keyword is linked only if it has a URL and appears in the current content.
+                // Content grows as links are inserted, so each row sees the result of the earlier
+                // ones.
+                if (!string.IsNullOrEmpty(linkUrl) && content.Contains(linkWord))
+                {
+                    content = Utils.GetInnertLink(content, linkWord, linkWord, linkUrl, LookupText2(37540), 1);
+                }
+                iCount++;
+            }
+            model.content = content;
+        }
+
+        /// <summary>
+        /// Counts non-overlapping occurrences from the length the removals take away. For example,
+        /// text "abab" and word "ab" leave "", so (4 - 0) / 2 = 2.
+        /// </summary>
+        private static int CountOccurrences(string text, string word)
+        {
+            if (text.Contains(word))
+            {
+                string rest = text.Replace(word, "");
+                return (text.Length - rest.Length) / word.Length;
+            }
+            return 0;
+        }
+
+        #region 解析别名函数
+        /// <summary>
+        /// Builds one column of image URLs, each prefixed with imgurl. Empty photos give a table
+        /// with no columns. A value without the separator gives one row. Otherwise there is one row
+        /// per comma-separated entry.
+        /// </summary>
+        protected DataTable get_article_photos()
+        {
+            DataTable result = new DataTable();
+            string photos = model.photos;
+            string[] arrphotos;
+            if (string.IsNullOrEmpty(photos))
+            {
+                return result;
+            }
+            result.Columns.Add(LookupText2(37598), Type.GetType(LookupText2(13036)));
+            if (!photos.Contains(LookupText2(2472)))
+            {
+                result.Rows.Add(new object[0]);
+                result.Rows[0][LookupText2(37598)] = imgurl + photos;
+                return result;
+            }
+
+            arrphotos = photos.Split(',');
+            for (int i = 0; i < arrphotos.Length; i++)
+            {
+                result.Rows.Add(new object[0]);
+                result.Rows[i][LookupText2(37598)] = imgurl + arrphotos[i];
+            }
+            return result;
+        }
+
+        protected DataTable get_article_fields()
+        {
+            DataTable result = new DataTable();
+            string field = "";
+            string itemvalue = "";
+            result.Columns.Add(LookupText2(26716), Type.GetType(LookupText2(13036)));
+            result.Columns.Add(LookupText2(20364), Type.GetType(LookupText2(13036)));
+            result.Columns.Add(LookupText2(37628), Type.GetType(LookupText2(13036)));
+            DataTable ModelFieldsTable = Common.Utils.cachetodt(LookupText2(32424));
+
+            // After wrapping, field is never null or empty, so only the length test can end the
+            // method early.
+            field = LookupText2(34702) + model.fields + LookupText2(34708);
+            if (string.IsNullOrEmpty(field) || field.Length <= 2)
+            {
+                return result;
+            }
+
+            DataTable jsonTable = JsonConvert.DeserializeObject<DataTable>(field);
+
+            foreach (DataColumn item in jsonTable.Columns)
+            {
+                string columnName = item.ColumnName;
+                DataRow[] drTemp = ModelFieldsTable.Select(LookupText2(37654) + columnName + LookupText2(1878), "");
+                // The last matching row sets itemvalue. When no row matches, itemvalue keeps the
+                // previous column's value, which is empty for the first column.
+                for (int j = 0; j < drTemp.Length; j++)
+                {
+                    itemvalue = drTemp[j][LookupText2(26716)].ToString();
+                }
+                DataRow dr = result.NewRow();
+                dr[0] = itemvalue;
+                dr[1] = columnName;
+                // Only the first deserialized row is read; each JSON property becomes one output
+                // row.
+                dr[2] = jsonTable.Rows[0][item.ColumnName].ToString();
+                result.Rows.Add(dr);
+            }
+            return result;
+        }
+
+        protected string get_prevandnext_article(int type, string defaultvalue)
+        {
+            // A type of -1 picks one comparison and sort direction; any other value picks the
+            // other. The first row after sorting is the nearest article in the same category.
+            string nextOrPrevious = type == -1 ? LookupText2(37684) : LookupText2(34966);
+            string categoryFilter = LookupText2(37690) + model.catid;
+            string sortOrder = type == -1 ? LookupText2(1786) : LookupText2(23284);
+
+            DataRow[] dr = dtcontent.Select(LookupText2(37716) + nextOrPrevious + id + categoryFilter, sortOrder);
+            if (dr == null || dr.Length == 0)
+            {
+                return defaultvalue;
+            }
+            return LookupText2(37726)
+                + linkurl(1, model.catid.ToString(), Convert.ToString(dr[0][LookupText2(1884)]))
+                + LookupText2(35550)
+                + dr[0][LookupText2(2878)]
+                + LookupText2(34972);
+        }
+
+        /// <summary>
+        /// 相关城市
+        /// </summary>
+        public string relatedcity(int _key)
+        {
+            string title = model.yuantitle;
+            int articleId = model.id;
+            StringBuilder cat = new StringBuilder();
+            // The names and their spelled forms are parallel arrays. This relies on
+            // ConvertToAllSpell keeping the commas, so index i refers to the same city in both.
+            string[] chengshiarray = chengshi.Split(',');
+            string[] chengshiarray1 = ChineseToSpell.ConvertToAllSpell(chengshi).ToLower().Split(',');
+
+            // This city's spelled form is replaced by a fixed value instead of the converted one.
+            if (chengshi.Contains(LookupText2(34838)))
+            {
+                int index = Array.IndexOf(chengshiarray, LookupText2(34838));
+                chengshiarray1[index] = LookupText2(34846);
+            }
+
+            title = Utils.NoHTML(title);
+            string restTitle = title;
+            // Only the last city found in the title is removed from restTitle, and it is removed
+            // from the full title each time.
+            for (int i = 0; i <= chengshiarray.Length - 1; i++)
+            {
+                if (title.Contains(chengshiarray[i]))
+                {
+                    restTitle = title.Replace(chengshiarray[i], "");
+                }
+            }
+
+            for (int i = 0; i <= chengshiarray.Length - 1; i++)
+            {
+                // Cities already named in the title get no link.
+                if (title.Contains(chengshiarray[i]))
+                {
+                    continue;
+                }
+                cat.Append(LookupText2(37726) + chengshiarray1[i] + LookupText2(34832) + articleId + LookupText2(37748));
+                // _key of 1 adds extra text inside the opening tag; any other value omits it.
+                if (_key == 1)
+                {
+                    cat.Append(LookupText2(34932));
+                }
+                cat.Append(LookupText2(34966) + chengshiarray[i] + restTitle);
+                cat.Append(LookupText2(34972));
+            }
+
+            return cat.ToString();
+        }
+
+        /// <summary>
+        /// 相关科室
+        /// </summary>
+        public string relatedservice(int _key)
+        {
+            string title = model.yuantitle;
+            // Link words are consecutive code points starting here. For example, the third extra
+            // word (i = 2) uses firstChar + 2.
+            int firstChar = char.ConvertToUtf32(LookupText2(920), 0);
+            string cityPinyin = citypinyin();
+            int articleId = model.id;
+            StringBuilder cat = new StringBuilder();
+            string[] chengshiarray = chengshi.Split(',');
+            string[] chengshiarray1 = ChineseToSpell.ConvertToAllSpell(chengshi).ToLower().Split(',');
+
+            if (chengshi.Contains(LookupText2(34838)))
+            {
+                int cityIndex = Array.IndexOf(chengshiarray, LookupText2(34838));
+                chengshiarray1[cityIndex] = LookupText2(34846);
+            }
+
+            // This is -1 when the current city's spelling is not in the list. In that case the
+            // links carry no city path and the text carries no city name.
+            int index = Array.IndexOf(chengshiarray1, cityPinyin);
+            string restTitle = title;
+            for (int i = 0; i <= chengshiarray.Length - 1; i++)
+            {
+                if (title.Contains(chengshiarray[i]))
+                {
+                    restTitle = title.Replace(chengshiarray[i], "");
+                }
+            }
+
+            string cityName = "";
+            string cityPath = "";
+            if (index > -1)
+            {
+                cityName = chengshiarray[index];
+                cityPath = cityPinyin + LookupText2(34832);
+            }
+
+            // A single extra word gets one link with no generated link word. An empty value gives
+            // an empty string.
+            if (!exterwrods.Contains(LookupText2(2472)))
+            {
+                if (string.IsNullOrEmpty(exterwrods))
+                {
+                    return cat.ToString();
+                }
+                cat.Append(LookupText2(37726) + cityPath + articleId + LookupText2(37796));
+                if (_key == 1)
+                {
+                    cat.Append(LookupText2(34932));
+                }
+                cat.Append(LookupText2(34966) + cityName + restTitle + exterwrods);
+                cat.Append(LookupText2(34972));
+                return cat.ToString();
+            }
+
+            string[] exterwordsarray = exterwrods.Split(',');
+            for (int i = 0; i <= exterwordsarray.Length - 1; i++)
+            {
+                string linkword = char.ConvertFromUtf32(firstChar + i);
+                cat.Append(LookupText2(37726) + cityPath + articleId + LookupText2(34832) + linkword + LookupText2(37748));
+                if (_key == 1)
+                {
+                    cat.Append(LookupText2(34932));
+                }
+                cat.Append(LookupText2(34966) + cityName + restTitle + exterwordsarray[i]);
+                cat.Append(LookupText2(34972));
+            }
+            return cat.ToString();
+        }
+
+        /// <summary>
+        /// 相关字词
+        /// </summary>
+        public string relatedwords(int _key)
+        {
+            string tags = model.tags;
+            StringBuilder cat = new StringBuilder();
+            // Tags produce links only when they contain the separator; a single tag yields an
+            // empty string.
+            if (string.IsNullOrEmpty(tags) || !tags.Contains(LookupText2(2472)))
+            {
+                return cat.ToString();
+            }
+            string[] exterwordsarray = tags.Split(',');
+            for (int i = 0; i <= exterwordsarray.Length - 1; i++)
+            {
+                cat.Append(LookupText2(37848) + Utils.UrlEncode(exterwordsarray[i]) + LookupText2(37748));
+                if (_key == 1)
+                {
+                    cat.Append(LookupText2(34932));
+                }
+                cat.Append(LookupText2(34966) + exterwordsarray[i]);
+                cat.Append(LookupText2(34972));
+            }
+            return cat.ToString();
+        }
+
+        /// <summary>
+        /// 导航
+        /// </summary>
+        public string navigation(int _key)
+        {
+            string temp = string.Empty;
+            string cityPath = "";
+            if (requestCity == LookupText2(932))
+            {
+                cityPath = LookupText2(32462);
+            }
+            if (requestType == LookupText2(970))
+            {
+                cityPath = cityPath + LookupText2(34770);
+            }
+            temp = temp + string.Format(LookupText2(36802), cityPath);
+
+            string path = string.Empty;
+            int categoryId = model.catid;
+            // When the article's category is not found, only the home part of the breadcrumb is
+            // returned.
+            DataRow[] dr = dtcategory.Select(LookupText2(36890) + categoryId + LookupText2(1878));
+            if (dr == null || dr.Length == 0)
+            {
+                return temp;
+            }
+
+            string parentId = dr[0][LookupText2(8404)].ToString();
+            // Walks up the parents until the root id or a missing parent. Each parent is
+            // prepended, so the path reads from the top category down.
+            while (parentId != LookupText2(1892))
+            {
+                DataRow[] dr1 = dtcategory.Select(LookupText2(36890) + parentId + LookupText2(1878));
+                if (dr1 == null || dr1.Length == 0)
+                {
+                    break;
+                }
+                DataRow parent = dr1[0];
+                string parentName = parent[LookupText2(8352)].ToString();
+                string parentUrl = LookupText2(1128) + parent[LookupText2(1932)].ToString() + LookupText2(1128);
+                path = string.Format(LookupText2(37886), parentUrl, parentName, cityPath) + path;
+                parentId = dr1[0][LookupText2(8404)].ToString();
+            }
+
+            // Removes 4 characters at the last occurrence of the separator text in the ancestor
+            // path.
+            int index = path.LastIndexOf(LookupText2(36986));
+            if (index > -1)
+            {
+                path = path.Remove(index, 4);
+            }
+            temp = temp + path;
+            temp = temp + string.Format(LookupText2(36998),
+                LookupText2(1128) + dr[0][LookupText2(1932)].ToString() + LookupText2(1128),
+                dr[0][LookupText2(8352)].ToString(),
+                cityPath);
+            return temp;
+        }
+
+        /// <summary>
+        /// 相关内容调用
+        /// </summary>
+        protected DataTable get_related_content(int modelid, int top)
+        {
+            // A top of 0 means 10.
+            if (top == 0)
+            {
+                top = 10;
+            }
+            string labelsql = "";
+            labelsql = LookupText2(37088) + modelid
+                + LookupText2(37112) + model.coreword
+                + LookupText2(37160) + model.coreword
+                + LookupText2(37202) + model.coreword
+                + LookupText2(37250);
+
+            // coreword is put into the filter text three times.
+            DataRow[] datas = dtcontent.Select(labelsql, LookupText2(22482));
+            DataTable result = dtcontent.Clone();
+
+            for (int i = 0; i < datas.Length; i++)
+            {
+                DataRow dr = datas[i];
+                string thumb = dr[LookupText2(20386)].ToString();
+                if (!thumb.Contains(LookupText2(8424)) && !string.IsNullOrEmpty(thumb))
+                {
+                    // This assignment writes to the row inside dtcontent itself, so the prefixed
+                    // thumb stays on the shared table too.
+                    dr[LookupText2(20386)] = imgurl + thumb;
+                }
+                result.ImportRow(dr);
+            }
+            // The imgurl prefix is applied to every match before the count is cut to top.
+            return label.SelectTop(top, result);
+        }
+
+        /// <summary>
+        /// Clone copies the schema only, and ImportRow then copies each row. Returns null for no
+        /// rows.
+        /// </summary>
+        private DataTable RowsToTable(DataRow[] rows)
+        {
+            if (rows == null || rows.Length == 0)
+            {
+                return null;
+            }
+            DataTable result = rows[0].Table.Clone();
+            for (int i = 0; i < rows.Length; i++)
+            {
+                result.ImportRow(rows[i]);
+            }
+            return result;
+        }
+
+        #endregion
+
+        #region 获取相关地区,生成该二级城市地区,本身连接地层级生成生成+城市
+        public string linkurl(int city, int catid)
+        {
+            string urlstring = "";
+            string cityPinyin = citypinyin();
+            if (requestCity == LookupText2(932))
+            {
+                urlstring = LookupText2(1128) + catid + LookupText2(34754);
+                if (requestType == LookupText2(970))
+                {
+                    urlstring = urlstring + LookupText2(34770);
+                }
+            }
+            else
+            {
+                urlstring = LookupText2(1128) + catid + LookupText2(1128);
+            }
+
+            // With city 1 and a known city spelling, this form replaces whatever the branches
+            // above built.
+            if (city == 1 && !string.IsNullOrEmpty(cityPinyin))
+            {
+                urlstring = LookupText2(1128) + catid + LookupText2(1128) + cityPinyin + LookupText2(34782);
+            }
+            return urlstring;
+        }
+        #endregion
+
+        #region 获取相关地区,生成该二级城市地区,本身连接地层级生成生成+城市
+        public string linkurl(int city, int catid, int id)
+        {
+            string urlstring = "";
+            string cityPinyin = citypinyin();
+            if (requestCity == LookupText2(932))
+            {
+                urlstring = LookupText2(1128) + catid + LookupText2(1128) + id + LookupText2(34808);
+                if (requestType == LookupText2(970))
+                {
+                    urlstring = urlstring + LookupText2(34770);
+                }
+            }
+            else
+            {
+                urlstring = LookupText2(1128) + catid + LookupText2(1128) + id + LookupText2(1262);
+            }
+
+            // With city 1 and a known city spelling, the city path form replaces whatever the
+            // branches above built.
+            if (city == 1 && !string.IsNullOrEmpty(cityPinyin))
+            {
+                urlstring = LookupText2(1128) + catid + LookupText2(1128) + cityPinyin + LookupText2(34832) + id + LookupText2(1262);
+            }
+            return urlstring;
+        }
+        #endregion
+
+        /// <summary>
+        /// All literal text on this page, including filters, column names and markup, comes from
+        /// this table by index.
+        /// </summary>
+        private static string LookupText2(int index)
+        {
+            return ResourceHost.StringTable.ol99ukmDA(index) as string;
+        }
+    }
+}
