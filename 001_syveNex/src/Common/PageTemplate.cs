@@ -153,7 +153,7 @@ namespace Common
                     }
                     // A page size that is empty, non-numeric or zero or below adds no paging
                     // setting.
-                    if (pageSize != string.Empty && StringExtensions.ToInt(pageSize, 0) > 0)
+                    if (pageSize != string.Empty && ServiceStack.StringExtensions.ToInt(pageSize, 0) > 0)
                     {
                         pager = "PageSize=" + pageSize + (string)BoxValue(96006);   //分页处理
                     }

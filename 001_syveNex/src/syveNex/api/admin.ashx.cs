@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Linq;
 using System.Text;
-using syveNex.Common;
 using DBUtility;
 using System.Web;
 using System.Web.Script.Serialization;

@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Common;
-using garraTec.action;
 
 namespace garraTec.module.link
 {

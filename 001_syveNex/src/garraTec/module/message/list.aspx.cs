@@ -3,9 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Common;
-using garraTec.action;
-using garraTec.dao;
-using garraTec.service;
 
 namespace garraTec.module.message
 {

@@ -3,8 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Common;
-using garraTec.action;
-using garraTec.dao;
 
 namespace garraTec.module.model
 {
