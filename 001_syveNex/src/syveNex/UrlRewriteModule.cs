@@ -119,7 +119,7 @@ namespace syveNex
             string NewPath = url;
             string kcatid = "";
             // The category table is read once per request and passed to every lookup below.
-            DataTable dt = Common.Utils.cachetodt("tpl_kindcat");
+            DataTable dt = syveNex.Core.DataCache.cachetodt("tpl_kindcat");
             if (url == GetResourceText(1128) || url == GetResourceText(1134))
             {
                 NewPath = LJurl + GetResourceText(1160) + firstParam + GetResourceText(1190) + secondParam;

@@ -43,12 +43,12 @@ namespace ui
             imgurl = ConfigurationManager.AppSettings["imgurl"];
             serviceUrl = ConfigurationManager.AppSettings["wurl"];
             serviceHost = ConfigurationManager.AppSettings["kdn"];
-            // These tables come from Common.Utils.cachetodt. The city rewrites further down change
+            // These tables come from syveNex.Core.DataCache.cachetodt. The city rewrites further down change
             // rows of dtcategory and dtcontent in place.
-            customFieldTable = (DataTable)Common.Utils.cachetodt("diy");
-            dtcategory = (DataTable)Common.Utils.cachetodt("basic_ordercategory");
-            dtcontent = (DataTable)Common.Utils.cachetodt(LookupText(7894));
-            fieldTable = (DataTable)Common.Utils.cachetodt(LookupText(32424));
+            customFieldTable = (DataTable)syveNex.Core.DataCache.cachetodt("diy");
+            dtcategory = (DataTable)syveNex.Core.DataCache.cachetodt("basic_ordercategory");
+            dtcontent = (DataTable)syveNex.Core.DataCache.cachetodt(LookupText(7894));
+            fieldTable = (DataTable)syveNex.Core.DataCache.cachetodt(LookupText(32424));
             cityname = "";
             spareText = "";
             requestCity = Common.KRequest.GetString(LookupText(920));
@@ -249,7 +249,7 @@ namespace ui
         protected DataTable get_category_info(int catid)
         {
             DataTable dataTable;
-            dataTable = (DataTable)Common.Utils.cachetodt("basic_ordercategory");
+            dataTable = (DataTable)syveNex.Core.DataCache.cachetodt("basic_ordercategory");
             // catid is an int, so the filter is always a numeric comparison.
             DataRow[] array = dataTable.Select("order_id=" + catid, orderBySql);
             // Clone copies only the schema. The rows are added one by one through ImportRow.
@@ -428,7 +428,7 @@ namespace ui
             }
             string text = "";
             string text2 = "";
-            DataTable dataTable2 = (DataTable)Common.Utils.cachetodt("basic_ordercategory");
+            DataTable dataTable2 = (DataTable)syveNex.Core.DataCache.cachetodt("basic_ordercategory");
             // GetAllNodes returns ids with a trailing comma. The comma is trimmed so the IN list
             // parses.
             text2 = Common.label.GetAllNodes(catid, dataTable2).TrimEnd(new char[]
@@ -519,7 +519,7 @@ namespace ui
             }
             else
             {
-                DataTable dataTable2 = (DataTable)Common.Utils.cachetodt("basic_ordercategory");
+                DataTable dataTable2 = (DataTable)syveNex.Core.DataCache.cachetodt("basic_ordercategory");
                 text2 = Common.label.GetAllNodes(Convert.ToInt32(catid), dataTable2).TrimEnd(new char[]
                 {
                     ','
@@ -772,7 +772,7 @@ namespace ui
             {
                 top = 10;
             }
-            DataTable dataTable = (DataTable)Common.Utils.cachetodt("basic_orderlinktype");
+            DataTable dataTable = (DataTable)syveNex.Core.DataCache.cachetodt("basic_orderlinktype");
             bool flag = dataTable == null || dataTable.Rows.Count <= 0;
             if (flag)
             {
@@ -800,7 +800,7 @@ namespace ui
                 top = 10;
             }
             // The ad picture gets the same imgurl prefix rule as category pictures.
-            DataTable dataTable = (DataTable)Common.Utils.cachetodt("basic_orderad");
+            DataTable dataTable = (DataTable)syveNex.Core.DataCache.cachetodt("basic_orderad");
             DataRow[] array = dataTable.Select("order_columnid=" + catid, orderBySql);
             DataTable dataTable2 = dataTable.Clone();
             for (int i = 0; i < array.Length; i++)
@@ -1041,7 +1041,7 @@ namespace ui
         {
             string a = LookupText(35392);
             string text = LookupText(35404);
-            DataTable dataTable = (DataTable)Common.Utils.cachetodt("basic_orderctype");
+            DataTable dataTable = (DataTable)syveNex.Core.DataCache.cachetodt("basic_orderctype");
             int num = site.order_agenuserid;
             for (int i = 0; i < dataTable.Rows.Count; i++)
             {

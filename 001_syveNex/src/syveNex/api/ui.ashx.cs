@@ -181,7 +181,7 @@ namespace syveNex.api
 
             string ext = Path.GetExtension(fileNameOld).Trim('.');
             string filename = Utils.GetRamCodemd5() + "." + ext;
-            string imgUrl = new Core.UploadEditor().FileSaveAsUi(fileByte, fileNameOld, filename, isThumb, isWaterMark);
+            string imgUrl = new global::Core.UploadEditor().FileSaveAsUi(fileByte, fileNameOld, filename, isThumb, isWaterMark);
 
             if (mode == "addDIY")
             {

@@ -64,7 +64,7 @@ namespace syveNex.api
                 return;
             }
 
-            UpLoad upload = new UpLoad();
+            UploadEditor upload = new UploadEditor();
             msg = upload.FileSaveAs(fileBuffer, fileInput, isBlank, isWatermark);
             if (!string.IsNullOrEmpty(filename))
             {

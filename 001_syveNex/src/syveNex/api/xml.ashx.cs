@@ -40,7 +40,7 @@ namespace syveNex.api
             string title = "";
             string host = "";
             string description = "";
-            DataTable dt = Utils.cachetodt(LookupString(7894));
+            DataTable dt = syveNex.Core.DataCache.cachetodt(LookupString(7894));
             XElement root = new XElement(LookupString(31016), new XAttribute(LookupString(31044), LookupString(31062)),
                 new XElement(LookupString(31072),
                 new XElement(LookupString(2878), title),
@@ -86,7 +86,7 @@ namespace syveNex.api
                 new XElement(xmlns + LookupString(31582), LookupString(18230)));
             home.RemoveAttributes();
             root.Add(home);
-            DataTable dtMulu = Utils.cachetodt(LookupString(1108));
+            DataTable dtMulu = syveNex.Core.DataCache.cachetodt(LookupString(1108));
             foreach (DataRow dr in dtMulu.Rows)
             {
                 string url = LookupString(31246) + host + LookupString(1128) + dr[LookupString(1884)].ToString() + LookupString(1128);
@@ -98,7 +98,7 @@ namespace syveNex.api
                 root.Add(item);
             }
             // This reads the same cached table as the feed, so both outputs list the same entries.
-            DataTable dt = Utils.cachetodt(LookupString(7894));
+            DataTable dt = syveNex.Core.DataCache.cachetodt(LookupString(7894));
             foreach (DataRow dr in dt.Rows)
             {
                 string url = LookupString(31246) + host + LookupString(1128) + dr[LookupString(11846)].ToString() + LookupString(1128) + dr[LookupString(31264)].ToString() + LookupString(1262);

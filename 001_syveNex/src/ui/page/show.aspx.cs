@@ -126,7 +126,7 @@ namespace ui.page
                 return;
             }
 
-            dtlink = Utils.cachetodt(LookupText2(37528));
+            dtlink = syveNex.Core.DataCache.cachetodt(LookupText2(37528));
             int iCount = 0;
             while (iCount < dtlink.Rows.Count)
             {
@@ -205,7 +205,7 @@ namespace ui.page
             result.Columns.Add(LookupText2(26716), Type.GetType(LookupText2(13036)));
             result.Columns.Add(LookupText2(20364), Type.GetType(LookupText2(13036)));
             result.Columns.Add(LookupText2(37628), Type.GetType(LookupText2(13036)));
-            DataTable ModelFieldsTable = Common.Utils.cachetodt(LookupText2(32424));
+            DataTable ModelFieldsTable = syveNex.Core.DataCache.cachetodt(LookupText2(32424));
 
             // After wrapping, field is never null or empty, so only the length test can end the
             // method early.
