@@ -46,11 +46,11 @@ namespace Common
                 {
                     // The nested output is wrapped in the same literal on both sides, which is
                     // also the literal appended to compiled output.
-                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + RenderTemplate(controlPath, Literal(114596), per.Groups[3].ToString(), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, curPage, configPath, isNest + 1) + Literal(42410));
+                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)controlPath, Literal(114596), per.Groups[3].ToString(), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)curPage, (string)configPath, isNest + 1) + Literal(42410));
                     continue;
                 }
 
-                tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + RenderTemplate(controlPath, assemblyName, nameSpace, per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, curPage, configPath, isNest + 1) + Literal(42410));
+                tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)controlPath, (string)assemblyName, (string)nameSpace, per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)curPage, (string)configPath, isNest + 1) + Literal(42410));
             }
 
             // Like pass 0, but it has its own fallback pair of literals. After each match it also
@@ -60,11 +60,11 @@ namespace Common
                 isCompile = true;
                 if (per.Groups[3].ToString() != string.Empty)
                 {
-                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + RenderTemplate(controlPath, Literal(114596), per.Groups[3].ToString(), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, curPage, configPath, isNest + 1) + Literal(42410));
+                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)controlPath, Literal(114596), per.Groups[3].ToString(), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)curPage, (string)configPath, isNest + 1) + Literal(42410));
                 }
                 else
                 {
-                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + RenderTemplate(controlPath, Literal(1034), Literal(114618), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, curPage, configPath, isNest + 1) + Literal(42410));
+                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)controlPath, Literal(1034), Literal(114618), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)curPage, (string)configPath, isNest + 1) + Literal(42410));
                 }
 
                 tabPageHtml = tabPageHtml.Replace(Literal(114634), string.Concat(assemblyName, Literal(1128), nameSpace));

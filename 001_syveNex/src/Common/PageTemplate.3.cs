@@ -104,7 +104,7 @@ namespace Common
                 {
                     if (!array[index].Equals(""))
                     {
-                        stringBuilder.Append(GetTemplate_ui(nest, channelName, pageSize, sitePath, tempPath, skinName, array[index]));
+                        stringBuilder.Append(RenderTemplate2(nest, channelName, pageSize, sitePath, tempPath, skinName, array[index]));
                     }
                 }
                 // Nested calls stop here and leave page writing to the top level.

@@ -30,9 +30,9 @@ namespace Common
                 // A non-empty group 3 overrides firstArg and secondArg with a fixed value and
                 // group 3. Each nested call passes level + 1.
                 if (IsNotEqualText(GroupOf(match, 3).ToString(), string.Empty))
-                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetUiTemplate(templateName, BoxValue(114596), GroupOf(match, 3).ToString(), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, outerArg1, outerArg2, level + 1), BoxValue(42410)));
+                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate_ui((string)templateName, (string)BoxValue(114596), GroupOf(match, 3).ToString(), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)outerArg1, (string)outerArg2, level + 1), BoxValue(42410)));
                 else
-                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetUiTemplate(templateName, firstArg, secondArg, GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, outerArg1, outerArg2, level + 1), BoxValue(42410)));
+                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate_ui((string)templateName, (string)firstArg, (string)secondArg, GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)outerArg1, (string)outerArg2, level + 1), BoxValue(42410)));
             }
 
             // Unlike the loop above, this one calls RenderTemplate instead of GetUiTemplate. After
@@ -42,9 +42,9 @@ namespace Common
             {
                 matched = true;
                 if (IsNotEqualText(GroupOf(match, 3).ToString(), string.Empty))
-                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), RenderTemplate(templateName, BoxValue(114596), GroupOf(match, 3).ToString(), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, outerArg1, outerArg2, level + 1), BoxValue(42410)));
+                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate((string)templateName, (string)BoxValue(114596), GroupOf(match, 3).ToString(), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)outerArg1, (string)outerArg2, level + 1), BoxValue(42410)));
                 else
-                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), RenderTemplate(templateName, BoxValue(1034), BoxValue(114618), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, outerArg1, outerArg2, level + 1), BoxValue(42410)));
+                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate((string)templateName, (string)BoxValue(1034), (string)BoxValue(114618), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)outerArg1, (string)outerArg2, level + 1), BoxValue(42410)));
                 text = (string)ReplaceText(text, BoxValue(114634), ConcatThree(firstArg, BoxValue(1128), secondArg));
             }
 

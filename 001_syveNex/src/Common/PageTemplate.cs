@@ -138,7 +138,7 @@ namespace Common
                     {
                         // Each part is handed to the tag processor with the same depth, and nested
                         // template calls count from it.
-                        templateString.Append(TagProcess.TagProcess.Process(nest, channelName, pageSize, sitePath, tempPath, skinName, parts[i]));
+                        templateString.Append(RenderTemplate(nest, channelName, pageSize, sitePath, tempPath, skinName, parts[i]));
                     }
                 }
                 // Only the outermost call writes the page file; nested calls just return their
