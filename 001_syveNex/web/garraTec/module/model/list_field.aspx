@@ -1,0 +1,8 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="garraTec.module.model.list_field" %>
+<!DOCTYPE html>
+<html>
+<head><title>model/list_field.aspx</title></head>
+<body>
+<p>model_id: <%= model_id %>, name: <%= HttpUtility.HtmlEncode(name) %></p>
+</body>
+</html>
