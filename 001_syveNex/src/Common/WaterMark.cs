@@ -240,5 +240,95 @@ namespace Common
 		}
 		#endregion
 		#endregion
+
+		#region 加图片水印（字节）
+		/// <summary>
+		/// 给图片加图片水印，返回新图片的字节；原图比水印小（宽或高）或水印文件不存在时原样返回
+		/// </summary>
+		/// <param name="imageData">原图</param>
+		/// <param name="fileExt">扩展名，决定输出格式（见GetImgFormat）</param>
+		/// <param name="watermarkFile">水印图片路径（网站根目录下）</param>
+		/// <param name="position">水印位置 1-9：1左上 2中上 3右上 4左中 5正中 6右中 7左下 8中下 9右下（其他值按右下）</param>
+		/// <param name="quality">JPG质量 1-100（其他值用默认质量）</param>
+		/// <param name="transparency">水印透明度 1-10，10为不透明（其他值按不透明）</param>
+		public static byte[] AddImageSignPic(byte[] imageData, string fileExt, string watermarkFile, int position, int quality, int transparency)
+		{
+			string wmfile = Utils.GetMapPath(watermarkFile);
+			if (!File.Exists(wmfile))
+			{
+				return imageData;
+			}
+			using (MemoryStream input = new MemoryStream(imageData))
+			using (Image image = Image.FromStream(input))
+			using (Image watermark = new Bitmap(wmfile))
+			{
+				if (image.Width < watermark.Width || image.Height < watermark.Height)
+				{
+					return imageData;
+				}
+				// As in AddImagePath, the picture is drawn onto a new bitmap, so indexed formats
+				// such as GIF can be drawn on as well.
+				using (Bitmap img = new Bitmap(image.Width, image.Height))
+				{
+					using (Graphics g = Graphics.FromImage(img))
+					using (ImageAttributes wimgAttributes = new ImageAttributes())
+					{
+						g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Bicubic;
+						g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+						g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
+						g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
+						g.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
+
+						// The watermark's near-white background drops out and its alpha is scaled,
+						// as in AddImagePath.
+						ColorMap wcolorMap = new ColorMap();
+						wcolorMap.OldColor = System.Drawing.Color.FromArgb(255, 254, 254, 254);
+						wcolorMap.NewColor = System.Drawing.Color.FromArgb(0, 255, 255, 255);
+						ColorMap[] wremapTable = { wcolorMap };
+						wimgAttributes.SetRemapTable(wremapTable, ColorAdjustType.Bitmap);
+						ColorMatrix matrix = new ColorMatrix();
+						matrix.Matrix00 = 1.0F;
+						matrix.Matrix11 = 1.0F;
+						matrix.Matrix22 = 1.0F;
+						matrix.Matrix33 = transparency >= 1 && transparency <= 10 ? transparency / 10.0F : 1.0F;
+						matrix.Matrix44 = 1.0F;
+						wimgAttributes.SetColorMatrix(matrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+
+						int column = position >= 1 && position <= 9 ? (position - 1) % 3 : 2;
+						int row = position >= 1 && position <= 9 ? (position - 1) / 3 : 2;
+						int x = (image.Width - watermark.Width) * column / 2;
+						int y = (image.Height - watermark.Height) * row / 2;
+						g.DrawImage(watermark, new Rectangle(x, y, watermark.Width, watermark.Height), 0, 0, watermark.Width, watermark.Height, GraphicsUnit.Pixel, wimgAttributes);
+					}
+
+					using (MemoryStream output = new MemoryStream())
+					{
+						ImageFormat format = GetImgFormat(fileExt);
+						ImageCodecInfo jpegCodec = null;
+						foreach (ImageCodecInfo codec in ImageCodecInfo.GetImageEncoders())
+						{
+							if (codec.FormatID == ImageFormat.Jpeg.Guid)
+							{
+								jpegCodec = codec;
+							}
+						}
+						if (format.Equals(ImageFormat.Jpeg) && jpegCodec != null && quality >= 1 && quality <= 100)
+						{
+							using (EncoderParameters parameters = new EncoderParameters(1))
+							{
+								parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)quality);
+								img.Save(output, jpegCodec, parameters);
+							}
+						}
+						else
+						{
+							img.Save(output, format);
+						}
+						return output.ToArray();
+					}
+				}
+			}
+		}
+		#endregion
 	}
 }
