@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Linq;
 using System.Text;
+using Common;
 using DBUtility;
 using System.Web;
 using System.Web.Script.Serialization;
