@@ -23,6 +23,7 @@ http {
     uwsgi_temp_path $run/tmp/uwsgi;
     scgi_temp_path $run/tmp/scgi;
     client_max_body_size 20m;
+    charset utf-8;
     server {
         listen 127.0.0.1:$port;
         server_name 127.0.0.1;
