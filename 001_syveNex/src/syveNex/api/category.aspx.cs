@@ -447,7 +447,7 @@ namespace syveNex.api
             parameters[19].Value = modelid;
             parameters[20].Value = ishide;
             parameters[21].Value = url;
-            parameters[22].Value = Convert.ToInt32(Common.Utils.Number(8));
+            parameters[22].Value = Common.Utils.StrToInt(Common.KRequest.GetString("catid").Trim(), 0);
              
 
             int rows = DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
