@@ -49,7 +49,8 @@ CREATE TABLE jalvator_content (
 
 CREATE TABLE KS_ADClass (
     class_id INTEGER PRIMARY KEY AUTOINCREMENT,
-    class_name TEXT NOT NULL DEFAULT ''
+    class_name TEXT NOT NULL DEFAULT '',
+    add_time TEXT NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
 CREATE TABLE KS_AD (
@@ -70,11 +71,28 @@ CREATE TABLE System_User (
     user_level INTEGER NOT NULL DEFAULT 0
 );
 
--- The system users as the admin pages list and delete them.
-CREATE VIEW companySys AS
-    SELECT userid, order_company, order_userName, passwordsha256, user_level FROM System_User;
+-- The system users as the admin pages list and delete them: a copy of System_User that triggers keep.
+-- Not a view, since SQLite counts no row deleted through a view, and the handler reports that count.
+CREATE TABLE companySys (
+    userid INTEGER PRIMARY KEY,
+    order_company INTEGER NOT NULL DEFAULT 0,
+    order_userName TEXT NOT NULL DEFAULT '',
+    passwordsha256 TEXT NOT NULL DEFAULT '',
+    user_level INTEGER NOT NULL DEFAULT 0
+);
 
-CREATE TRIGGER companySys_delete INSTEAD OF DELETE ON companySys
+CREATE TRIGGER System_User_insert AFTER INSERT ON System_User
+BEGIN
+    INSERT INTO companySys VALUES (NEW.userid, NEW.order_company, NEW.order_userName, NEW.passwordsha256, NEW.user_level);
+END;
+
+CREATE TRIGGER System_User_update AFTER UPDATE ON System_User
+BEGIN
+    UPDATE companySys SET order_company = NEW.order_company, order_userName = NEW.order_userName,
+        passwordsha256 = NEW.passwordsha256, user_level = NEW.user_level WHERE userid = OLD.userid;
+END;
+
+CREATE TRIGGER companySys_delete AFTER DELETE ON companySys
 BEGIN
     DELETE FROM System_User WHERE userid = OLD.userid;
 END;
