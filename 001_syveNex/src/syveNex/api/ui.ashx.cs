@@ -73,11 +73,10 @@ namespace syveNex.api
                 return;
             }
             string modeltablename = label.tablename(mode);
-            string idField = label.zizeng(mode);
-            string sql = "update " + modeltablename + " set " + key + "='" + SqlSafe(val) + "' where " + idField + "='" + SqlSafe(id) + "'";
+            string sql = "update " + modeltablename + " set " + key + "='" + SqlSafe(val) + "' where id='" + SqlSafe(id) + "'";
             if (mode == "config")
             {
-                sql = "update " + modeltablename + " set " + key + "='" + SqlSafe(val) + "'";
+                sql = "update config set " + key + "='" + SqlSafe(val) + "'";
             }
 
             if (DbHelperSQL.ExecuteSql(sql) <= 0)
@@ -151,7 +150,6 @@ namespace syveNex.api
             string id = KRequest.GetString("id");
             string key = KRequest.GetString("key");
             string modeltablename = label.tablename(mode);
-            string idField = label.zizeng(mode);
 
             HttpPostedFile file = context.Request.Files["file"];
             model.basic_order testOrder = (model.basic_order)new bll.basic_order().loadConfig();
@@ -200,13 +198,13 @@ namespace syveNex.api
                 context.Response.Write("{'state':'添加失败'}");
                 return;
             }
-            string sql = "update " + modeltablename + " set " + key + "='" + SqlSafe(getUploadPath() + filename) + "' where " + idField + "='" + SqlSafe(id) + "'";
+            string sql = "update " + modeltablename + " set " + key + "='" + SqlSafe(getUploadPath() + filename) + "' where id='" + SqlSafe(id) + "'";
             if (mode == "config")
             {
-                sql = "update " + modeltablename + " set " + key + "='" + SqlSafe(getUploadPath() + filename) + "'";
+                sql = "update config set " + key + "='" + SqlSafe(getUploadPath() + filename) + "'";
             }
 
-            if (DbHelperSQL.ExecuteSql(sql) <= 0 || !imgUrl.Contains(filename))
+            if (!imgUrl.Contains(filename) || DbHelperSQL.ExecuteSql(sql) <= 0)
             {
                 context.Response.Write("{'state':'添加失败'}");
                 return;
@@ -272,7 +270,7 @@ namespace syveNex.api
 
         private string getUploadPath()
         {
-            return "/upload/" + DateTime.Now.ToString("yyyyMMdd") + "/";
+            return "/upfiles/" + DateTime.Now.ToString("yyyyMMdd") + "/";
         }
 
         private static bool IsInFolder(string folder, string path)
