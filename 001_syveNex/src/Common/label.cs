@@ -46,7 +46,7 @@ namespace Common
         public static string GetAllNodes(int id, DataTable dt)
         {
             StringBuilder sb = new StringBuilder();
-            DataRow[] drs = dt.Select("id=" + id);
+            DataRow[] drs = dt.Select("parentid=" + id);
             sb.Append(id + ",");
             if (drs.Length != 0)
             {
@@ -55,7 +55,7 @@ namespace Common
                     int inte = int.Parse(drN["id"].ToString());
                     sb.Append(inte + ",");
 
-                    DataRow[] drr = dt.Select("id=" + inte);
+                    DataRow[] drr = dt.Select("parentid=" + inte);
                     sb.Append(id + ",");
                     foreach (DataRow drC in drr)
                     {
