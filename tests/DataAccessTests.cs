@@ -28,7 +28,7 @@ namespace SiteTests
             return dir;
         }
 
-        public LibraryTests()
+        public DataAccessTests()
         {
             Directory.SetCurrentDirectory(root);
         }

@@ -1,1 +1,1 @@
-<%@ WebHandler Language="C#" Class="OrderHandler2" %>
+[]
