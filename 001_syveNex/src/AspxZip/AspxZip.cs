@@ -681,7 +681,7 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
 
             int nCompRate = (int)Math.Round((double)TotalSourceSize / updateInterval * 1000.0);
 
-            outputText = @"Zip totalDirs: " + totalExtracted.ToString() + @".  "
+            outputText = @"Zip totalDirs: " + totalZippedDirs.ToString() + @".  "
                 + @"Zip fileCount: " + totalZippedFiles.ToString() + @".  "
                 + @"Total size: " + TotalSourceSize.ToString() + @"Kb.  "
                 + @"Zip size: " + TotalCompressedSize.ToString() + @"Kb.  "
@@ -719,10 +719,6 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
         }
 
         string targetRoot = Path.GetFullPath(TgtFilePath);
-        if (targetRoot.EndsWith(@"\") == false)
-        {
-            targetRoot = targetRoot + @"\";
-        }
 
         ZipInputStream s = null;
 
