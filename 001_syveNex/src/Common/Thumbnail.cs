@@ -80,24 +80,9 @@ namespace Common
                 }
                 using (MemoryStream output = new MemoryStream())
                 {
-                    bitmap.Save(output, GetFormat(fileExt));
+                    bitmap.Save(output, WaterMark.GetImgFormat(fileExt));
                     return output.ToArray();
                 }
-            }
-        }
-
-        private static ImageFormat GetFormat(string fileExt)
-        {
-            switch (fileExt.ToLower())
-            {
-                case "png":
-                    return ImageFormat.Png;
-                case "gif":
-                    return ImageFormat.Gif;
-                case "bmp":
-                    return ImageFormat.Bmp;
-                default:
-                    return ImageFormat.Jpeg;
             }
         }
     }

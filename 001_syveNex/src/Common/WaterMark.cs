@@ -14,7 +14,7 @@ namespace Common
 		/// </summary>
 		/// <param name="format"></param>
 		/// <returns></returns>
-		private static ImageFormat GetImgFormat(string format)
+		internal static ImageFormat GetImgFormat(string format)
         {
 			// Any extension other than bmp, png or gif falls back to Jpeg, and matching ignores
 			// case. A null format throws.
