@@ -25,16 +25,18 @@ namespace SiteTests
             Assert.Equal("公司新闻", (string)company["catname"]);
             Assert.Equal("年度报道", (string)company["list"].Single()["catname"]);
             Assert.Equal("单页", (string)tree.First(c => (string)c["catname"] == "关于我们")["model_name"]);
+            Assert.Equal("/products/", (string)tree.First(c => (int)c["id"] == 5)["url"]);
         }
 
         [Fact]
-        public void GetOneCategorySplicesTheTreeAndTheModels()
+        public void GetOneCategorySplicesTheTreeAndTheModelsBesideTheRow()
         {
             JToken data = JObject.Parse(site.Get("api/category.aspx?action=getonecategory&catid=3"))["data"];
             Assert.Equal(3, (int)data["catid"]);
             Assert.Equal("company-news", (string)data["catdir"]);
             Assert.Contains(data["category"], c => (string)c["catname"] == "新闻中心");
-            Assert.Contains(data.SelectToken("$..model"), m => (string)m["model_name"] == "产品模型");
+            Assert.Contains(data["model"], m => (string)m["model_name"] == "产品模型");
+            Assert.DoesNotContain(data.SelectTokens("$.category..model"), m => true);
         }
 
         [Fact]
@@ -45,7 +47,7 @@ namespace SiteTests
             Assert.Equal(99, (int)data["listorder"]);
             Assert.Equal(1, (int)data["modelid"]);
             Assert.Equal(SiteData.Long(site, "select count(*) from jalvator_category where parentid=0"), data["category"].Count());
-            Assert.Equal(2, data.SelectToken("$..model").Count());
+            Assert.Equal(2, data["model"].Count());
         }
 
         [Fact]
@@ -62,6 +64,7 @@ namespace SiteTests
             long parent = SiteData.Long(site, "insert into jalvator_category (catname) values ('添加父类'); select last_insert_rowid()");
             string reply = site.Post("api/category.aspx?action=addcategory&catid=" + parent, SiteData.Form(
                 "catname", "添加子类", "catdir", "add-child", "listorder", "3", "typeid", "1", "modelid", "2"));
+            Assert.Equal(1, (int)JObject.Parse(reply)["done"]);
             Assert.Equal("添加成功", (string)JObject.Parse(reply)["msg"]);
             Assert.Equal("add-child|3|1|2", SiteData.Scalar(site,
                 "select catdir||'|'||listorder||'|'||typeid||'|'||modelid from jalvator_category where parentid=" + parent));
@@ -73,9 +76,13 @@ namespace SiteTests
             long catid = SiteData.Long(site, "insert into jalvator_category (catname) values ('修改前'); select last_insert_rowid()");
             string reply = site.Post("api/category.aspx?action=editcategory&catid=" + catid, SiteData.Form(
                 "catname", "修改后", "url", "edited", "listorder", "5", "typeid", "0", "modelid", "2"));
+            Assert.Equal(1, (int)JObject.Parse(reply)["done"]);
             Assert.Equal("修改成功", (string)JObject.Parse(reply)["msg"]);
             Assert.Equal("修改后|edited|5|0", SiteData.Scalar(site,
                 "select catname||'|'||url||'|'||listorder||'|'||modelid from jalvator_category where catid=" + catid));
+            JObject failed = JObject.Parse(site.Post("api/category.aspx?action=editcategory&catid=999", SiteData.Form("catname", "无")));
+            Assert.Equal(0, (int)failed["done"]);
+            Assert.Equal("修改失败", (string)failed["msg"]);
         }
 
         [Fact]

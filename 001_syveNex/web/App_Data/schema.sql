@@ -166,8 +166,8 @@ INSERT INTO jalvator_category (catid, parentid, catname, catdir, listorder, type
 INSERT INTO jalvator_category (catid, parentid, catname, catdir, listorder, typeid, modelid) VALUES (2, 0, '新闻中心', 'news', 9, 0, 1);
 INSERT INTO jalvator_category (catid, parentid, catname, catdir, listorder, typeid, modelid) VALUES (3, 2, '公司新闻', 'company-news', 8, 0, 1);
 INSERT INTO jalvator_category (catid, parentid, catname, catdir, listorder, typeid, modelid) VALUES (4, 3, '年度报道', 'annual', 7, 0, 1);
-INSERT INTO jalvator_category (catid, parentid, catname, catdir, listorder, typeid, modelid, url) VALUES (5, 0, '产品展示', 'products', 6, 0, 2, '/products/');
-INSERT INTO jalvator_category (catid, parentid, catname, catdir, listorder, typeid, modelid, url) VALUES (6, 0, '合作伙伴', 'partner', 5, 3, 1, 'http://partner.example/');
+INSERT INTO jalvator_category (catid, parentid, catname, catdir, listorder, typeid, modelid, url) VALUES (5, 0, '产品展示', 'products', 6, 0, 2, 'products');
+INSERT INTO jalvator_category (catid, parentid, catname, catdir, listorder, typeid, modelid, url) VALUES (6, 0, '合作伙伴', 'partner', 5, 3, 1, 'partner');
 
 INSERT INTO jalvator_content (catid, title, content) VALUES (3, '公司成立', '公司正式成立。');
 INSERT INTO jalvator_content (catid, title, content) VALUES (4, '年度总结', '一年回顾。');

@@ -169,8 +169,8 @@ namespace syveNex.api
             var jsonString = new System.Web.Script.Serialization.JavaScriptSerializer();
             List<category.kcategory> list = BuildTree(dt, false);
             string tree = jsonString.Serialize(list);
-            json1 = json1.Insert(json1.IndexOf("\"catid\""), "\"category\":" + tree + ",");
             json1 = json1.Insert(json1.IndexOf("\"catname\""), "\"model\":" + models + ",");
+            json1 = json1.Insert(json1.IndexOf("\"catid\""), "\"category\":" + tree + ",");
             IsAdd = 1;
             back(context, json1);
         }
@@ -183,8 +183,8 @@ namespace syveNex.api
             var jsonString = new System.Web.Script.Serialization.JavaScriptSerializer();
             List<category.kcategory> list = BuildTree(dt, false);
             string tree = jsonString.Serialize(list);
-            json1 = json1.Insert(json1.IndexOf("\"catid\""), "\"category\":" + tree + ",");
             json1 = json1.Insert(json1.IndexOf("\"catname\""), "\"model\":" + models + ",");
+            json1 = json1.Insert(json1.IndexOf("\"catid\""), "\"category\":" + tree + ",");
             IsAdd = 1;
             back(context, json1);
         }
@@ -323,6 +323,7 @@ namespace syveNex.api
 			int rows = DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
             if (rows > 0)
             {
+                IsAdd = 1;
                 json1 = Convert.ToString(rows);
                 msg = "添加成功";
             }
@@ -453,6 +454,7 @@ namespace syveNex.api
             int rows = DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
             if (rows > 0)
             {
+                IsAdd = 1;
                 json1 = Convert.ToString(rows);
                 msg = "修改成功";
             }
