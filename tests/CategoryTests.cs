@@ -62,10 +62,10 @@ namespace SiteTests
         public void AddCategoryInsertsUnderTheParent()
         {
             long parent = SiteData.Long(site, "insert into jalvator_category (catname) values ('添加父类'); select last_insert_rowid()");
-            string reply = site.Post("api/category.aspx?action=addcategory&catid=" + parent, SiteData.Form(
-                "catname", "添加子类", "catdir", "add-child", "listorder", "3", "typeid", "1", "modelid", "2"));
-            Assert.Equal(1, (int)JObject.Parse(reply)["done"]);
-            Assert.Equal("添加成功", (string)JObject.Parse(reply)["msg"]);
+            JObject reply = JObject.Parse(site.Post("api/category.aspx?action=addcategory&catid=" + parent, SiteData.Form(
+                "catname", "添加子类", "catdir", "add-child", "listorder", "3", "typeid", "1", "modelid", "2")));
+            Assert.Equal(1, (int)reply["done"]);
+            Assert.Equal("添加成功", (string)reply["msg"]);
             Assert.Equal("add-child|3|1|2", SiteData.Scalar(site,
                 "select catdir||'|'||listorder||'|'||typeid||'|'||modelid from jalvator_category where parentid=" + parent));
         }
@@ -74,10 +74,10 @@ namespace SiteTests
         public void EditCategoryChangesTheCategoryNamedByCatid()
         {
             long catid = SiteData.Long(site, "insert into jalvator_category (catname) values ('修改前'); select last_insert_rowid()");
-            string reply = site.Post("api/category.aspx?action=editcategory&catid=" + catid, SiteData.Form(
-                "catname", "修改后", "url", "edited", "listorder", "5", "typeid", "0", "modelid", "2"));
-            Assert.Equal(1, (int)JObject.Parse(reply)["done"]);
-            Assert.Equal("修改成功", (string)JObject.Parse(reply)["msg"]);
+            JObject reply = JObject.Parse(site.Post("api/category.aspx?action=editcategory&catid=" + catid, SiteData.Form(
+                "catname", "修改后", "url", "edited", "listorder", "5", "typeid", "0", "modelid", "2")));
+            Assert.Equal(1, (int)reply["done"]);
+            Assert.Equal("修改成功", (string)reply["msg"]);
             Assert.Equal("修改后|edited|5|0", SiteData.Scalar(site,
                 "select catname||'|'||url||'|'||listorder||'|'||modelid from jalvator_category where catid=" + catid));
             JObject failed = JObject.Parse(site.Post("api/category.aspx?action=editcategory&catid=999", SiteData.Form("catname", "无")));
