@@ -37,6 +37,16 @@ namespace SiteTests
         }
 
         [Fact]
+        public void AddClassFindsAFreeIdWhenTheDrawnOneIsTaken()
+        {
+            SiteData.Scalar(site, "with recursive n(i) as (select 0 union all select i + 1 from n where i < 99) "
+                + "insert or ignore into KS_ADClass (class_id, class_name) select i, '占用' from n");
+            JObject reply = JObject.Parse(site.Post("api/ad.ashx?action=AddClass", SiteData.Form("name", "满分类")));
+            Assert.Equal("添加成功", (string)reply["msg"]);
+            Assert.Equal(1L, SiteData.Long(site, "select count(*) from KS_ADClass where class_name='满分类'"));
+        }
+
+        [Fact]
         public void GetClassInfoAndUpdateClassWorkOnTheNamedClass()
         {
             long classId = NewClass("旧名");
@@ -83,7 +93,9 @@ namespace SiteTests
         {
             long classId = NewClass("添加类");
             long ads = SiteData.Long(site, "select count(*) from KS_AD");
-            Assert.Equal("", site.Post("api/ad.ashx?action=AddAD", SiteData.Form("name", "无类")));
+            JObject refused = JObject.Parse(site.Post("api/ad.ashx?action=AddAD", SiteData.Form("name", "无类")));
+            Assert.Equal(0, (int)refused["ret"]);
+            Assert.Equal("添加失败", (string)refused["msg"]);
             Assert.Equal(ads, SiteData.Long(site, "select count(*) from KS_AD"));
             site.Post("api/ad.ashx?action=AddAD&class_id=" + classId, SiteData.Form(
                 "name", "新广告", "pic", "/a.jpg", "url", "/a", "content", "内容", "sort", "7"));
@@ -101,6 +113,15 @@ namespace SiteTests
             Assert.Equal("修改成功", (string)reply["msg"]);
             Assert.Equal(other + "|改名|/b.jpg|/b|改|3", SiteData.Scalar(site,
                 "select class_id||'|'||name||'|'||pic||'|'||url||'|'||content||'|'||sort from KS_AD where id=" + ad));
+        }
+
+        [Fact]
+        public void ChangesNeedALogin()
+        {
+            long classId = NewClass("匿名类");
+            Assert.Equal("/ccmsr/cc/login.aspx", site.Post("api/ad.ashx?action=AddAD&class_id=" + classId,
+                SiteData.Form("name", "匿名广告"), site.Anonymous));
+            Assert.Equal(0L, SiteData.Long(site, "select count(*) from KS_AD where class_id=" + classId));
         }
 
         [Fact]

@@ -43,24 +43,30 @@ namespace SiteTests
             return buffer.ToArray();
         }
 
-        private string Upload(string path, string fileName, byte[] zip)
+        private string Upload(string path, string fileName, byte[] zip, HttpClient client = null)
         {
             MultipartFormDataContent form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(zip), "file", fileName);
-            return site.Post(path, form);
+            return site.Post(path, form, client);
         }
 
-        /// <summary>Posts the zip tool's form back: the hidden fields of the last page, then the given fields.</summary>
-        private string PostBack(params string[] fields)
+        /// <summary>The zip tool's form as posted back from the page: its hidden fields, then the given fields.</summary>
+        private static FormUrlEncodedContent FormOf(string page, string[] fields)
         {
-            page = page ?? site.Get("AspxZip.aspx");
             Dictionary<string, string> form = Regex.Matches(page, "name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\"")
                 .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
             foreach (string field in fields)
             {
                 form[field.Split('=')[0]] = field.Substring(field.IndexOf('=') + 1);
             }
-            page = site.Post("AspxZip.aspx", new FormUrlEncodedContent(form));
+            return new FormUrlEncodedContent(form);
+        }
+
+        /// <summary>Posts the zip tool's form back from the last page.</summary>
+        private string PostBack(params string[] fields)
+        {
+            page = page ?? site.Get("AspxZip.aspx");
+            page = site.Post("AspxZip.aspx", FormOf(page, fields));
             return Regex.Match(page, "<span id=\"lbl(?:Compress|Decompress)Status\">(.*?)</span>").Groups[1].Value;
         }
 
@@ -75,6 +81,33 @@ namespace SiteTests
 
             string failed = site.Post("api/template.aspx?action=upload", new MultipartFormDataContent { { new StringContent("1"), "x" } });
             Assert.StartsWith("result:'err',erro:'Index was out of range", failed);
+        }
+
+        [Fact]
+        public void PackagesAreZipArchivesAndABrokenOneIsReported()
+        {
+            Assert.Equal("result:'err',erro:'Invalid file type'", Upload("api/template.aspx?action=upload", "page.aspx", Encoding.UTF8.GetBytes("<%@ Page %>")));
+            Assert.False(File.Exists(InRoot("upload/tmp/page.aspx")));
+            Assert.Equal("result:'err',erro:'Invalid file type'", Upload("api/plugin.aspx?action=upload", "page.aspx", Encoding.UTF8.GetBytes("<%@ Page %>")));
+
+            Assert.StartsWith("result:'err',erro:'", Upload("api/plugin.aspx?action=upload", "broken.zip", Encoding.UTF8.GetBytes("no archive")));
+            Assert.False(File.Exists(InRoot("upload/tmp/broken.zip")));
+        }
+
+        [Fact]
+        public void PackagesAndTheZipToolNeedALogin()
+        {
+            byte[] zip = Zip("anonT/index.html", "x");
+            Assert.Equal("/ccmsr/cc/login.aspx", Upload("api/template.aspx?action=upload", "anonT.zip", zip, site.Anonymous));
+            Assert.Equal("/ccmsr/cc/login.aspx", Upload("api/plugin.aspx?action=upload", "anonT.zip", zip, site.Anonymous));
+            Assert.False(Directory.Exists(InRoot("upload/tmp/anonT")));
+            Assert.False(Directory.Exists(InRoot("tmp/anonT")));
+
+            Directory.CreateDirectory(InRoot("upload/tmp/anonsrc"));
+            File.WriteAllText(InRoot("upload/tmp/anonsrc/a.txt"), "a");
+            FormUrlEncodedContent form = FormOf(site.Get("AspxZip.aspx", site.Anonymous), new[] { "txtSrcDir=upload/tmp/anonsrc", "lstCmprLevel=9", "btnZipFiles=Zip" });
+            Assert.StartsWith("/ccmsr/cc/login.aspx", site.Post("AspxZip.aspx", form, site.Anonymous));
+            Assert.False(File.Exists(InRoot("upload/tmp/anonsrc.zip")));
         }
 
         [Fact]
@@ -123,6 +156,18 @@ namespace SiteTests
             Assert.StartsWith("Extracted " + InRoot("upload/tmp/zsrc.zip") + " to " + InRoot("upload/tmp/zout") + ".  2 files", unzipped);
             Assert.Equal("aaa", File.ReadAllText(InRoot("upload/tmp/zout/zsrc/a.txt")));
             Assert.Equal("bbb", File.ReadAllText(InRoot("upload/tmp/zout/zsrc/sub/b.txt")));
+        }
+
+        [Fact]
+        public void ZipToolReportsTheSizeOfTheFinishedArchive()
+        {
+            Directory.CreateDirectory(InRoot("upload/tmp/ssrc"));
+            byte[] noise = new byte[300 * 1024];
+            new System.Random(7).NextBytes(noise);
+            File.WriteAllBytes(InRoot("upload/tmp/ssrc/noise.bin"), noise);
+            string zipped = PostBack("txtSrcDir=upload/tmp/ssrc", "lstCmprLevel=9", "btnZipFiles=Zip");
+            long size = (long)System.Math.Round(new FileInfo(InRoot("upload/tmp/ssrc.zip")).Length / 1024.0);
+            Assert.Contains("Zip size: " + size + "Kb.", zipped);
         }
 
         [Fact]

@@ -56,6 +56,11 @@ namespace SiteTests
             JToken tree = JObject.Parse(site.Get("api/category.aspx?action=getmodelcategory&id=5"))["data"]["category"];
             Assert.Contains(tree, c => (string)c["catname"] == "产品展示");
             Assert.All(tree, c => Assert.Equal(2, (int)c["modelid"]));
+            // A hidden category has no row to take the model from.
+            long hidden = SiteData.Long(site, "insert into jalvator_category (catname, ishide) values ('隐藏', 1); select last_insert_rowid()");
+            JObject missing = JObject.Parse(site.Get("api/category.aspx?action=getmodelcategory&id=" + hidden));
+            Assert.Equal(0, (int)missing["done"]);
+            Assert.Equal(JTokenType.Null, missing["data"].Type);
         }
 
         [Fact]
@@ -83,6 +88,7 @@ namespace SiteTests
             JObject failed = JObject.Parse(site.Post("api/category.aspx?action=editcategory&catid=999", SiteData.Form("catname", "无")));
             Assert.Equal(0, (int)failed["done"]);
             Assert.Equal("修改失败", (string)failed["msg"]);
+            Assert.Equal(0, (int)failed["data"]);
         }
 
         [Fact]
@@ -108,6 +114,14 @@ namespace SiteTests
             Assert.Equal(0L, SiteData.Long(site, "select count(*) from jalvator_category where catid in " + subtree));
             Assert.Equal(categories - 3, SiteData.Long(site, "select count(*) from jalvator_category"));
             Assert.Equal(contents - 3, SiteData.Long(site, "select count(*) from jalvator_content"));
+        }
+
+        [Fact]
+        public void ChangesNeedALogin()
+        {
+            long catid = SiteData.Long(site, "insert into jalvator_category (catname) values ('匿名'); select last_insert_rowid()");
+            Assert.Equal("/ccmsr/cc/login.aspx", site.Get("api/category.aspx?action=delcategory&catid=" + catid, site.Anonymous));
+            Assert.Equal(1L, SiteData.Long(site, "select count(*) from jalvator_category where catid=" + catid));
         }
     }
 }

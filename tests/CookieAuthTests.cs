@@ -44,6 +44,7 @@ namespace SiteTests
         [InlineData("superman", "user", "")]
         [InlineData("news,ad", "ad", "")]
         [InlineData("news,ad", "user", "/ccmsr/cc/login.aspx")]
+        [InlineData("12,13", "2", "/ccmsr/cc/login.aspx")]
         public void AuthLetsSupermanAndNamedPagesThroughAndEndsOthers(string rights, string page, string written)
         {
             using (TempRoot root = new TempRoot())

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using Xunit;
@@ -9,12 +10,14 @@ namespace SiteTests
 {
     /// <summary>
     /// Starts the site the way the README does (start-site.sh), on a fresh copy of the web root with
-    /// its own database, and stops it when the tests of the collection are done.
+    /// its own database, and stops it when the tests of the collection are done. Client's requests carry
+    /// an admin's login cookies, Anonymous's none.
     /// </summary>
     public sealed class SiteFixture : IDisposable
     {
         public readonly string Root;
         public readonly HttpClient Client;
+        public readonly HttpClient Anonymous;
         private readonly Process site;
 
         public SiteFixture()
@@ -38,7 +41,9 @@ namespace SiteTests
             site.ErrorDataReceived += (s, e) => { };
             site.BeginOutputReadLine();
             site.BeginErrorReadLine();
-            Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + port + "/"), Timeout = TimeSpan.FromSeconds(60) };
+            Uri address = new Uri("http://127.0.0.1:" + port + "/");
+            Client = new HttpClient(new HttpClientHandler { CookieContainer = LogIn(address) }) { BaseAddress = address, Timeout = TimeSpan.FromSeconds(60) };
+            Anonymous = new HttpClient { BaseAddress = address, Timeout = TimeSpan.FromSeconds(60) };
             for (int i = 0; i < 120; i++)
             {
                 try
@@ -57,14 +62,30 @@ namespace SiteTests
             throw new InvalidOperationException("the site did not start");
         }
 
-        public string Get(string path)
+        /// <summary>
+        /// The cookies of a logged-in admin (user 1, rights "superman"), made the way Core.CookieAuth.IsLogin
+        /// checks them: the login page that writes them is not part of this program.
+        /// </summary>
+        private static CookieContainer LogIn(Uri address)
         {
-            return Client.GetStringAsync(path).Result;
+            const string Key = "DES_KEY_PLACEHOLDER";
+            string guid = Guid.NewGuid().ToString("N");
+            CookieContainer cookies = new CookieContainer();
+            cookies.Add(address, new Cookie("xxxxxuserid", "1"));
+            cookies.Add(address, new Cookie("xxxxxguid", Common.Utils.UrlEncode(Common.DESEncrypt.Encrypt(guid + "-superman", Key))));
+            cookies.Add(address, new Cookie("xxxxxtoken", Common.Utils.MD5(guid + "1" + Key)));
+            return cookies;
         }
 
-        public string Post(string path, HttpContent body)
+        /// <summary>Answers the reply to a request of client (Client when none is given).</summary>
+        public string Get(string path, HttpClient client = null)
         {
-            return Client.PostAsync(path, body).Result.Content.ReadAsStringAsync().Result;
+            return (client ?? Client).GetStringAsync(path).Result;
+        }
+
+        public string Post(string path, HttpContent body, HttpClient client = null)
+        {
+            return (client ?? Client).PostAsync(path, body).Result.Content.ReadAsStringAsync().Result;
         }
 
         public static string RepoRoot()
@@ -93,6 +114,7 @@ namespace SiteTests
         public void Dispose()
         {
             Client.Dispose();
+            Anonymous.Dispose();
             if (!site.HasExited)
             {
                 Process.Start("kill", "-TERM " + site.Id).WaitForExit();

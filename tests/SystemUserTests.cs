@@ -6,8 +6,8 @@ using Xunit;
 namespace SiteTests
 {
     /// <summary>
-    /// api/PagedDataHandler.ashx writes its replies with literals that the first commit leaves blank, so they are no
-    /// JSON as a whole: these tests read the values that the replies carry.
+    /// api/PagedDataHandler.ashx: listall writes its reply with literals that the first commit leaves blank, so it is no
+    /// JSON as a whole and its test reads the values that the reply carries; the other replies are JSON.
     /// </summary>
     [Collection("site")]
     public class SystemUserTests
@@ -27,7 +27,7 @@ namespace SiteTests
         private static JToken Data(string reply)
         {
             int start = reply.IndexOf("\"data\":") + 7;
-            return JToken.Parse(reply.Substring(start, reply.LastIndexOf("\"msg\"") - start).TrimEnd('"'));
+            return JToken.Parse(reply.Substring(start, reply.LastIndexOf("\"msg\"") - start));
         }
 
         private long NewUser(string name, int company)
@@ -53,16 +53,16 @@ namespace SiteTests
         public void ListOneAnswersTheUserOfTheCompany()
         {
             NewUser("公司用户", 7001);
-            string reply = site.Get("api/PagedDataHandler.ashx?method=listone&id=7001");
-            Assert.Equal("公司用户", (string)Data(reply)["order_userName"]);
+            JObject reply = JObject.Parse(site.Get("api/PagedDataHandler.ashx?method=listone&id=7001"));
+            Assert.Equal("公司用户", (string)reply["data"]["order_userName"]);
         }
 
         [Fact]
         public void AddInsertsTheSystemUser()
         {
-            string reply = site.Post("api/PagedDataHandler.ashx?method=add", SiteData.Form(
-                "order_userName", "新用户", "passwordsha256", "abc", "user_level", "2"));
-            Assert.Equal("1", Field(reply, "success"));
+            JObject reply = JObject.Parse(site.Post("api/PagedDataHandler.ashx?method=add", SiteData.Form(
+                "order_userName", "新用户", "passwordsha256", "abc", "user_level", "2")));
+            Assert.Equal("1", (string)reply["success"]);
             Assert.Equal("abc|2", SiteData.Scalar(site, "select passwordsha256||'|'||user_level from companySys where order_userName='新用户'"));
         }
 
@@ -70,9 +70,9 @@ namespace SiteTests
         public void EditChangesTheNamedUser()
         {
             long id = NewUser("旧用户", 0);
-            string reply = site.Post("api/PagedDataHandler.ashx?method=edit&id=" + id, SiteData.Form(
-                "order_userName", "改用户", "passwordsha256", "def", "user_level", "3"));
-            Assert.Equal(1, (int)Data(reply));
+            JObject reply = JObject.Parse(site.Post("api/PagedDataHandler.ashx?method=edit&id=" + id, SiteData.Form(
+                "order_userName", "改用户", "passwordsha256", "def", "user_level", "3")));
+            Assert.Equal(1, (int)reply["data"]);
             Assert.Equal("改用户|def|3", SiteData.Scalar(site, "select order_userName||'|'||passwordsha256||'|'||user_level from System_User where userid=" + id));
         }
 
@@ -80,9 +80,18 @@ namespace SiteTests
         public void DelRemovesTheUser()
         {
             long id = NewUser("删用户", 0);
-            string reply = site.Get("api/PagedDataHandler.ashx?method=del&id=" + id);
-            Assert.Equal("1", Field(reply, "success"));
+            JObject reply = JObject.Parse(site.Get("api/PagedDataHandler.ashx?method=del&id=" + id));
+            Assert.Equal("1", (string)reply["success"]);
             Assert.Equal(0L, SiteData.Long(site, "select count(*) from System_User where userid=" + id));
+        }
+
+        [Fact]
+        public void TheUsersNeedALogin()
+        {
+            long id = NewUser("匿名删", 0);
+            Assert.Equal("/ccmsr/cc/login.aspx", site.Get("api/PagedDataHandler.ashx?method=listall", site.Anonymous));
+            Assert.Equal("/ccmsr/cc/login.aspx", site.Get("api/PagedDataHandler.ashx?method=del&id=" + id, site.Anonymous));
+            Assert.Equal(1L, SiteData.Long(site, "select count(*) from System_User where userid=" + id));
         }
     }
 }

@@ -42,6 +42,14 @@ namespace SiteTests
         }
 
         [Fact]
+        public void TheEditorNeedsALogin()
+        {
+            string title = (string)Scalar("select title from companyinfo where id=1");
+            Assert.Equal("/ccmsr/cc/login.aspx", site.Get("api/ui.ashx?event_type=addKeyword&mode=company&id=1&key=title&content=匿名", site.Anonymous));
+            Assert.Equal(title, Scalar("select title from companyinfo where id=1"));
+        }
+
+        [Fact]
         public void AddKeywordLeavesOtherRowsAndRefreshesTheCacheFiles()
         {
             Scalar("insert into planinfo (id, title) values (2, '方案二')");

@@ -50,6 +50,12 @@ namespace SiteTests
         }
 
         [Fact]
+        public void UploadNeedsALogin()
+        {
+            Assert.Equal("/ccmsr/cc/login.aspx", site.Post("api/upload_ajax.ashx?fileInput=a.jpg", new ByteArrayContent(Picture(40, 30, "jpg")), site.Anonymous));
+        }
+
+        [Fact]
         public void EditorUploadSavesTheFiledataPart()
         {
             byte[] png = Picture(120, 80, "png");
@@ -93,6 +99,9 @@ namespace SiteTests
             Assert.Equal("File size exceeds the allowed limit", upload.FileSaveAs(new byte[2048 * 1024 + 1], "a.jpg", false, false));
             Assert.Equal(1, (int)JObject.Parse(upload.FileSaveAs(new byte[2048 * 1024 + 1], "a.rar", false, false))["status"]);
             Assert.Equal("File size exceeds the allowed limit", upload.FileSaveAs(new byte[10240 * 1024 + 1], "a.rar", false, false));
+            // The name the file is saved under is the one checked.
+            Assert.Equal("璇烽€夋嫨涓婁紶宸插厑璁稿悗缂€鐨勫浘鐗囨垨鏂囦欢aspx", upload.FileSaveAsUi(new byte[10], "a.jpg", "x.aspx", false, false));
+            Assert.False(File.Exists(Path.Combine(root, "upfiles", DateTime.Now.ToString("yyyyMMdd"), "x.aspx")));
         }
 
         [Fact]
@@ -130,6 +139,7 @@ namespace SiteTests
         {
             UploadEditor upload = new UploadEditor();
             string url = (string)JObject.Parse(upload.FileSaveAs(Picture(400, 300, "png"), "a.png", false, false))["url"];
+            Assert.Equal("Invalid remote file Uri", upload.CropSaveAs("http://127.0.0.1/a.png", 100, 100, 200, 100, 50, 50));
             string reply = upload.CropSaveAs(url, 100, 100, 200, 100, 50, 50);
             Assert.NotEqual(url, (string)JObject.Parse(reply)["url"]);
             using (Bitmap crop = Saved(reply, "url"))
@@ -143,7 +153,7 @@ namespace SiteTests
         [Fact]
         public void RemoteSaveAsRefusesLocalAndPrivateAddresses()
         {
-            foreach (string uri in new[] { "http://127.0.0.1/a.jpg", "http://localhost/a.jpg", "http://192.168.1.10/a.jpg", "http://10.1.2.3/a.jpg" })
+            foreach (string uri in new[] { "http://127.0.0.1/a.jpg", "http://localhost/a.jpg", "http://192.168.1.10/a.jpg", "http://10.1.2.3/a.jpg", "http://172.20.0.1/a.jpg" })
             {
                 Assert.Equal("Invalid remote file Uri", new UploadEditor().RemoteSaveAs(uri));
             }

@@ -78,6 +78,10 @@ public class OrderHandler2 : IHttpHandler
 
     private void EditDetail(HttpContext context)
     {
+        if (!Core.CookieAuth.CheckLogin())
+        {
+            return;
+        }
         int id = Common.Utils.StrToInt(Common.KRequest.GetString("id").Trim(), 0);
         if (id == 0)
         {
@@ -119,6 +123,10 @@ public class OrderHandler2 : IHttpHandler
 
     private void addDetail(HttpContext context)
     {
+        if (!Core.CookieAuth.CheckLogin())
+        {
+            return;
+        }
         string name = Common.KRequest.GetFormString("userName").Trim();
         string status = Common.KRequest.GetFormString("status").Trim();
         string json = Common.KRequest.GetFormString("json").Trim();
@@ -156,6 +164,10 @@ public class OrderHandler2 : IHttpHandler
 
     private void DeleteDetail(HttpContext context)
     {
+        if (!Core.CookieAuth.CheckLogin())
+        {
+            return;
+        }
         int id = Convert.ToInt32(Common.KRequest.GetString("id").Trim());
         StringBuilder strSql = new StringBuilder();
         strSql.Append(LookupString(22896));

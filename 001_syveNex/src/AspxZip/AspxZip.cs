@@ -472,7 +472,7 @@ namespace AspxZip
 
     private void Page_Load(object sender, System.EventArgs e)
     {
-        dtStart = new DateTime();
+        dtStart = DateTime.Now;
         dtEnd = DateTime.Now;
 
         if (Page.IsPostBack)
@@ -555,6 +555,10 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
 // btnUnzip callback method
     public void btnUnzip_Click (Object sender, EventArgs e) 
     {
+        if (!Core.CookieAuth.CheckLogin())
+        {
+            return;
+        }
         bool doUnzip = true;
         String TgtPath = "";
         String archivePassword = "";
@@ -585,9 +589,10 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
 
                 TotalCompressedSize = (int)Math.Round(TotalCompressedSize / 1024.0);
 
-                dtStart = new DateTime();
+                dtEnd = DateTime.Now;
 
-                updateInterval = dtEnd.Millisecond - dtStart.Millisecond;
+                // Milliseconds since the page began loading; at least 1, so the rate below is a number.
+                updateInterval = Math.Max(1, (int)(dtEnd - dtStart).TotalMilliseconds);
 
                 int nDeCompRate = (int)Math.Round((double)TotalSourceSize / updateInterval * 1000.0);
                 outputText = "Extracted " + archivePath + " to " 
@@ -601,7 +606,7 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
             }
             catch (Exception ex)
             {
-                outputText = "Extraction error: " + ex.Message.ToString() + @"\n" + ex.Source;
+                outputText = "Extraction error: " + ex.Message.ToString() + "\n" + ex.Source;
             }
 
             lblDecompressStatus.Text = outputText;
@@ -615,6 +620,10 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
 // zip callback method
     public void BtnZipFiles_Click (Object sender, EventArgs e) 
     {
+        if (!Core.CookieAuth.CheckLogin())
+        {
+            return;
+        }
         bool doZip = true;
 
         String par = "";
@@ -667,6 +676,8 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
 
             ZipSetup(par);
 
+            // The archive is complete on disk only once the stream is finished and closed.
+            s.Close();
             FileInfo fi = new FileInfo(archivePath);
 
             TotalCompressedSize = (int)fi.Length;
@@ -675,9 +686,10 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
 
             TotalCompressedSize = (int)Math.Round(TotalCompressedSize / 1024.0);
 
-            dtStart = new DateTime();
+            dtEnd = DateTime.Now;
 
-            updateInterval = dtEnd.Millisecond - dtStart.Millisecond;
+            // Milliseconds since the page began loading; at least 1, so the rate below is a number.
+            updateInterval = Math.Max(1, (int)(dtEnd - dtStart).TotalMilliseconds);
 
             int nCompRate = (int)Math.Round((double)TotalSourceSize / updateInterval * 1000.0);
 
@@ -691,7 +703,7 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
         catch (Exception ex)
         {                
             outputText = @"Zip error= " + ex.Message.ToString()
-                + @"\n" + ex.Source;
+                + "\n" + ex.Source;
         }
         finally
         {
@@ -770,27 +782,28 @@ public void btnPanelAbout_Click (Object sender, EventArgs e)
                     if (insideTarget && fileLongName != null && fileLongName.Length != 0 
                         && (File.Exists(TgtFilePath + directoryName + fileLongName) == false | overWrite))
                     {
-                        FileStream streamWriter = File.Create(
-                            TgtFilePath + directoryName + fileLongName);
-
-                        int size = 2048;
-                        byte[] aData = new byte[2049];
-
-                        while (true)
+                        using (FileStream streamWriter = File.Create(
+                            TgtFilePath + directoryName + fileLongName))
                         {
-                            size = s.Read(aData, 0, aData.Length);
-                            if (size > 0)
-                            {
-                                streamWriter.Write(aData, 0, size);
-                                TotalSourceSize += size;
-                            }
-                            else
-                            {
-                                break;
-                            }
-                        }
+                            int size = 2048;
+                            byte[] aData = new byte[2049];
 
-                        streamWriter.Close();
+                            while (true)
+                            {
+                                size = s.Read(aData, 0, aData.Length);
+                                if (size > 0)
+                                {
+                                    streamWriter.Write(aData, 0, size);
+                                    TotalSourceSize += size;
+                                }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+
+                            streamWriter.Close();
+                        }
                     }
 
                 }

@@ -50,6 +50,7 @@ namespace Common
                 catch (Exception)
                 {
                     //拆包失败  
+                    throw;
                 }
 
             }
@@ -121,27 +122,29 @@ namespace Common
                         if (withinTarget && fileName != null && fileName.Length > 0 && ((File.Exists(pt + m1 + fileName) && overwrite) || !File.Exists(pt + m1 + fileName))) //判断文件是否已存在  
                         {
 
-                            FileStream streamWriter = File.Create(pt + m1 + fileName);
-                            int size = 2048;
-                            byte[] data = new byte[2049];
-                            while (true)
+                            using (FileStream streamWriter = File.Create(pt + m1 + fileName)) //出错时也关闭写入流  
                             {
-                                // Read returns 0 at the end of the current entry, not the end of
-                                // the archive. GetNextEntry then moves on.
-                                size = zipStream.Read(data,0,data.Length); //读取该文件   
-                                if (size > 0)
+                                int size = 2048;
+                                byte[] data = new byte[2049];
+                                while (true)
                                 {
-                                    streamWriter.Write(data, 0, size); //将数据写入对应硬盘  
-                                    FileCount = FileCount + size; //统计解压数据量  
+                                    // Read returns 0 at the end of the current entry, not the end of
+                                    // the archive. GetNextEntry then moves on.
+                                    size = zipStream.Read(data,0,data.Length); //读取该文件   
+                                    if (size > 0)
+                                    {
+                                        streamWriter.Write(data, 0, size); //将数据写入对应硬盘  
+                                        FileCount = FileCount + size; //统计解压数据量  
 
+                                    }
+                                    else
+                                    {
+                                        break;
+                                    }
                                 }
-                                else
-                                {
-                                    break;
-                                }
+
+                                streamWriter.Close();//关闭写入流  
                             }
-
-                            streamWriter.Close();//关闭写入流  
                         }
                     }
 

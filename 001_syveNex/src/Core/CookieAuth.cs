@@ -46,6 +46,19 @@ namespace Core
         }
 
         /// <summary>
+        /// 是否已经登录；未登录时写出登录页地址（同Auth），调用者随即返回
+        /// </summary>
+        public static bool CheckLogin()
+        {
+            if (IsLogin())
+            {
+                return true;
+            }
+            HttpContext.Current.Response.Write("/ccmsr/cc/login.aspx");
+            return false;
+        }
+
+        /// <summary>
         /// 权限验证
         /// </summary>
         public static string Auth(string jiedian)
@@ -63,7 +76,7 @@ namespace Core
 
                 return "";
             }
-            else if (!s.Contains(jiedian))
+            else if (!s.Split(',').Contains(jiedian))
             {
                 HttpContext.Current.Response.Write("/ccmsr/cc/login.aspx");
                 HttpContext.Current.Response.End();

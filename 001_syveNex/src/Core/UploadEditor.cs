@@ -114,7 +114,8 @@ namespace Core
             string strResult;
             try
             {
-                string extension = System.IO.Path.GetExtension(fileName).Trim('.');
+                // The file is written under newFileName, so its extension is the one checked.
+                string extension = System.IO.Path.GetExtension(newFileName).Trim('.');
                 string newThumbnailFileName, upLoadPath, fullUpLoadPath, newFilePath, newThumbnailPath;
                 byte[] thumbData;
                 newThumbnailFileName = "thumb_" + newFileName;
@@ -337,7 +338,7 @@ namespace Core
 
                 if (address[0] == 169 && address[1] == 254) return true;
 
-                if (address[0] == 172 && address[1] == 16) return true;
+                if (address[0] == 172 && address[1] >= 16 && address[1] <= 31) return true;
             }
             return false;
         }
@@ -365,9 +366,15 @@ namespace Core
             byteData = null;
             if (fileUri.ToLower().StartsWith("http://") || fileUri.ToLower().StartsWith("https://"))
             {
-                System.Net.WebClient webClient = new System.Net.WebClient();
-                byteData = webClient.DownloadData(fileUri);
-                webClient.Dispose();
+                // The same host check as RemoteSaveAs.
+                if (!IsInternetHostUri(fileUri))
+                {
+                    return "Invalid remote file Uri";
+                }
+                using (System.Net.WebClient webClient = new System.Net.WebClient())
+                {
+                    byteData = webClient.DownloadData(fileUri);
+                }
             }
             else
             {
@@ -400,7 +407,20 @@ namespace Core
             // 鍒ゆ柇杩滅▼涓绘満鐨勫湴鍧€鏄惁鍚堟硶
             if (IsInternetHostUri(sourceUri))
             {
-                httpWebResponse = (System.Net.WebRequest.Create(sourceUri) as System.Net.HttpWebRequest).GetResponse() as System.Net.HttpWebResponse;
+                try
+                {
+                    httpWebResponse = (System.Net.WebRequest.Create(sourceUri) as System.Net.HttpWebRequest).GetResponse() as System.Net.HttpWebResponse;
+                }
+                catch (System.Net.WebException error)
+                {
+                    // A non-success status comes as an exception that carries the response; the
+                    // status check below reports it.
+                    httpWebResponse = error.Response as System.Net.HttpWebResponse;
+                    if (httpWebResponse == null)
+                    {
+                        throw;
+                    }
+                }
             }
             else // 涓嶅悎娉曞氨杩斿洖绌烘爣璁? //鎴栬€呭姞涓婅繖涓履鍊夸粬鍏嶈绯诲垪妫€娴嬩簡
             {

@@ -89,7 +89,16 @@ namespace syveNex.api
             json1 = JsonHelper.DataTableToJSON(dt);
             json1 = json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
             int index = json1.IndexOf(LookupText(2672));
-            json1 = json1.Insert(index, LookupText(2696) + categoryJson + LookupText(2472));
+            // No row has this id.
+            if (index < 0)
+            {
+                afterNums = 0;
+                json1 = "null";
+            }
+            else
+            {
+                json1 = json1.Insert(index, LookupText(2696) + categoryJson + LookupText(2472));
+            }
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
@@ -118,6 +127,10 @@ namespace syveNex.api
 
         private void UpdateItem(HttpContext a)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             int categoryId = Utils.StrToInt(KRequest.GetString(LookupText(2522)).Trim(), 0);
             if (categoryId == 0)
             {
@@ -170,6 +183,10 @@ namespace syveNex.api
 
         private void AddItem(HttpContext a)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             int categoryId = Utils.StrToInt(KRequest.GetString(LookupText(2522)).Trim(), 0);
             if (categoryId == 0)
             {
@@ -236,6 +253,10 @@ namespace syveNex.api
 
         private void UpdateCategory(HttpContext a)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             int categoryId = Utils.StrToInt(KRequest.GetString(LookupText(2522)).Trim(), 0);
             if (categoryId == 0)
             {
@@ -272,6 +293,10 @@ namespace syveNex.api
 
         private void AddCategory(HttpContext a)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string name = KRequest.GetFormString(LookupText(2878)).Trim();
             int number = Utils.StrToInt(Utils.Number(2), 99);
             StringBuilder sql = new StringBuilder();
@@ -305,7 +330,11 @@ namespace syveNex.api
 
         private void DeleteItem(HttpContext a)
         {
-            int id = Convert.ToInt32(KRequest.GetString(LookupText(1884)).Trim());
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
+            int id = Utils.StrToInt(KRequest.GetString(LookupText(1884)).Trim(), 0);
             StringBuilder sql = new StringBuilder();
             sql.Append(LookupText(24390));
             sql.Append(LookupText(24432));
@@ -331,7 +360,11 @@ namespace syveNex.api
 
         private void DeleteCategory(HttpContext a)
         {
-            int categoryId = Convert.ToInt32(KRequest.GetString(LookupText(2522)).Trim());
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
+            int categoryId = Utils.StrToInt(KRequest.GetString(LookupText(2522)).Trim(), 0);
             if (DbHelperSQL.Query(LookupText(24464) + categoryId + LookupText(4152)).Tables[0].Rows.Count != 0)
             {
                 message = LookupText(24588);

@@ -24,6 +24,10 @@ namespace syveNex.api
 
         public void ProcessRequest(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string method = KRequest.GetString("method");
             userName = Utils.GetCookie("", "");
             switch (method)
@@ -85,10 +89,10 @@ namespace syveNex.api
             DataTable dr = DbHelperSQL.Query("Select * from companySys Where order_company=" + id).Tables[0];
             json1 = JsonHelper.DataTableToJSON(dr);
             json1 = json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
-            sb.Append("\"success\":\"" + success + "\"");
+            sb.Append("{\"success\":\"" + success + "\"");
 
-            sb.Append(" ,\"data\":" + json1 + "\"");
-            sb.Append("\"msg\":\"" + msg + "\"");
+            sb.Append(" ,\"data\":" + (json1 == "" ? "null" : json1));
+            sb.Append(" ,\"msg\":\"" + msg + "\"}");
             context.Response.Write(sb);
         }
 
@@ -123,13 +127,14 @@ namespace syveNex.api
                 }
                 else
                 {
+                    json1 = "0";
                     success = 0;
                     msg = "";
                 }
 
-                sb.Append("\"success\":\"" + success + "\"");
-                sb.Append(" ,\"data\":" + json1 + "\"");
-                sb.Append("\"msg\":\"" + msg + "\"");
+                sb.Append("{\"success\":\"" + success + "\"");
+                sb.Append(" ,\"data\":" + json1);
+                sb.Append(" ,\"msg\":\"" + msg + "\"}");
                 context.Response.Write(sb.ToString());
         }
         /// <summary>
@@ -139,10 +144,6 @@ namespace syveNex.api
         private void edit(HttpContext context)
         {
                 int id = Utils.StrToInt(KRequest.GetString("id").Trim(), 0);
-                if (id == 0)
-                {
-                    return;
-                }
                 string name = KRequest.GetFormString("order_userName").Trim();
                 string passwordsha256 = KRequest.GetFormString("passwordsha256").Trim();
                 int user_level = KRequest.GetFormInt("user_level");
@@ -161,7 +162,8 @@ namespace syveNex.api
                 parameters[1].Value = passwordsha256;
                 parameters[2].Value = user_level;
                 parameters[3].Value = id;
-                int n = DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
+                // Without a user id nothing is written, and the reply says it failed.
+                int n = id == 0 ? 0 : DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
                 if (n > 0)
                 {
                     json1 = Convert.ToString(n);
@@ -170,12 +172,13 @@ namespace syveNex.api
                 }
                 else
                 {
+                    json1 = "0";
                     success = 0;
                     msg = "";
                 }
-                sb.Append("\"success\":\"" + success + "\"");
-                sb.Append(" ,\"data\":" + json1 + "\"");
-                sb.Append("\"msg\":\"" + msg + "\"");
+                sb.Append("{\"success\":\"" + success + "\"");
+                sb.Append(" ,\"data\":" + json1);
+                sb.Append(" ,\"msg\":\"" + msg + "\"}");
                 context.Response.Write(sb.ToString());
         }
         /// <summary>
@@ -185,7 +188,7 @@ namespace syveNex.api
         private void del(HttpContext context)
         {
             System.Web.HttpResponse res = context.Response;
-            int id = Convert.ToInt32(KRequest.GetString("id").Trim());
+            int id = Utils.StrToInt(KRequest.GetString("id").Trim(), 0);
             StringBuilder strSql = new StringBuilder();
             strSql.Append("delete from companySys ");
             strSql.Append("where userid=@id");
@@ -201,9 +204,9 @@ namespace syveNex.api
                     msg = "删除失败，点击确认返回列表页。";
                     success = 0;
                 }
-                sb.Append("\"success\":\"" + success + "\"");
+                sb.Append("{\"success\":\"" + success + "\"");
                 sb.Append(" ,\"sql\":\"" + id + "\"");
-                sb.Append("\"msg\":\"" + msg + "\"");
+                sb.Append(" ,\"msg\":\"" + msg + "\"}");
                 res.Write(sb.ToString());
         }
 

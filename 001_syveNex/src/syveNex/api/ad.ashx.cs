@@ -86,8 +86,16 @@ namespace syveNex.api
             DataTable dataTable = DBUtility.DbHelperSQL.Query("SELECT * FROM [KS_AD] WHERE [id]=" + id).Tables[0];
             this.json1 = Common.JsonHelper.DataTableToJSON(dataTable);
             this.json1 = this.json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
-            int index = this.json1.IndexOf("\"id\"");
-            this.json1 = this.json1.Insert(index, string.Concat("\"classList\":", classJson, ","));
+            if (dataTable.Rows.Count == 0)
+            {
+                this.code = 0;
+                this.json1 = "null";
+            }
+            else
+            {
+                int index = this.json1.IndexOf("\"id\"");
+                this.json1 = this.json1.Insert(index, string.Concat("\"classList\":", classJson, ","));
+            }
             this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
@@ -116,12 +124,12 @@ namespace syveNex.api
 
         private void UpdateAD(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             int class_id = Common.Utils.StrToInt(Common.KRequest.GetString("class_id").Trim(), 0);
-            if (class_id == 0)
-                return;
             int id = Common.Utils.StrToInt(Common.KRequest.GetString("id").Trim(), 0);
-            if (id == 0)
-                return;
             string name = Common.KRequest.GetFormString("name").Trim();
             string pic = Common.KRequest.GetFormString("pic").Trim();
             string url = Common.KRequest.GetFormString("url").Trim();
@@ -153,7 +161,8 @@ namespace syveNex.api
             parameterArray[4].Value = (object)content;
             parameterArray[5].Value = (object)sort;
             parameterArray[6].Value = (object)id;
-            int output = DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
+            // Without a class or an ad id nothing is written, and the reply says it failed.
+            int output = class_id == 0 || id == 0 ? 0 : DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
             if (output > 0)
             {
                 this.json1 = Convert.ToString(output);
@@ -162,6 +171,7 @@ namespace syveNex.api
             }
             else
             {
+                this.json1 = "0";
                 this.code = 0;
                 this.msg = "修改失败";
             }
@@ -173,9 +183,11 @@ namespace syveNex.api
 
         private void AddAD(HttpContext context)
         {
-            int class_id = Common.Utils.StrToInt(Common.KRequest.GetString("class_id").Trim(), 0);
-            if (class_id == 0)
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
                 return;
+            }
+            int class_id = Common.Utils.StrToInt(Common.KRequest.GetString("class_id").Trim(), 0);
             string name = Common.KRequest.GetFormString("name").Trim();
             string pic = Common.KRequest.GetFormString("pic").Trim();
             string url = Common.KRequest.GetFormString("url").Trim();
@@ -200,7 +212,8 @@ namespace syveNex.api
             parameterArray[3].Value = (object)url;
             parameterArray[4].Value = (object)content;
             parameterArray[5].Value = (object)sort;
-            int output = DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
+            // Without a class nothing is written, and the reply says it failed.
+            int output = class_id == 0 ? 0 : DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
             if (output > 0)
             {
                 this.json1 = Convert.ToString(output);
@@ -209,6 +222,7 @@ namespace syveNex.api
             }
             else
             {
+                this.json1 = "0";
                 this.code = 0;
                 this.msg = "添加失败";
             }
@@ -235,6 +249,11 @@ namespace syveNex.api
             DataTable dataTable = DBUtility.DbHelperSQL.Query("SELECT * FROM [KS_ADClass] WHERE [class_id]=" + class_id).Tables[0];
             this.json1 = Common.JsonHelper.DataTableToJSON(dataTable);
             this.json1 = this.json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
+            if (dataTable.Rows.Count == 0)
+            {
+                this.code = 0;
+                this.json1 = "null";
+            }
             this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
@@ -243,9 +262,11 @@ namespace syveNex.api
 
         private void UpdateClass(HttpContext context)
         {
-            int class_id = Common.Utils.StrToInt(Common.KRequest.GetString("class_id").Trim(), 0);
-            if (class_id == 0)
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
                 return;
+            }
+            int class_id = Common.Utils.StrToInt(Common.KRequest.GetString("class_id").Trim(), 0);
             string name = Common.KRequest.GetFormString("name").Trim();
             StringBuilder strSql = new StringBuilder();
             strSql.Append("UPDATE [KS_ADClass] SET ");
@@ -258,7 +279,7 @@ namespace syveNex.api
             };
             parameterArray[0].Value = (object)name;
             parameterArray[1].Value = (object)class_id;
-            int output = DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
+            int output = class_id == 0 ? 0 : DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
             if (output > 0)
             {
                 this.json1 = Convert.ToString(output);
@@ -267,6 +288,7 @@ namespace syveNex.api
             }
             else
             {
+                this.json1 = "0";
                 this.code = 0;
                 this.msg = "修改失败";
             }
@@ -278,8 +300,17 @@ namespace syveNex.api
 
         private void AddClass(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string name = Common.KRequest.GetFormString("name").Trim();
             int class_id = Common.Utils.StrToInt(Common.Utils.Number(2), 99);
+            // A drawn id that a class already has gives way to the one after the highest id.
+            OleDbParameter[] idParameter = { new OleDbParameter("@class_id", OleDbType.Integer, 4) };
+            idParameter[0].Value = (object)class_id;
+            if (DBUtility.DbHelperSQL.GetSingle("SELECT [class_id] FROM [KS_ADClass] WHERE [class_id]=?", idParameter) != null)
+                class_id = Convert.ToInt32(DBUtility.DbHelperSQL.GetSingle("SELECT MAX([class_id]) FROM [KS_ADClass]")) + 1;
             StringBuilder strSql = new StringBuilder();
             strSql.Append("INSERT INTO [KS_ADClass]");
             strSql.Append("([class_name],[class_id])");
@@ -301,6 +332,7 @@ namespace syveNex.api
             }
             else
             {
+                this.json1 = "0";
                 this.code = 0;
                 this.msg = "添加失败";
             }
@@ -312,7 +344,11 @@ namespace syveNex.api
 
         private void DeleteAD(HttpContext context)
         {
-            int id = Convert.ToInt32(Common.KRequest.GetString("id").Trim());
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
+            int id = Common.Utils.StrToInt(Common.KRequest.GetString("id").Trim(), 0);
             StringBuilder strSql = new StringBuilder();
             strSql.Append("DELETE FROM [KS_AD]");
             strSql.Append(" WHERE [id]=?");
@@ -339,7 +375,11 @@ namespace syveNex.api
 
         private void DeleteClass(HttpContext context)
         {
-            int class_id = Convert.ToInt32(Common.KRequest.GetString("class_id").Trim());
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
+            int class_id = Common.Utils.StrToInt(Common.KRequest.GetString("class_id").Trim(), 0);
             if (DBUtility.DbHelperSQL.Query(string.Concat("SELECT [id] FROM [KS_AD] WHERE [class_id]=", (object)class_id, " ORDER BY [id]")).Tables[0].Rows.Count != 0)
             {
                 this.msg = "该分类下存在广告，不能删除";

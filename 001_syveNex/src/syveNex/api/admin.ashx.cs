@@ -26,6 +26,10 @@ namespace syveNex.api
 
         public void ProcessRequest(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string action = KRequest.GetString(LookupString(2012));
             userName = Utils.GetCookie(LookupString(2028), LookupString(2050));
             if (action == LookupString(2068))
@@ -211,10 +215,6 @@ namespace syveNex.api
             }
 
             int id = Utils.StrToInt(KRequest.GetString(LookupString(1884)).Trim(), 0);
-            if (id == 0)
-            {
-                return;
-            }
 
             StringBuilder sql = new StringBuilder();
             sql.Append(LookupString(5382));
@@ -236,7 +236,8 @@ namespace syveNex.api
             parameters[3].Value = LookupString(4650) + rights;
             parameters[4].Value = id;
 
-            int count = DbHelperSQL.ExecuteSql(sql.ToString(), parameters);
+            // Without an id nothing is written, and the reply says it failed.
+            int count = id == 0 ? 0 : DbHelperSQL.ExecuteSql(sql.ToString(), parameters);
             if (count > 0)
             {
                 json1 = Convert.ToString(count);
@@ -255,7 +256,7 @@ namespace syveNex.api
 
         private void DeleteItem(HttpContext context)
         {
-            int id = Convert.ToInt32(KRequest.GetString(LookupString(1884)).Trim());
+            int id = Utils.StrToInt(KRequest.GetString(LookupString(1884)).Trim(), 0);
             StringBuilder sql = new StringBuilder();
             sql.Append(LookupString(5570));
             sql.Append(LookupString(3166));

@@ -160,10 +160,16 @@ namespace syveNex.api
 
         private void getonecategory(HttpContext context)
         {
-            int id = Convert.ToInt32(Common.KRequest.GetString("catid").Trim());
+            int id = Common.Utils.StrToInt(Common.KRequest.GetString("catid").Trim(), 0);
             DataTable dt = DbHelperSQL.Query("select * from v_category order by listorder desc").Tables[0];
             string models = Common.JsonHelper.DataTableToJSON(DbHelperSQL.Query("select * from jalvator_model").Tables[0]);
             DataTable one = DataRowToTable(dt.Select("catid=" + id));
+            if (one == null)
+            {
+                msg = "操作失败";
+                back(context, "null");
+                return;
+            }
             json1 = Common.JsonHelper.DataTableToJSON(one);
             json1 = json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
             var jsonString = new System.Web.Script.Serialization.JavaScriptSerializer();
@@ -191,9 +197,17 @@ namespace syveNex.api
 
         private void getmodelcategory(HttpContext context)
         {
-            int id = Convert.ToInt32(Common.KRequest.GetString("id").Trim());
+            int id = Common.Utils.StrToInt(Common.KRequest.GetString("id").Trim(), 0);
             DataTable dt = DbHelperSQL.Query("select * from v_category where ishide=0 order by listorder desc").Tables[0];
-            int modelid = Convert.ToInt32(dt.Select("catid=" + id)[0]["modelid"]);
+            DataRow[] rows = dt.Select("catid=" + id);
+            // A hidden or missing category has no row here.
+            if (rows.Length == 0)
+            {
+                msg = "操作失败";
+                back(context, "null");
+                return;
+            }
+            int modelid = Convert.ToInt32(rows[0]["modelid"]);
             DataTable modelTable = DataRowToTable(dt.Select("modelid=" + modelid));
             json1 = BlankCategory(dt);
             var jsonString = new System.Web.Script.Serialization.JavaScriptSerializer();
@@ -210,6 +224,10 @@ namespace syveNex.api
          
         private void addcategory(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             #region 变量  
             string catname = "";
             string catdir = "";
@@ -258,10 +276,6 @@ namespace syveNex.api
             template_show = Common.KRequest.GetFormString("template_show").Trim();
             template_category = Common.KRequest.GetFormString("template_category").Trim();
             parentid = Common.Utils.StrToInt(Common.KRequest.GetString("catid").Trim(), 0);
-            if (parentid == 0)
-            {
-                return;
-            }
             if (typeid != 1)
             {
                 modelid = 0;
@@ -320,7 +334,8 @@ namespace syveNex.api
             parameters[21].Value = parentid;
             
         
-			int rows = DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
+			// Without a parent category nothing is written, and the reply says it failed.
+			int rows = parentid == 0 ? 0 : DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
             if (rows > 0)
             {
                 IsAdd = 1;
@@ -330,6 +345,7 @@ namespace syveNex.api
             else
             {
                 IsAdd = 0;
+                json1 = "0";
                 msg = "添加失败";
             }
             back(context, json1);
@@ -338,6 +354,10 @@ namespace syveNex.api
 
         private void editcategory(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             #region 变量
             
             string catname = "";
@@ -461,6 +481,7 @@ namespace syveNex.api
             else
             {
                 IsAdd = 0;
+                json1 = "0";
                 msg = "修改失败";
             }
             back(context, json1);
@@ -471,6 +492,10 @@ namespace syveNex.api
 
         private void delcategory(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             int catid = Common.KRequest.GetInt("catid", 0);
             deletecategory(catid.ToString());
             IsAdd = 1;
@@ -494,6 +519,10 @@ namespace syveNex.api
 
         private void setlistorder(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string catid = Common.KRequest.GetQueryString("catid");
             int orders = Common.KRequest.GetInt("orders", 0);
             OleDbParameter[] parameters = {
@@ -504,7 +533,7 @@ namespace syveNex.api
             parameters[1].Value = Common.Utils.StrToInt(catid, 0);
             DbHelperSQL.ExecuteSql("update jalvator_category set listorder=@listorder where catid=@catid", parameters);
             IsAdd = 1;
-            json1 = catid;
+            json1 = parameters[1].Value.ToString();
             sb.Append("{\"done\":" + IsAdd + ",");
             sb.Append("\"catid\":\"" + json1 + "\",");
             sb.Append("\"msg\":\"" + msg + "\"}");

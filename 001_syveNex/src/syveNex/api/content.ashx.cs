@@ -108,6 +108,10 @@ namespace syveNex.api
 
         private void UpdateContentList(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string ids = SafeIdList(KRequest.GetQueryString(LookupResource(1884)));
             int targetId = KRequest.GetQueryInt(LookupResource(18946));
             DbHelperSQL.ExecuteSql(LookupResource(18966) + catid + LookupResource(19024) + ids + LookupResource(18836));
@@ -129,6 +133,10 @@ namespace syveNex.api
 
         private void ExecuteIdsCommand(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string ids = SafeIdList(KRequest.GetQueryString(LookupResource(1884)));
             DbHelperSQL.ExecuteSql(LookupResource(19160) + ids + LookupResource(18836));
             status = 1;
@@ -141,6 +149,10 @@ namespace syveNex.api
 
         private void SetValueByIds(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string ids = SafeIdList(KRequest.GetQueryString(LookupResource(1884)));
             int value = KRequest.GetInt(LookupResource(8238), 0);
             DbHelperSQL.ExecuteSql(LookupResource(19250) + value + LookupResource(8320) + ids);
@@ -154,6 +166,10 @@ namespace syveNex.api
 
         private void SetFlagByIds(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string ids = SafeIdList(KRequest.GetQueryString(LookupResource(1884)));
             string firstFlag = KRequest.GetQueryString(LookupResource(19334));
             string secondFlag = KRequest.GetQueryString(LookupResource(8436));
@@ -274,6 +290,10 @@ namespace syveNex.api
 
         private void AddContent(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             if (catid == 0)
             {
                 return;
@@ -399,6 +419,10 @@ namespace syveNex.api
 
         private void EditContent(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             if (catid == 0)
             {
                 return;

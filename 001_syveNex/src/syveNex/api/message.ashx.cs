@@ -53,6 +53,10 @@ namespace syveNex.api
         }
         private void ListMessages(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
 
             DataTable dataTable = (DataTable)api.message.GetTableAt((object)api.message.GetTables((object)api.message.ExecuteQuery((object)api.message.ResolveStringResource(24662))), 0);
             api.message.AddColumn(api.message.GetColumns((object)dataTable), api.message.ResolveStringResource(24768), api.message.GetTypeFromHandle(api.message.GetTypeHandle(16777225)));
@@ -71,9 +75,13 @@ namespace syveNex.api
         }
         private void ReadMessage(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             int num = api.message.ParseInt(api.message.TrimText(api.message.GetRequestString(api.message.ResolveStringResource(1884))));
             DataTable dataTable = (DataTable)api.message.GetTableAt(api.message.GetTables(api.message.ExecuteQuery(api.message.ConcatObjects((object)api.message.ResolveStringResource(24862), (object)num))), 0);
-            if (api.message.ToInt(api.message.GetFieldValue(api.message.GetRowAt(api.message.GetRows((object)dataTable), 0), api.message.ResolveStringResource(24794))) == 0)
+            if (api.message.GetCount(api.message.GetRows((object)dataTable)) > 0 && api.message.ToInt(api.message.GetFieldValue(api.message.GetRowAt(api.message.GetRows((object)dataTable), 0), api.message.ResolveStringResource(24794))) == 0)
             {
                 api.message.ExecuteNonQuery(api.message.ConcatObjects((object)api.message.ResolveStringResource(24932), (object)num));
             }
@@ -102,6 +110,10 @@ namespace syveNex.api
         }
         private void DeleteMessage(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             int iD = api.message.ParseInt(api.message.TrimText(api.message.GetRequestString(api.message.ResolveStringResource(1884))));
             StringBuilder stringBuilder = new StringBuilder();
             api.message.AppendText((object)stringBuilder, api.message.ResolveStringResource(25136));
@@ -202,7 +214,7 @@ namespace syveNex.api
                                 api.message.SetPhoneNumbers(request, smsPhoneNumbers);
                                 api.message.SetSignName(request, signName);
                                 api.message.SetTemplateCode(request, templateCode);
-                                api.message.SetTemplateParam(request, api.message.ConcatStrings(api.message.ResolveStringResource(25638), phone, api.message.ResolveStringResource(2514)));
+                                api.message.SetTemplateParam(request, api.message.ConcatStrings(api.message.ResolveStringResource(25638), HttpUtility.JavaScriptStringEncode(phone), api.message.ResolveStringResource(2514)));
                                 client.GetAcsResponse<SendSmsResponse>((AcsRequest<SendSmsResponse>)request);
                             }
                             catch (ServerException)

@@ -69,6 +69,10 @@ namespace syveNex.api
 
         private void Save(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string fieldA = Common.KRequest.GetFormString(GetResourceString(12860)).Trim();
             string fieldB = Common.KRequest.GetFormString(GetResourceString(1840)).Trim();
             string fieldC = Common.KRequest.GetFormString(GetResourceString(1912)).Trim();
@@ -132,7 +136,7 @@ namespace syveNex.api
 
         private void GetDetail(HttpContext context)
         {
-            int id = Convert.ToInt32(Common.KRequest.GetString(GetResourceString(1884)).Trim());
+            int id = Common.Utils.StrToInt(Common.KRequest.GetString(GetResourceString(1884)).Trim(), 0);
             DataTable table = DBUtility.DbHelperSQL.Query(GetResourceString(26500) + id).Tables[0];
             this.json1 = Common.JsonHelper.DataTableToJSON(table);
             this.json1 = this.json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
@@ -141,7 +145,11 @@ namespace syveNex.api
 
         private void DeleteById(HttpContext context)
         {
-            int id = Convert.ToInt32(Common.KRequest.GetString(GetResourceString(1884)).Trim());
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
+            int id = Common.Utils.StrToInt(Common.KRequest.GetString(GetResourceString(1884)).Trim(), 0);
             StringBuilder builder = new StringBuilder();
             builder.Append(GetResourceString(26628));
             builder.Append(GetResourceString(3166));
@@ -162,6 +170,10 @@ namespace syveNex.api
 
         private void SaveExtended(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string fieldA = Common.KRequest.GetFormString(GetResourceString(26672)).Trim();
             string fieldB = Common.KRequest.GetFormString(GetResourceString(12860)).Trim();
             string fieldC = Common.KRequest.GetFormString(GetResourceString(26692)).Trim();
@@ -243,7 +255,7 @@ namespace syveNex.api
 
         private void GetItem(HttpContext context)
         {
-            int id = Convert.ToInt32(Common.KRequest.GetString(GetResourceString(1884)).Trim());
+            int id = Common.Utils.StrToInt(Common.KRequest.GetString(GetResourceString(1884)).Trim(), 0);
             DataTable table = DBUtility.DbHelperSQL.Query(GetResourceString(27548) + id).Tables[0];
             this.json1 = Common.JsonHelper.DataTableToJSON(table);
             this.json1 = this.json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
@@ -252,7 +264,11 @@ namespace syveNex.api
 
         private void UpdateById(HttpContext context)
         {
-            int id = Convert.ToInt32(Common.KRequest.GetString(GetResourceString(1884)).Trim());
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
+            int id = Common.Utils.StrToInt(Common.KRequest.GetString(GetResourceString(1884)).Trim(), 0);
             StringBuilder builder = new StringBuilder();
             builder.Append(GetResourceString(27738));
             builder.Append(GetResourceString(3166));

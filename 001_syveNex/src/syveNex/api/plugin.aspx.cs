@@ -10,6 +10,11 @@ namespace syveNex.api
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                Response.End();
+                return;
+            }
             var action = Common.KRequest.GetString("action");
             if (action == "upload")
             {
@@ -34,13 +39,24 @@ namespace syveNex.api
             {
                 var file = Request.Files[0];
                 var saveName = Path.GetFileName(Request.Files[0].FileName);
+                // A package is a zip archive; no other file is saved.
+                if (!saveName.EndsWith(".zip", StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new ArgumentException("Invalid file type");
+                }
 
                 var savePath = Common.Utils.GetMapPath("upload/tmp/") + saveName;
                 file.SaveAs(savePath);
                 var zip = new Common.ArchiveExtractor();
                 var exPath = Server.MapPath("/tmp");
-                zip.Extract(exPath, savePath, "");
-                File.Delete(savePath);
+                try
+                {
+                    zip.Extract(exPath, savePath, "");
+                }
+                finally
+                {
+                    File.Delete(savePath);
+                }
             }
             catch (Exception ex)
             {

@@ -8,6 +8,11 @@ namespace syveNex.api
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                Response.End();
+                return;
+            }
             string action = Common.KRequest.GetString("action");
             if (action == "upload")
             {
@@ -27,6 +32,11 @@ namespace syveNex.api
 
                 // 保存文件名
                 var saveName = Path.GetFileName(Request.Files[0].FileName);
+                // A template package is a zip archive; no other file is saved.
+                if (!saveName.EndsWith(".zip", StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new ArgumentException("Invalid file type");
+                }
 
                 // 保存目录
                 var savePath = Common.Utils.GetMapPath("/upload/tmp/") + saveName;
@@ -35,10 +45,15 @@ namespace syveNex.api
                 // ===== 解压文件 =====
                 var zip = new Common.ArchiveExtractor();
                 var exPath = Server.MapPath("/upload/tmp/");
-                zip.Extract(exPath, savePath, "");
-
-                // 删除临时压缩文件
-                File.Delete(savePath);
+                try
+                {
+                    zip.Extract(exPath, savePath, "");
+                }
+                finally
+                {
+                    // 删除临时压缩文件
+                    File.Delete(savePath);
+                }
             }
             catch (Exception ex)
             {

@@ -35,6 +35,10 @@ namespace syveNex.api
         public void ProcessRequest(HttpContext context)
         {
             context.Response.ContentType = "text/plain";
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string event_type = KRequest.GetString("event_type");
             userName = Utils.GetCookie("UserName", "wsy_user");
             switch (event_type)

@@ -11,6 +11,10 @@ namespace syveNex.api
 
         public void ProcessRequest(HttpContext context)
         {
+            if (!global::Core.CookieAuth.CheckLogin())
+            {
+                return;
+            }
             string action = KRequest.GetString("action");
             if (action == "ajaxFileUpload")
             {
@@ -78,8 +82,8 @@ namespace syveNex.api
         {
             model.basic_order config = new bll.basic_order().loadConfig();
             var file = context.Request.Files["Filedata"];
-            string fileInput = file.FileName;
-            byte[] fileBuffer = Common.FileHelper.ConvertStreamToByteBuffer(file.InputStream);
+            string fileInput = file == null ? "" : file.FileName;
+            byte[] fileBuffer = file == null ? new byte[0] : Common.FileHelper.ConvertStreamToByteBuffer(file.InputStream);
             bool isBlank = false;  //超出指定大小，是否加白边
             bool isWatermark = false;
             if (config.isusewm == 1)
