@@ -75,8 +75,12 @@ namespace SiteTests
                 XmlDocument feed = new XmlDocument();
                 feed.Load(Path.Combine(root.Dir, "rss.xml"));
                 Assert.Equal("Feed", feed.SelectSingleNode("/rss/channel/title").InnerText);
-                Assert.Equal("新闻", feed.SelectSingleNode("/rss/channel/itema/title").InnerText);
-                Assert.Equal("http://example.com/7/a", feed.SelectSingleNode("/rss/channel/itema/link").InnerText);
+                Assert.Equal("新闻", feed.SelectSingleNode("/rss/channel/item/title").InnerText);
+                Assert.Equal("http://example.com/7/a", feed.SelectSingleNode("/rss/channel/item/link").InnerText);
+                // RFC 1123, as RSS readers parse it.
+                string published = feed.SelectSingleNode("/rss/channel/item/pubDate").InnerText;
+                Assert.EndsWith(" GMT", published);
+                Assert.Equal(new DateTime(2024, 1, 2), DateTime.Parse(published));
             }
         }
 
@@ -105,10 +109,15 @@ namespace SiteTests
                 byte[] before = File.ReadAllBytes(picture);
                 byte[] smallBefore = File.ReadAllBytes(small);
 
-                // This overload keeps the original file as it is.
+                // This overload puts the watermark where format says.
                 Assert.True(new WaterMark().AddImagePath("/upload/pic.png", mark, "bottomRight", 0.5));
-                Assert.Equal(before, File.ReadAllBytes(picture));
+                using (Bitmap result = new Bitmap(new MemoryStream(File.ReadAllBytes(picture))))
+                {
+                    Assert.Equal(Color.Red.ToArgb(), result.GetPixel(105, 35).ToArgb());
+                    Assert.Equal(Color.Blue.ToArgb(), result.GetPixel(15, 5).ToArgb());
+                }
                 Assert.False(new WaterMark().AddImagePath("/upload/none.png", mark, "center", 0.5));
+                File.WriteAllBytes(picture, before);
 
                 Assert.True(new WaterMark().AddImagePath("/upload/pic.png", mark, 0.5));
                 using (Bitmap result = new Bitmap(new MemoryStream(File.ReadAllBytes(picture))))

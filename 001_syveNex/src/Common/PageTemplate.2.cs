@@ -308,6 +308,13 @@ namespace Common
                 tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), string.Format(Literal(116970), path, per.Groups[4], per.Groups[5]).Replace(Literal(88946), Literal(18206)));
             }
 
+            // Pass 22 sets isCompile, so it runs before pass 14 reads it.
+            foreach (Match per in Patterns[22].Matches(tabPageHtml))
+            {
+                isCompile = true;
+                tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), string.Format(Literal(117130), per.Groups[1], per.Groups[2]).Replace(Literal(88946), Literal(18206)));
+            }
+
             foreach (Match per in Patterns[14].Matches(tabPageHtml))
             {
                 // This reads isCompile as it stands now, so it depends on every pass above having
@@ -319,14 +326,6 @@ namespace Common
                 }
 
                 tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), string.Format(Literal(117060), per.Groups[2]));
-            }
-
-            // Pass 22 can still set isCompile after pass 14 has read it. A page whose only dynamic
-            // tag is of this kind gets pass 14's plain-output form, but compiled final wrapping.
-            foreach (Match per in Patterns[22].Matches(tabPageHtml))
-            {
-                isCompile = true;
-                tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), string.Format(Literal(117130), per.Groups[1], per.Groups[2]).Replace(Literal(88946), Literal(18206)));
             }
 
             foreach (Match per in Patterns[18].Matches(tabPageHtml))

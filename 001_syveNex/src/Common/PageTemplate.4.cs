@@ -181,6 +181,12 @@ namespace Common
                 text = ReplaceGroup(text, match, ReplaceText(FormatTemplateArgs(BoxValue(116970), argument, GroupOf(match, 4), GroupOf(match, 5)), BoxValue(88946), BoxValue(18206)));
             }
 
+            foreach (Match match in CollectMatches(Patterns[22], text))
+            {
+                matched = true;
+                text = ReplaceGroup(text, match, ReplaceText(FormatTemplate(BoxValue(117130), GroupOf(match, 1), GroupOf(match, 2)), BoxValue(88946), BoxValue(18206)));
+            }
+
             // Patterns[14], [18] and [19] leave matched unchanged, so their output form depends
             // only on whether an earlier rule already fired. Moving a rule that sets matched to
             // after these loops would change how they render.
@@ -192,12 +198,6 @@ namespace Common
                     text = ReplaceGroup(text, match, JoinThreeValues(BoxValue(117008), GroupOf(match, 2), BoxValue(117052)));
                 else
                     text = ReplaceGroup(text, match, FormatOneArg(BoxValue(117060), GroupOf(match, 2)));
-            }
-
-            foreach (Match match in CollectMatches(Patterns[22], text))
-            {
-                matched = true;
-                text = ReplaceGroup(text, match, ReplaceText(FormatTemplate(BoxValue(117130), GroupOf(match, 1), GroupOf(match, 2)), BoxValue(88946), BoxValue(18206)));
             }
 
             // Each match is rendered one of three ways: numeric group 3, group 3 equal to a fixed

@@ -114,7 +114,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string.Format("[Redis] 添加缓存异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace);
+                System.Diagnostics.Trace.TraceError(string.Format("[Redis] 添加缓存异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace));
             }
         }
 
@@ -158,7 +158,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string.Format("[Redis] 添加缓存异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace);
+                System.Diagnostics.Trace.TraceError(string.Format("[Redis] 添加缓存异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace));
             }
         }
         #endregion
@@ -199,7 +199,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string.Format("[Redis] 获取缓存异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace);
+                System.Diagnostics.Trace.TraceError(string.Format("[Redis] 获取缓存异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace));
             }
 
             return value;
@@ -229,7 +229,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string.Format("[Redis] 移除缓存异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace);
+                System.Diagnostics.Trace.TraceError(string.Format("[Redis] 移除缓存异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace));
             }
         }
         #endregion
@@ -261,7 +261,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string.Format("[Redis] 判断缓存是否存在异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace);
+                System.Diagnostics.Trace.TraceError(string.Format("[Redis] 判断缓存是否存在异常, 键：{0}，异常：{1}, 堆栈：{2}", key, ex.Message, ex.StackTrace));
             }
 
             return false;

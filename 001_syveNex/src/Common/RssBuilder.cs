@@ -67,48 +67,47 @@ namespace Common
             // The file is written in gb2312 and the XML declaration states it, so titles and
             // descriptions must use characters that encoding can hold. An existing file of the
             // same name is overwritten.
-            XmlTextWriter xml_text = new XmlTextWriter(HttpContext.Current.Server.MapPath("/" + XmlName), System.Text.Encoding.GetEncoding("gb2312"));
-            xml_text.Formatting = Formatting.Indented;
-            xml_text.WriteStartDocument(); //写配置信息
-            xml_text.WriteStartElement("rss");     //根节点
-
-            //通用频道
-            xml_text.WriteAttributeString("version", "2.0");   //属性版本
-            xml_text.WriteStartElement("channel");
-            xml_text.WriteElementString("title", XmlTitle);
-            xml_text.WriteElementString("link", domain);     //域名
-            xml_text.WriteElementString("description", XmlDescription);
-            // Format "r" gives an RFC 1123 date as RSS expects, for example "Mon, 01 Jan 2024
-            // 08:00:00 GMT". Local time is formatted without conversion, though.
-            xml_text.WriteElementString("lastBuildDate", DateTime.Now.ToString("r"));
-
-            // The table must have columns link, title, id, description and AddTime. A missing
-            // column throws before the writer is closed. An empty table gives a channel with no
-            // items.
-            for (int j = 0; j < dt.Rows.Count; j++)
+            using (XmlTextWriter xml_text = new XmlTextWriter(HttpContext.Current.Server.MapPath("/" + XmlName), System.Text.Encoding.GetEncoding("gb2312")))
             {
-                // The element name is "item" plus the row's link value, so that value must be
-                // valid in an XML name or the writer throws.
-                xml_text.WriteStartElement("item" + dt.Rows[j]["link"].ToString());
-                xml_text.WriteElementString("title", dt.Rows[j]["title"].ToString());
-                xml_text.WriteElementString("link", domain + "/" + dt.Rows[j]["id"].ToString() + "/" + dt.Rows[j]["link"].ToString());   //项目内容
-                xml_text.WriteElementString("description", dt.Rows[j]["description"].ToString());   //项目简介
-                // AddTime is written with the server's default culture format, not the "r" form
-                // used above.
-                xml_text.WriteElementString("pubDate", dt.Rows[j]["AddTime"].ToString());
-                xml_text.WriteElementString("guid", dt.Rows[j]["link"].ToString());
+                xml_text.Formatting = Formatting.Indented;
+                xml_text.WriteStartDocument(); //写配置信息
+                xml_text.WriteStartElement("rss");     //根节点
+
+                //通用频道
+                xml_text.WriteAttributeString("version", "2.0");   //属性版本
+                xml_text.WriteStartElement("channel");
+                xml_text.WriteElementString("title", XmlTitle);
+                xml_text.WriteElementString("link", domain);     //域名
+                xml_text.WriteElementString("description", XmlDescription);
+                // Format "r" gives an RFC 1123 date as RSS expects, for example "Mon, 01 Jan 2024
+                // 08:00:00 GMT", so the time is taken in UTC.
+                xml_text.WriteElementString("lastBuildDate", DateTime.UtcNow.ToString("r"));
+
+                // The table must have columns link, title, id, description and AddTime. A missing
+                // column throws; the writer is closed all the same. An empty table gives a channel
+                // with no items.
+                for (int j = 0; j < dt.Rows.Count; j++)
+                {
+                    xml_text.WriteStartElement("item");
+                    xml_text.WriteElementString("title", dt.Rows[j]["title"].ToString());
+                    xml_text.WriteElementString("link", domain + "/" + dt.Rows[j]["id"].ToString() + "/" + dt.Rows[j]["link"].ToString());   //项目内容
+                    xml_text.WriteElementString("description", dt.Rows[j]["description"].ToString());   //项目简介
+                    // AddTime is written in the same "r" form as above.
+                    xml_text.WriteElementString("pubDate", Convert.ToDateTime(dt.Rows[j]["AddTime"]).ToUniversalTime().ToString("r"));
+                    xml_text.WriteElementString("guid", dt.Rows[j]["link"].ToString());
+                    xml_text.WriteEndElement();
+                }
+                // The first end closes channel and the second closes rss.
                 xml_text.WriteEndElement();
+                xml_text.WriteEndElement();
+
+                // Ends the document.
+                xml_text.WriteEndDocument();
+
+                // write the XML to file and close the writer
+                xml_text.Flush();
+                xml_text.Close();
             }
-            // The first end closes channel and the second closes rss.
-            xml_text.WriteEndElement();
-            xml_text.WriteEndElement();
-
-            // Ends the document.
-            xml_text.WriteEndDocument();
-
-            // write the XML to file and close the writer
-            xml_text.Flush();
-            xml_text.Close();
             // Returns true only when everything succeeded. Any failure throws instead of returning
             // false.
             return true;

@@ -33,7 +33,7 @@ namespace Common
 
 		#region 加图片水印
 		/// <summary>
-		/// 加图片水印（原始图片文件保持不变）
+		/// 加图片水印（保存到原文件）
 		/// </summary>
 		/// <param name="path">原文件路径</param>
 		/// <param name="wmfile">水印图片路径（一律按JPG格式处理）</param>
@@ -46,9 +46,9 @@ namespace Common
 			{
 				return false;
 			}
-			// The image stays tied to this stream, so the source file is locked until the image is
-			// disposed.
-			Image image = Image.FromStream(new FileStream(Utils.GetMapPath(path), FileMode.Open));
+			// The picture is read into memory, so the file is not held open and the result can be
+			// saved over it.
+			Image image = Image.FromStream(new MemoryStream(File.ReadAllBytes(Utils.GetMapPath(path))));
 			//是否加水印开关（省去图片太小不适合加水印的情况）
 			bool IsWatermark = false;
 
@@ -125,11 +125,22 @@ namespace Common
 				(
 				(watermark.Height - watermark.Height * 1 / 1) * 3 / 1
 				);
-				// With both offsets at 0, the watermark is drawn at its full size in the top-left
-				// corner, whatever position is intended.
-				g.DrawImage(watermark, new Rectangle(0, 0, watermark.Width - wNum, watermark.Height - wHum), 0, 0, watermark.Width, watermark.Height, GraphicsUnit.Pixel, wimgAttributes);
-				// Disposal releases the GDI+ handles and the file lock held through the loaded
-				// image.
+				// The watermark is drawn at its full size at the corner or centre that format names;
+				// any other value keeps the top-left.
+				int x = 0, y = 0;
+				if (format == "topRight" || format == "bottomRight")
+					x = img.Width - watermark.Width;
+				if (format == "bottomLeft" || format == "bottomRight")
+					y = img.Height - watermark.Height;
+				if (format == "center")
+				{
+					x = (img.Width - watermark.Width) / 2;
+					y = (img.Height - watermark.Height) / 2;
+				}
+				g.DrawImage(watermark, new Rectangle(x, y, watermark.Width - wNum, watermark.Height - wHum), 0, 0, watermark.Width, watermark.Height, GraphicsUnit.Pixel, wimgAttributes);
+				//保存图片到服务器路径上
+				img.Save(Utils.GetMapPath(path), GetImgFormat(Path.GetExtension(path).Trim('.')));
+				// Disposal releases the GDI+ handles.
 				if (img != null)
 					img.Dispose();
 				if (image != null)
@@ -141,6 +152,8 @@ namespace Common
 				imgAttributes.Dispose();
 				wimgAttributes.Dispose();
 			}
+			// A picture too small for the watermark is released here.
+			image.Dispose();
 
 			return true;
 		}
@@ -154,9 +167,9 @@ namespace Common
 		/// <param name="opacity">水印透明度（0-1,值越大越不透明）</param>
 		public bool AddImagePath(string path, string wmfile, double opacity)
 		{
-			// Image.FromFile keeps the file locked until timg is disposed. That lock must be
-			// released before the result can be saved to the same path.
-			System.Drawing.Image timg = System.Drawing.Image.FromFile(Utils.GetMapPath(path));
+			// The picture is read into memory, so the file is not locked and the result can be
+			// saved to the same path.
+			System.Drawing.Image timg = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(Utils.GetMapPath(path))));
 			//是否加水印开关（省去图片太小不适合加水印的情况）
 			bool IsWatermark = false;
 
@@ -218,10 +231,8 @@ namespace Common
 
 				//保存图片到服务器路径上
 				timg.Dispose();
-				// timg is disposed just before this line so that the locked source file can be
-				// overwritten. Reordering these two lines would make the save fail on the locked
-				// file.
-				img.Save(Utils.GetMapPath(path));
+				// The file extension picks the format, as GetImgFormat maps it.
+				img.Save(Utils.GetMapPath(path), GetImgFormat(Path.GetExtension(path).Trim('.')));
 				if (img != null)
 					img.Dispose();
 				// The second Dispose on timg follows an earlier one, so nothing further is
@@ -235,6 +246,8 @@ namespace Common
 				imgAttributes.Dispose();
 				wimgAttributes.Dispose();
 			}
+			// A picture too small for the watermark is released here.
+			timg.Dispose();
 
 			return true;
 		}

@@ -69,7 +69,7 @@ namespace Common
                 // target, not removed from the source.
                 XmlNodeList xmlNodeList = XmlHelper.ReadNodes(filePath, xPath);
                 // A null list means the source file or its xPath could not be read. In that case
-                // nothing is written, yet the method still returns true.
+                // nothing is written and the method returns false.
                 if (xmlNodeList != null)
                 {
                     // The loop casts each child to XmlElement, so a text or comment child throws
@@ -82,7 +82,7 @@ namespace Common
                     // The target file is saved once, after all children have been appended.
                     xmlDoc.Save(toFilePath);
                 }
-                return true;
+                return xmlNodeList != null;
             }
             catch
             {

@@ -112,7 +112,7 @@ namespace ui
                         string[] array = chengshi.Split(new char[]
                         {
                             ','
-                        });
+                        }, StringSplitOptions.RemoveEmptyEntries);
                         for (int j = 0; j <= array.Length - 1; j++)
                         {
                             if (text.Contains(array[j]))
@@ -134,7 +134,7 @@ namespace ui
                         string[] array2 = chengshi.Split(new char[]
                         {
                             ','
-                        });
+                        }, StringSplitOptions.RemoveEmptyEntries);
                         for (int j = 0; j <= array2.Length - 1; j++)
                         {
                             if (text2.Contains(array2[j]))
@@ -950,7 +950,11 @@ namespace ui
             if (this.chengshi.Contains(LookupText(34838)))
             {
                 int num2 = Array.IndexOf<string>(array, LookupText(34838));
-                array2[num2] = LookupText(34846);
+                // The name may stand only inside a longer one, which is no entry of its own.
+                if (num2 >= 0)
+                {
+                    array2[num2] = LookupText(34846);
+                }
             }
             for (int num = 0; num <= array.Length - 1; num++)
             {
@@ -1164,7 +1168,11 @@ namespace ui
             if (this.chengshi.Contains(LookupText(34838)))
             {
                 int num2 = Array.IndexOf<string>(array, LookupText(34838));
-                array2[num2] = LookupText(34846);
+                // The name may stand only inside a longer one, which is no entry of its own.
+                if (num2 >= 0)
+                {
+                    array2[num2] = LookupText(34846);
+                }
             }
             for (int num = 0; num <= array2.Length - 1; num++)
             {
@@ -1194,7 +1202,11 @@ namespace ui
             if (this.chengshi.Contains(LookupText(34838)))
             {
                 int num2 = Array.IndexOf<string>(array, LookupText(34838));
-                array2[num2] = LookupText(34846);
+                // The name may stand only inside a longer one, which is no entry of its own.
+                if (num2 >= 0)
+                {
+                    array2[num2] = LookupText(34846);
+                }
             }
             for (int num = 0; num <= array2.Length - 1; num++)
             {
@@ -1225,7 +1237,11 @@ namespace ui
             if (this.chengshi.Contains(LookupText(34838)))
             {
                 int num2 = Array.IndexOf<string>(array, LookupText(34838));
-                array2[num2] = LookupText(34846);
+                // The name may stand only inside a longer one, which is no entry of its own.
+                if (num2 >= 0)
+                {
+                    array2[num2] = LookupText(34846);
+                }
             }
             for (int num = 0; num <= array2.Length - 1; num++)
             {

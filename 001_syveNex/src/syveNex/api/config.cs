@@ -333,7 +333,7 @@ namespace syveNex.api
             {
                 money += 600;
             }
-
+            else
             if (length != 4)
             {
                 if (length == 5)

@@ -35,6 +35,11 @@ namespace ui.page
 			topid = Common.label.Gettopid(id, dtcategory);
 			System.Data.DataRow[] rows = dtcategory.Select(GetTextByKey(1898) + id, orderBySql);
 			System.Data.DataTable table = ToDataTable(rows);
+			// No category has this id.
+			if (table == null)
+			{
+				throw new HttpException(404, "Not Found");
+			}
 			System.Collections.Generic.List<model.s_category> categories = new Common.ModelHandler<model.s_category>().FillModel(table);
 			// The first row in orderBySql order becomes the page model.
 			this.model = categories[0];

@@ -74,9 +74,9 @@ namespace ui.page
             {
                 title = title + strOrder;
             }
-            // A thumb is prefixed with imgurl only when it lacks the marker text. This keeps a
-            // thumb that already carries it from being prefixed a second time.
-            if (!pic.Contains(LookupText2(8424)))
+            // A thumb is prefixed with imgurl only when there is one and it lacks the marker text.
+            // This keeps a thumb that already carries it from being prefixed a second time.
+            if (!string.IsNullOrEmpty(pic) && !pic.Contains(LookupText2(8424)))
             {
                 model.thumb = imgurl + pic;
             }
@@ -133,9 +133,9 @@ namespace ui.page
                 linkWord = dtlink.Rows[iCount][LookupText2(2878)].ToString();
                 linkUrl = dtlink.Rows[iCount][LookupText2(1932)].ToString();
                 // This is checked before each keyword row. The loop stops once the content holds
-                // exactly two occurrences of the marker, so later keywords are not linked after
+                // two or more occurrences of the marker, so later keywords are not linked after
                 // that point.
-                if (CountOccurrences(content, LookupText2(34972)) == 2)
+                if (CountOccurrences(content, LookupText2(34972)) >= 2)
                 {
                     break;
                 }
@@ -221,8 +221,8 @@ namespace ui.page
             {
                 string columnName = item.ColumnName;
                 DataRow[] drTemp = ModelFieldsTable.Select(LookupText2(37654) + columnName + LookupText2(1878), "");
-                // The last matching row sets itemvalue. When no row matches, itemvalue keeps the
-                // previous column's value, which is empty for the first column.
+                // The last matching row sets itemvalue. When no row matches, itemvalue is empty.
+                itemvalue = "";
                 for (int j = 0; j < drTemp.Length; j++)
                 {
                     itemvalue = drTemp[j][LookupText2(26716)].ToString();
