@@ -15,6 +15,11 @@ namespace Core
     public class CookieAuth
     {
         /// <summary>
+        /// 登录页地址：未登录或无权限时写出
+        /// </summary>
+        private const string LoginPage = "/ccmsr/cc/login.aspx";
+
+        /// <summary>
         /// 是否已经登录
         /// </summary>
         public static bool IsLogin()
@@ -54,7 +59,7 @@ namespace Core
             {
                 return true;
             }
-            HttpContext.Current.Response.Write("/ccmsr/cc/login.aspx");
+            HttpContext.Current.Response.Write(LoginPage);
             return false;
         }
 
@@ -78,7 +83,7 @@ namespace Core
             }
             else if (!s.Split(',').Contains(jiedian))
             {
-                HttpContext.Current.Response.Write("/ccmsr/cc/login.aspx");
+                HttpContext.Current.Response.Write(LoginPage);
                 HttpContext.Current.Response.End();
             }
             return "";
