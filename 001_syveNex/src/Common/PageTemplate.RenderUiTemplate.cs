@@ -8,7 +8,7 @@ namespace Common
     public abstract partial class PageTemplate
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string RenderTemplate2(int level, object outerArg1, object outerArg2, object templateName, object firstArg, object secondArg, object source)
+        private static string RenderUiTemplate(int nest, object channelName, object pageSize, object sitePath, object tempPath, object skinName, object source)
         {
             string result = "";
             string text = string.Empty;
@@ -27,25 +27,25 @@ namespace Common
             foreach (Match match in CollectMatches(Patterns[0], text))
             {
                 matched = true;
-                // A non-empty group 3 overrides firstArg and secondArg with a fixed value and
-                // group 3. Each nested call passes level + 1.
+                // A non-empty group 3 overrides tempPath and skinName with a fixed value and
+                // group 3. Each nested call passes nest + 1.
                 if (IsNotEqualText(GroupOf(match, 3).ToString(), string.Empty))
-                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate_ui((string)templateName, (string)BoxValue(114596), GroupOf(match, 3).ToString(), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)outerArg1, (string)outerArg2, level + 1), BoxValue(42410)));
+                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate_ui((string)sitePath, (string)BoxValue(114596), GroupOf(match, 3).ToString(), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)channelName, (string)pageSize, nest + 1), BoxValue(42410)));
                 else
-                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate_ui((string)templateName, (string)firstArg, (string)secondArg, GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)outerArg1, (string)outerArg2, level + 1), BoxValue(42410)));
+                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate_ui((string)sitePath, (string)tempPath, (string)skinName, GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)channelName, (string)pageSize, nest + 1), BoxValue(42410)));
             }
 
-            // Unlike the loop above, this one calls RenderTemplate instead of GetUiTemplate. After
-            // each match it also replaces a fixed marker in the whole text with firstArg and
-            // secondArg joined.
+            // Unlike the loop above, this one calls GetTemplate instead of GetTemplate_ui. After
+            // each match it also replaces a fixed marker in the whole text with tempPath and
+            // skinName joined.
             foreach (Match match in CollectMatches(Patterns[38], text))
             {
                 matched = true;
                 if (IsNotEqualText(GroupOf(match, 3).ToString(), string.Empty))
-                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate((string)templateName, (string)BoxValue(114596), GroupOf(match, 3).ToString(), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)outerArg1, (string)outerArg2, level + 1), BoxValue(42410)));
+                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate((string)sitePath, (string)BoxValue(114596), GroupOf(match, 3).ToString(), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)channelName, (string)pageSize, nest + 1), BoxValue(42410)));
                 else
-                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate((string)templateName, (string)BoxValue(1034), (string)BoxValue(114618), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)outerArg1, (string)outerArg2, level + 1), BoxValue(42410)));
-                text = (string)ReplaceText(text, BoxValue(114634), ConcatThree(firstArg, BoxValue(1128), secondArg));
+                    text = ReplaceGroup(text, match, ConcatThree(BoxValue(42410), GetTemplate((string)sitePath, (string)BoxValue(1034), (string)BoxValue(114618), GroupOf(match, 4).ToString(), string.Empty, string.Empty, string.Empty, (string)channelName, (string)pageSize, nest + 1), BoxValue(42410)));
+                text = (string)ReplaceText(text, BoxValue(114634), ConcatThree(tempPath, BoxValue(1128), skinName));
             }
 
             // This loop never sets matched. A template made only of these tags still takes the
@@ -53,9 +53,9 @@ namespace Common
             foreach (Match match in CollectMatches(Patterns[1], text))
             {
                 if (IsNotEqualText(GroupOf(match, 3).ToString(), string.Empty))
-                    text = ReplaceGroup(text, match, FormatTemplateArgs(BoxValue(114662), templateName, BoxValue(114596), GroupOf(match, 3).ToString()));
+                    text = ReplaceGroup(text, match, FormatTemplateArgs(BoxValue(114662), sitePath, BoxValue(114596), GroupOf(match, 3).ToString()));
                 else
-                    text = ReplaceGroup(text, match, FormatTemplateArgs(BoxValue(114662), templateName, firstArg, secondArg));
+                    text = ReplaceGroup(text, match, FormatTemplateArgs(BoxValue(114662), sitePath, tempPath, skinName));
             }
 
             foreach (Match match in CollectMatches(Patterns[3], text))

@@ -18,9 +18,9 @@ namespace Common
         /// Rewrites custom tags in mainHtml by running the Patterns passes in a fixed order over
         /// one working string. isCompile records whether any pass that sets it found a match, and
         /// it decides how the result is wrapped. Nested fragments recurse through the
-        /// RenderTemplate overload with isNest + 1.
+        /// GetTemplate with nest + 1.
         /// </summary>
-        private static string RenderTemplate(int isNest, object curPage, object configPath, object controlPath, object assemblyName, object nameSpace, object mainHtml)
+        private static string RenderTemplate(int nest, object channelName, object pageSize, object sitePath, object tempPath, object skinName, object mainHtml)
         {
             string html = string.Empty, tabPageHtml = string.Empty;
             // Passes 1 and 14 leave this flag alone. Passes 14, 18 and 19 only read it, so they
@@ -41,46 +41,46 @@ namespace Common
             {
                 isCompile = true;
                 // A non-empty group 3 means the tag names its own source, so the fixed literal and
-                // group 3 replace the page's assemblyName and nameSpace.
+                // group 3 replace the page's tempPath and skinName.
                 if (per.Groups[3].ToString() != string.Empty)
                 {
                     // The nested output is wrapped in the same literal on both sides, which is
                     // also the literal appended to compiled output.
-                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)controlPath, Literal(114596), per.Groups[3].ToString(), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)curPage, (string)configPath, isNest + 1) + Literal(42410));
+                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)sitePath, Literal(114596), per.Groups[3].ToString(), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)channelName, (string)pageSize, nest + 1) + Literal(42410));
                     continue;
                 }
 
-                tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)controlPath, (string)assemblyName, (string)nameSpace, per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)curPage, (string)configPath, isNest + 1) + Literal(42410));
+                tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)sitePath, (string)tempPath, (string)skinName, per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)channelName, (string)pageSize, nest + 1) + Literal(42410));
             }
 
             // Like pass 0, but it has its own fallback pair of literals. After each match it also
-            // swaps a placeholder for "assemblyName" + separator + "nameSpace".
+            // swaps a placeholder for tempPath + separator + skinName.
             foreach (Match per in Patterns[38].Matches(tabPageHtml))
             {
                 isCompile = true;
                 if (per.Groups[3].ToString() != string.Empty)
                 {
-                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)controlPath, Literal(114596), per.Groups[3].ToString(), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)curPage, (string)configPath, isNest + 1) + Literal(42410));
+                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)sitePath, Literal(114596), per.Groups[3].ToString(), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)channelName, (string)pageSize, nest + 1) + Literal(42410));
                 }
                 else
                 {
-                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)controlPath, Literal(1034), Literal(114618), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)curPage, (string)configPath, isNest + 1) + Literal(42410));
+                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), Literal(42410) + GetTemplate((string)sitePath, Literal(1034), Literal(114618), per.Groups[4].ToString(), string.Empty, string.Empty, string.Empty, (string)channelName, (string)pageSize, nest + 1) + Literal(42410));
                 }
 
-                tabPageHtml = tabPageHtml.Replace(Literal(114634), string.Concat(assemblyName, Literal(1128), nameSpace));
+                tabPageHtml = tabPageHtml.Replace(Literal(114634), string.Concat(tempPath, Literal(1128), skinName));
             }
 
-            // This pass only formats a reference from controlPath and the assembly and namespace.
+            // This pass only formats a reference from sitePath, tempPath and skinName.
             // It does not set isCompile, so on its own it keeps the page on the plain path.
             foreach (Match per in Patterns[1].Matches(tabPageHtml))
             {
                 if (per.Groups[3].ToString() != string.Empty)
                 {
-                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), string.Format(Literal(114662), controlPath, Literal(114596), per.Groups[3].ToString()));
+                    tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), string.Format(Literal(114662), sitePath, Literal(114596), per.Groups[3].ToString()));
                     continue;
                 }
 
-                tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), string.Format(Literal(114662), controlPath, assemblyName, nameSpace));
+                tabPageHtml = tabPageHtml.Replace(per.Groups[0].ToString(), string.Format(Literal(114662), sitePath, tempPath, skinName));
             }
 
             foreach (Match per in Patterns[3].Matches(tabPageHtml))
