@@ -93,7 +93,7 @@ namespace Common
                     // lCount.
                     if (zipStream.CanDecompressEntry) //判断文件或目录是否可读  
                     {
-                        string m1 = "";
+                        string entryFolder = "";
                         string dirPath = "";
 
                         dirPath = zipEntry.Name;//获取文件或文件夹名（带相对路径）  
@@ -101,28 +101,28 @@ namespace Common
 
                         if (keepFolders && dirPath != null && dirPath.Length > 0) //判断是否保留目录结构以及名称是否为空  
                         {
-                            // Take the entry "a/b/c.txt": m1 becomes "a\b\". For the root-level
-                            // entry "c.txt", m1 is just "\", and GetFullPath absorbs the doubled
+                            // Take the entry "a/b/c.txt": entryFolder becomes "a\b\". For the root-level
+                            // entry "c.txt", entryFolder is just "\", and GetFullPath absorbs the doubled
                             // separator.
-                            m1 = Path.GetDirectoryName(dirPath) + "" + "\\";
+                            entryFolder = Path.GetDirectoryName(dirPath) + "" + "\\";
                         }
                         string fileName = Path.GetFileName(dirPath);
-                        string entryPath = Path.GetFullPath(pt + m1 + fileName);
+                        string entryPath = Path.GetFullPath(pt + entryFolder + fileName);
                         // Only entries whose resolved full path starts with the target folder are
                         // written. The comparison ignores case. Entries containing ".." that
                         // resolve elsewhere are skipped.
                         bool withinTarget = entryPath.StartsWith(fullTarget, StringComparison.OrdinalIgnoreCase);
                         if (withinTarget)
                         {
-                            Directory.CreateDirectory(pt+m1);
+                            Directory.CreateDirectory(pt+entryFolder);
                         }
                         // Directory entries have an empty file name, so only their folder is
                         // created. An existing file is replaced only when overwrite is true;
                         // otherwise it is left untouched.
-                        if (withinTarget && fileName != null && fileName.Length > 0 && ((File.Exists(pt + m1 + fileName) && overwrite) || !File.Exists(pt + m1 + fileName))) //判断文件是否已存在  
+                        if (withinTarget && fileName != null && fileName.Length > 0 && ((File.Exists(pt + entryFolder + fileName) && overwrite) || !File.Exists(pt + entryFolder + fileName))) //判断文件是否已存在  
                         {
 
-                            using (FileStream streamWriter = File.Create(pt + m1 + fileName)) //出错时也关闭写入流  
+                            using (FileStream streamWriter = File.Create(pt + entryFolder + fileName)) //出错时也关闭写入流  
                             {
                                 int size = 2048;
                                 byte[] data = new byte[2049];

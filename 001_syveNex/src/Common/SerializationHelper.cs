@@ -58,14 +58,13 @@ namespace Common
         /// <summary>
         /// 加载Json内容
         /// </summary>
-        /// <param name="filename"></param>
+        /// <param name="json"></param>
         /// <returns></returns>
-        public static object Loadjsonk(string filename)
+        public static object Loadjsonk(string json)
         {
             try
             {
-                // The argument is JSON text itself, not a file path.
-                return JsonConvert.DeserializeObject(filename, typeof(model.basic_order));
+                return JsonConvert.DeserializeObject(json, typeof(model.basic_order));
             }
             catch (Exception ex)
             {

@@ -132,9 +132,9 @@ namespace syveNex.api
         private void createUiTemplates(string name)
         {
             string page = name.Split('_')[1] + ".html";
-            model.basic_order testOrder = (model.basic_order)new bll.basic_order().loadConfig();
-            string template = testOrder.pctemplate;
-            string mTemplate = testOrder.mtemplate;
+            model.basic_order siteConfig = new bll.basic_order().loadConfig();
+            string template = siteConfig.pctemplate;
+            string mTemplate = siteConfig.mtemplate;
             if (name.Contains("m_"))
             {
                 template = mTemplate;
@@ -156,13 +156,13 @@ namespace syveNex.api
             string modeltablename = label.tablename(mode);
 
             HttpPostedFile file = context.Request.Files["file"];
-            model.basic_order testOrder = (model.basic_order)new bll.basic_order().loadConfig();
+            model.basic_order siteConfig = new bll.basic_order().loadConfig();
             string fileNameOld = file == null ? "" : file.FileName;
             byte[] fileByte = file == null ? new byte[0] : FileHelper.ConvertStreamToByteBuffer(file.InputStream);
 
             bool isWaterMark = false;
             bool isThumb = false;
-            if (testOrder.isusewm == 1)
+            if (siteConfig.isusewm == 1)
             {
                 isWaterMark = true;
             }
