@@ -77,8 +77,7 @@ namespace AspxZip
             }
             get
             {
-                LinkButton btnPanelAbout = _btnPanelAbout;
-                return btnPanelAbout;
+                return _btnPanelAbout;
             }
         }
         
@@ -98,8 +97,7 @@ namespace AspxZip
             }
             get
             {
-                LinkButton btnPanelUnzip = _btnPanelUnzip;
-                return btnPanelUnzip;
+                return _btnPanelUnzip;
             }
         }
         
@@ -119,8 +117,7 @@ namespace AspxZip
             }
             get
             {
-                LinkButton btnPanelZip = _btnPanelZip;
-                return btnPanelZip;
+                return _btnPanelZip;
             }
         }
         
@@ -140,8 +137,7 @@ namespace AspxZip
             }
             get
             {
-                Button btnUnzip = _btnUnzip;
-                return btnUnzip;
+                return _btnUnzip;
             }
         }
         
@@ -153,8 +149,7 @@ namespace AspxZip
             }
             get
             {
-                Button btnZipFiles = _btnZipFiles;
-                return btnZipFiles;
+                return _btnZipFiles;
             }
         }
         
@@ -166,8 +161,7 @@ namespace AspxZip
             }
             get
             {
-                CheckBox chkUnzipOverwrite = _chkUnzipOverwrite;
-                return chkUnzipOverwrite;
+                return _chkUnzipOverwrite;
             }
         }
         
@@ -179,8 +173,7 @@ namespace AspxZip
             }
             get
             {
-                CheckBox chkZipOverwrite = _chkZipOverwrite;
-                return chkZipOverwrite;
+                return _chkZipOverwrite;
             }
         }
         
@@ -192,8 +185,7 @@ namespace AspxZip
             }
             get
             {
-                CompareValidator cmpCrmValidator = _cmpCrmValidator;
-                return cmpCrmValidator;
+                return _cmpCrmValidator;
             }
         }
         
@@ -205,8 +197,7 @@ namespace AspxZip
             }
             get
             {
-                CompareValidator cmpValidator = _cmpValidator;
-                return cmpValidator;
+                return _cmpValidator;
             }
         }
         
@@ -218,8 +209,7 @@ namespace AspxZip
             }
             get
             {
-                HyperLink hldotNez = _hldotNez;
-                return hldotNez;
+                return _hldotNez;
             }
         }
         
@@ -231,8 +221,7 @@ namespace AspxZip
             }
             get
             {
-                HyperLink hlSite = _hlSite;
-                return hlSite;
+                return _hlSite;
             }
         }
         
@@ -244,8 +233,7 @@ namespace AspxZip
             }
             get
             {
-                Label lblAppName = _lblAppName;
-                return lblAppName;
+                return _lblAppName;
             }
         }
         
@@ -257,8 +245,7 @@ namespace AspxZip
             }
             get
             {
-                Label lblCmprsLvl = _lblCmprsLvl;
-                return lblCmprsLvl;
+                return _lblCmprsLvl;
             }
         }
         
@@ -270,8 +257,7 @@ namespace AspxZip
             }
             get
             {
-                Label lblCompressStatus = _lblCompressStatus;
-                return lblCompressStatus;
+                return _lblCompressStatus;
             }
         }
         
@@ -283,8 +269,7 @@ namespace AspxZip
             }
             get
             {
-                Label lblDecompressStatus = _lblDecompressStatus;
-                return lblDecompressStatus;
+                return _lblDecompressStatus;
             }
         }
         
@@ -296,8 +281,7 @@ namespace AspxZip
             }
             get
             {
-                DropDownList lstCmprLevel = _lstCmprLevel;
-                return lstCmprLevel;
+                return _lstCmprLevel;
             }
         }
         
@@ -309,8 +293,7 @@ namespace AspxZip
             }
             get
             {
-                Panel panelAbout = _panelAbout;
-                return panelAbout;
+                return _panelAbout;
             }
         }
         
@@ -322,8 +305,7 @@ namespace AspxZip
             }
             get
             {
-                Panel panelUnzip = _panelUnzip;
-                return panelUnzip;
+                return _panelUnzip;
             }
         }
         
@@ -335,8 +317,7 @@ namespace AspxZip
             }
             get
             {
-                Panel panelZip = _panelZip;
-                return panelZip;
+                return _panelZip;
             }
         }
         
@@ -348,8 +329,7 @@ namespace AspxZip
             }
             get
             {
-                RequiredFieldValidator rfArchivePath = _rfArchivePath;
-                return rfArchivePath;
+                return _rfArchivePath;
             }
         }
         
@@ -361,8 +341,7 @@ namespace AspxZip
             }
             get
             {
-                RequiredFieldValidator rfExtractDir = _rfExtractDir;
-                return rfExtractDir;
+                return _rfExtractDir;
             }
         }
         
@@ -374,8 +353,7 @@ namespace AspxZip
             }
             get
             {
-                RequiredFieldValidator rfvPath = _rfvPath;
-                return rfvPath;
+                return _rfvPath;
             }
         }
         
@@ -387,8 +365,7 @@ namespace AspxZip
             }
             get
             {
-                TextBox txtArchivePath = _txtArchivePath;
-                return txtArchivePath;
+                return _txtArchivePath;
             }
         }
         
@@ -400,8 +377,7 @@ namespace AspxZip
             }
             get
             {
-                TextBox txtCfmPassword = _txtCfmPassword;
-                return txtCfmPassword;
+                return _txtCfmPassword;
             }
         }
         
@@ -413,8 +389,7 @@ namespace AspxZip
             }
             get
             {
-                TextBox txtExtractDir = _txtExtractDir;
-                return txtExtractDir;
+                return _txtExtractDir;
             }
         }
         
@@ -426,8 +401,7 @@ namespace AspxZip
             }
             get
             {
-                TextBox txtExtractPassword = _txtExtractPassword;
-                return txtExtractPassword;
+                return _txtExtractPassword;
             }
         }
         
@@ -439,8 +413,7 @@ namespace AspxZip
             }
             get
             {
-                TextBox txtPassword = _txtPassword;
-                return txtPassword;
+                return _txtPassword;
             }
         }
         
@@ -452,8 +425,7 @@ namespace AspxZip
             }
             get
             {
-                TextBox txtSrcDir = _txtSrcDir;
-                return txtSrcDir;
+                return _txtSrcDir;
             }
         }
         
@@ -465,8 +437,7 @@ namespace AspxZip
             }
             get
             {
-                TextBox txtZippedAs = _txtZippedAs;
-                return txtZippedAs;
+                return _txtZippedAs;
             }
         }
 
