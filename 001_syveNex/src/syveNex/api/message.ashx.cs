@@ -23,29 +23,29 @@ namespace syveNex.api
         public model.basic_order site;
         public void ProcessRequest(HttpContext context)
         {
-            api.message.SetContentType(api.message.GetResponse(context), api.message.ResolveStringResource(24618));
-            string Action = (string)api.message.GetRequestString(api.message.ResolveStringResource(2012));
-            if ((string)Action == (string)api.message.ResolveStringResource(2126))
+            SetContentType(GetResponse(context), ResolveStringResource(24618));
+            string action = (string)GetRequestString(ResolveStringResource(2012));
+            if (action == (string)ResolveStringResource(2126))
             {
                 this.SubmitMessage(context);
             }
             else
             {
-                if ((string)Action == (string)api.message.ResolveStringResource(2068))
+                if (action == (string)ResolveStringResource(2068))
                 {
                     this.ListMessages(context);
                 }
                 else
                 {
-                    if ((string)Action == (string)api.message.ResolveStringResource(12908))
+                    if (action == (string)ResolveStringResource(12908))
                     {
                         this.ReadMessage(context);
                     }
                     else
                     {
-                        if ((string)Action == (string)api.message.ResolveStringResource(2196))
+                        if (action == (string)ResolveStringResource(2196))
                             this.DeleteMessage(context);
-                        else if ((string)Action == (string)api.message.ResolveStringResource(24642))
+                        else if (action == (string)ResolveStringResource(24642))
                             this.GetMessageCount(context);
                     }
                 }
@@ -58,20 +58,20 @@ namespace syveNex.api
                 return;
             }
 
-            DataTable dataTable = (DataTable)api.message.GetTableAt((object)api.message.GetTables((object)api.message.ExecuteQuery((object)api.message.ResolveStringResource(24662))), 0);
-            api.message.AddColumn(api.message.GetColumns((object)dataTable), api.message.ResolveStringResource(24768), api.message.GetTypeFromHandle(api.message.GetTypeHandle(16777225)));
-            for (int i = 0; i < api.message.GetCount(api.message.GetRows((object)dataTable)); ++i)
+            DataTable dataTable = (DataTable)GetTableAt(GetTables(ExecuteQuery(ResolveStringResource(24662))), 0);
+            AddColumn(GetColumns(dataTable), ResolveStringResource(24768), GetTypeFromHandle(GetTypeHandle(16777225)));
+            for (int i = 0; i < GetCount(GetRows(dataTable)); ++i)
             {
-                string dataType = (string)api.message.ResolveStringResource(24784);
-                if (api.message.ToInt(api.message.GetFieldValue(api.message.GetRowAt(api.message.GetRows((object)dataTable), i), api.message.ResolveStringResource(24794))) == 0)
-                    dataType = (string)api.message.ResolveStringResource(24806);
-                api.message.SetFieldValue(api.message.GetRowAt(api.message.GetRows((object)dataTable), i), api.message.ResolveStringResource(24768), dataType);
+                string dataType = (string)ResolveStringResource(24784);
+                if (ToInt(GetFieldValue(GetRowAt(GetRows(dataTable), i), ResolveStringResource(24794))) == 0)
+                    dataType = (string)ResolveStringResource(24806);
+                SetFieldValue(GetRowAt(GetRows(dataTable), i), ResolveStringResource(24768), dataType);
             }
-            this.json1 = (string)api.message.ToJson((object)dataTable);
-            api.message.AppendText((object)this.output, api.message.ConcatThree(api.message.ResolveStringResource(2452), (object)this.status, api.message.ResolveStringResource(2472)));
-            api.message.AppendText((object)this.output, api.message.ConcatStrings(api.message.ResolveStringResource(2478), (object)this.json1, api.message.ResolveStringResource(2472)));
-            api.message.AppendText((object)this.output, api.message.ConcatStrings(api.message.ResolveStringResource(2496), (object)this.resultMessage, api.message.ResolveStringResource(2514)));
-            api.message.WriteResponse(api.message.GetResponse(context), (object)this.output);
+            this.json1 = (string)ToJson(dataTable);
+            AppendText(this.output, ConcatThree(ResolveStringResource(2452), this.status, ResolveStringResource(2472)));
+            AppendText(this.output, ConcatStrings(ResolveStringResource(2478), this.json1, ResolveStringResource(2472)));
+            AppendText(this.output, ConcatStrings(ResolveStringResource(2496), this.resultMessage, ResolveStringResource(2514)));
+            WriteResponse(GetResponse(context), this.output);
         }
         private void ReadMessage(HttpContext context)
         {
@@ -79,34 +79,34 @@ namespace syveNex.api
             {
                 return;
             }
-            int num = api.message.ParseInt(api.message.TrimText(api.message.GetRequestString(api.message.ResolveStringResource(1884))));
-            DataTable dataTable = (DataTable)api.message.GetTableAt(api.message.GetTables(api.message.ExecuteQuery(api.message.ConcatObjects((object)api.message.ResolveStringResource(24862), (object)num))), 0);
-            if (api.message.GetCount(api.message.GetRows((object)dataTable)) > 0 && api.message.ToInt(api.message.GetFieldValue(api.message.GetRowAt(api.message.GetRows((object)dataTable), 0), api.message.ResolveStringResource(24794))) == 0)
+            int id = ParseInt(TrimText(GetRequestString(ResolveStringResource(1884))));
+            DataTable dataTable = (DataTable)GetTableAt(GetTables(ExecuteQuery(ConcatObjects(ResolveStringResource(24862), id))), 0);
+            if (GetCount(GetRows(dataTable)) > 0 && ToInt(GetFieldValue(GetRowAt(GetRows(dataTable), 0), ResolveStringResource(24794))) == 0)
             {
-                api.message.ExecuteNonQuery(api.message.ConcatObjects((object)api.message.ResolveStringResource(24932), (object)num));
+                ExecuteNonQuery(ConcatObjects(ResolveStringResource(24932), id));
             }
-            this.json1 = (string)api.message.ToJson((object)dataTable);
-            this.json1 = (string)api.message.TrimEndChars(api.message.TrimStartChars((object)this.json1, new char[1]
+            this.json1 = (string)ToJson(dataTable);
+            this.json1 = (string)TrimEndChars(TrimStartChars(this.json1, new char[1]
             {
                 '['
             }), new char[1]
             {
                 ']'
             });
-            api.message.AppendText(this.output, api.message.ConcatThree(api.message.ResolveStringResource(2452), (object)this.status, api.message.ResolveStringResource(2472)));
-            api.message.AppendText(this.output, api.message.ConcatStrings(api.message.ResolveStringResource(2478), (object)this.json1, api.message.ResolveStringResource(2472)));
-            api.message.AppendText(this.output, api.message.ConcatStrings(api.message.ResolveStringResource(2496), (object)this.resultMessage, api.message.ResolveStringResource(2514)));
-            api.message.WriteResponse(api.message.GetResponse(context), (object)this.output);
+            AppendText(this.output, ConcatThree(ResolveStringResource(2452), this.status, ResolveStringResource(2472)));
+            AppendText(this.output, ConcatStrings(ResolveStringResource(2478), this.json1, ResolveStringResource(2472)));
+            AppendText(this.output, ConcatStrings(ResolveStringResource(2496), this.resultMessage, ResolveStringResource(2514)));
+            WriteResponse(GetResponse(context), this.output);
         }
         private void GetMessageCount(HttpContext context)
         {
 
-            DataTable dataTable = (DataTable)api.message.GetTableAt(api.message.GetTables(api.message.ExecuteQuery(api.message.ResolveStringResource(25014))), 0);
-            this.json1 = api.message.GetFieldValue(api.message.GetRowAt(api.message.GetRows((object)dataTable), 0), api.message.ResolveStringResource(25126)).ToString();
-            api.message.AppendText(this.output, api.message.ConcatThree(api.message.ResolveStringResource(2452), (object)this.status, api.message.ResolveStringResource(2472)));
-            api.message.AppendText(this.output, api.message.ConcatStrings(api.message.ResolveStringResource(2478), (object)this.json1, api.message.ResolveStringResource(2472)));
-            api.message.AppendText(this.output, api.message.ConcatStrings(api.message.ResolveStringResource(2496), (object)this.resultMessage, api.message.ResolveStringResource(2514)));
-            api.message.WriteResponse(api.message.GetResponse(context), (object)this.output);
+            DataTable dataTable = (DataTable)GetTableAt(GetTables(ExecuteQuery(ResolveStringResource(25014))), 0);
+            this.json1 = GetFieldValue(GetRowAt(GetRows(dataTable), 0), ResolveStringResource(25126)).ToString();
+            AppendText(this.output, ConcatThree(ResolveStringResource(2452), this.status, ResolveStringResource(2472)));
+            AppendText(this.output, ConcatStrings(ResolveStringResource(2478), this.json1, ResolveStringResource(2472)));
+            AppendText(this.output, ConcatStrings(ResolveStringResource(2496), this.resultMessage, ResolveStringResource(2514)));
+            WriteResponse(GetResponse(context), this.output);
         }
         private void DeleteMessage(HttpContext context)
         {
@@ -114,107 +114,107 @@ namespace syveNex.api
             {
                 return;
             }
-            int iD = api.message.ParseInt(api.message.TrimText(api.message.GetRequestString(api.message.ResolveStringResource(1884))));
-            StringBuilder stringBuilder = new StringBuilder();
-            api.message.AppendText((object)stringBuilder, api.message.ResolveStringResource(25136));
-            api.message.AppendText((object)stringBuilder, api.message.ResolveStringResource(3166));
-            OleDbParameter[] oleDbParameterArray = new OleDbParameter[1]
+            int id = ParseInt(TrimText(GetRequestString(ResolveStringResource(1884))));
+            StringBuilder sql = new StringBuilder();
+            AppendText(sql, ResolveStringResource(25136));
+            AppendText(sql, ResolveStringResource(3166));
+            OleDbParameter[] parameters = new OleDbParameter[1]
             {
-        new OleDbParameter((string) api.message.ResolveStringResource(3294), OleDbType.Integer, 4)
+        new OleDbParameter((string)ResolveStringResource(3294), OleDbType.Integer, 4)
             };
-            api.message.SetParameterValue((object)oleDbParameterArray[0], (object)iD);
+            SetParameterValue(parameters[0], id);
 
-            if ((int)api.message.ExecuteNonQueryWithParams((object)stringBuilder.ToString(), oleDbParameterArray) > 0)
+            if (ExecuteNonQueryWithParams(sql.ToString(), parameters) > 0)
             {
-                this.json1 = (string)api.message.IntToString(iD);
-                this.resultMessage = (string)api.message.ResolveStringResource(4030);
+                this.json1 = (string)IntToString(id);
+                this.resultMessage = (string)ResolveStringResource(4030);
             }
             else
             {
-                this.resultMessage = (string)api.message.ResolveStringResource(4044);
+                this.resultMessage = (string)ResolveStringResource(4044);
                 this.status = 0;
             }
-            api.message.AppendText(this.output, api.message.ConcatThree(api.message.ResolveStringResource(2452), (object)this.status, api.message.ResolveStringResource(2472)));
-            api.message.AppendText(this.output, api.message.ConcatThree(api.message.ResolveStringResource(4058), (object)iD, api.message.ResolveStringResource(4078)));
-            api.message.AppendText(this.output, api.message.ConcatStrings(api.message.ResolveStringResource(2496), (object)this.resultMessage, api.message.ResolveStringResource(2514)));
-            api.message.WriteResponse(api.message.GetResponse(context), (object)this.output);
+            AppendText(this.output, ConcatThree(ResolveStringResource(2452), this.status, ResolveStringResource(2472)));
+            AppendText(this.output, ConcatThree(ResolveStringResource(4058), id, ResolveStringResource(4078)));
+            AppendText(this.output, ConcatStrings(ResolveStringResource(2496), this.resultMessage, ResolveStringResource(2514)));
+            WriteResponse(GetResponse(context), this.output);
         }
 
         private void SubmitMessage(HttpContext context)
         {
-            string name = (string)api.message.GetRequestString(api.message.ResolveStringResource(25184));
-            string phone = (string)api.message.GetRequestString(api.message.ResolveStringResource(25198));
-            string contact = (string)api.message.GetRequestString(api.message.ResolveStringResource(6292));
-            string extra = (string)api.message.GetRequestString(api.message.ResolveStringResource(25214));
-            string address = (string)api.message.GetRequestString(api.message.ResolveStringResource(25224));
-            string content = (string)api.message.GetRequestString(api.message.ResolveStringResource(25240));
-            string text = (string)api.message.ResolveStringResource(18230);
+            string name = (string)GetRequestString(ResolveStringResource(25184));
+            string phone = (string)GetRequestString(ResolveStringResource(25198));
+            string contact = (string)GetRequestString(ResolveStringResource(6292));
+            string extra = (string)GetRequestString(ResolveStringResource(25214));
+            string address = (string)GetRequestString(ResolveStringResource(25224));
+            string content = (string)GetRequestString(ResolveStringResource(25240));
+            string reply = (string)ResolveStringResource(18230);
 
-            if (!api.message.IsNullOrEmpty(name) && !api.message.IsNullOrEmpty(content)
-                && !api.message.ContainsText(name, api.message.ResolveStringResource(25274))
-                && !api.message.ContainsText(name, api.message.ResolveStringResource(25284))
-                && !api.message.ContainsText(name, api.message.ResolveStringResource(25294))
-                && !api.message.ContainsText(content, api.message.ResolveStringResource(25274))
-                && !api.message.ContainsText(content, api.message.ResolveStringResource(25284))
-                && !api.message.ContainsText(content, api.message.ResolveStringResource(25294))
-                && api.message.GetLength(name) >= 2
-                && api.message.GetLength(content) >= 10)
+            if (!IsNullOrEmpty(name) && !IsNullOrEmpty(content)
+                && !ContainsText(name, ResolveStringResource(25274))
+                && !ContainsText(name, ResolveStringResource(25284))
+                && !ContainsText(name, ResolveStringResource(25294))
+                && !ContainsText(content, ResolveStringResource(25274))
+                && !ContainsText(content, ResolveStringResource(25284))
+                && !ContainsText(content, ResolveStringResource(25294))
+                && GetLength(name) >= 2
+                && GetLength(content) >= 10)
             {
-                System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-                api.message.AppendText(stringBuilder, api.message.ResolveStringResource(25302));
-                api.message.AppendText(stringBuilder, api.message.ResolveStringResource(25350));
-                api.message.AppendText(stringBuilder, api.message.ResolveStringResource(3460));
-                api.message.AppendText(stringBuilder, api.message.ResolveStringResource(25422));
+                System.Text.StringBuilder sql = new System.Text.StringBuilder();
+                AppendText(sql, ResolveStringResource(25302));
+                AppendText(sql, ResolveStringResource(25350));
+                AppendText(sql, ResolveStringResource(3460));
+                AppendText(sql, ResolveStringResource(25422));
 
-                OleDbParameter[] oleDbParameterArray = new OleDbParameter[6]
+                OleDbParameter[] parameters = new OleDbParameter[6]
                 {
-        new OleDbParameter((string)api.message.ResolveStringResource(25506), OleDbType.VarChar, 250),
-        new OleDbParameter((string)api.message.ResolveStringResource(25520), OleDbType.VarChar, 50),
-        new OleDbParameter((string)api.message.ResolveStringResource(16576), OleDbType.VarChar, 50),
-        new OleDbParameter((string)api.message.ResolveStringResource(25536), OleDbType.VarChar, 50),
-        new OleDbParameter((string)api.message.ResolveStringResource(3208), OleDbType.VarChar, 250),
-        new OleDbParameter((string)api.message.ResolveStringResource(9514), OleDbType.LongVarChar)
+        new OleDbParameter((string)ResolveStringResource(25506), OleDbType.VarChar, 250),
+        new OleDbParameter((string)ResolveStringResource(25520), OleDbType.VarChar, 50),
+        new OleDbParameter((string)ResolveStringResource(16576), OleDbType.VarChar, 50),
+        new OleDbParameter((string)ResolveStringResource(25536), OleDbType.VarChar, 50),
+        new OleDbParameter((string)ResolveStringResource(3208), OleDbType.VarChar, 250),
+        new OleDbParameter((string)ResolveStringResource(9514), OleDbType.LongVarChar)
                 };
-                api.message.SetParameterValue(oleDbParameterArray[0], (object)name);
-                api.message.SetParameterValue(oleDbParameterArray[1], (object)phone);
-                api.message.SetParameterValue(oleDbParameterArray[2], (object)contact);
-                api.message.SetParameterValue(oleDbParameterArray[3], (object)extra);
-                api.message.SetParameterValue(oleDbParameterArray[4], (object)address);
-                api.message.SetParameterValue(oleDbParameterArray[5], (object)content);
+                SetParameterValue(parameters[0], name);
+                SetParameterValue(parameters[1], phone);
+                SetParameterValue(parameters[2], contact);
+                SetParameterValue(parameters[3], extra);
+                SetParameterValue(parameters[4], address);
+                SetParameterValue(parameters[5], content);
 
-                if ((int)api.message.ExecuteNonQueryWithParams((object)stringBuilder.ToString(), oleDbParameterArray) > 0)
+                if (ExecuteNonQueryWithParams(sql.ToString(), parameters) > 0)
                 {
-                    DataTable dataTable = (DataTable)api.message.GetTableAt(api.message.GetTables(api.message.ExecuteQuery(api.message.ResolveStringResource(12970))), 0);
-                    if (api.message.GetCount(api.message.GetRows((object)dataTable)) > 0)
+                    DataTable dataTable = (DataTable)GetTableAt(GetTables(ExecuteQuery(ResolveStringResource(12970))), 0);
+                    if (GetCount(GetRows(dataTable)) > 0)
                     {
-                        object row = api.message.GetRowAt(api.message.GetRows((object)dataTable), 0);
-                        int smsEnabled = api.message.ParseInt(api.message.GetFieldValue(row, api.message.ResolveStringResource(13654)).ToString());
-                        string accessKeyId = api.message.GetFieldValue(row, api.message.ResolveStringResource(13678)).ToString();
-                        string accessKeySecret = api.message.GetFieldValue(row, api.message.ResolveStringResource(13712)).ToString();
-                        string smsPhoneNumbers = api.message.GetFieldValue(row, api.message.ResolveStringResource(13754)).ToString();
-                        string signName = api.message.GetFieldValue(row, api.message.ResolveStringResource(13776)).ToString();
-                        string templateCode = api.message.GetFieldValue(row, api.message.ResolveStringResource(13804)).ToString();
-                        int mailEnabled = api.message.ParseInt(api.message.GetFieldValue(row, api.message.ResolveStringResource(13258)).ToString());
-                        string strMailFrom = api.message.GetFieldValue(row, api.message.ResolveStringResource(13282)).ToString();
-                        string strMailTo = api.message.GetFieldValue(row, api.message.ResolveStringResource(13308)).ToString();
-                        string strMailAddress = api.message.GetFieldValue(row, api.message.ResolveStringResource(13328)).ToString();
-                        string strMailPassword = api.message.GetFieldValue(row, api.message.ResolveStringResource(6522)).ToString();
-                        string strMailComment = api.message.GetFieldValue(row, api.message.ResolveStringResource(6308)).ToString();
+                        object row = GetRowAt(GetRows(dataTable), 0);
+                        int smsEnabled = ParseInt(GetFieldValue(row, ResolveStringResource(13654)).ToString());
+                        string accessKeyId = GetFieldValue(row, ResolveStringResource(13678)).ToString();
+                        string accessKeySecret = GetFieldValue(row, ResolveStringResource(13712)).ToString();
+                        string smsPhoneNumbers = GetFieldValue(row, ResolveStringResource(13754)).ToString();
+                        string signName = GetFieldValue(row, ResolveStringResource(13776)).ToString();
+                        string templateCode = GetFieldValue(row, ResolveStringResource(13804)).ToString();
+                        int mailEnabled = ParseInt(GetFieldValue(row, ResolveStringResource(13258)).ToString());
+                        string strMailFrom = GetFieldValue(row, ResolveStringResource(13282)).ToString();
+                        string strMailTo = GetFieldValue(row, ResolveStringResource(13308)).ToString();
+                        string strMailAddress = GetFieldValue(row, ResolveStringResource(13328)).ToString();
+                        string strMailPassword = GetFieldValue(row, ResolveStringResource(6522)).ToString();
+                        string strMailComment = GetFieldValue(row, ResolveStringResource(6308)).ToString();
 
-                        if (smsEnabled == 1 && !api.message.IsNullOrEmpty(phone))
+                        if (smsEnabled == 1 && !IsNullOrEmpty(phone))
                         {
-                            string product = (string)api.message.ResolveStringResource(25546);
-                            string domain = (string)api.message.ResolveStringResource(25566);
-                            object profile = api.message.GetAcsProfile(api.message.ResolveStringResource(25612), accessKeyId, accessKeySecret);
-                            api.message.AddEndpoint(api.message.ResolveStringResource(25612), api.message.ResolveStringResource(25612), product, domain);
+                            string product = (string)ResolveStringResource(25546);
+                            string domain = (string)ResolveStringResource(25566);
+                            object profile = GetAcsProfile(ResolveStringResource(25612), accessKeyId, accessKeySecret);
+                            AddEndpoint(ResolveStringResource(25612), ResolveStringResource(25612), product, domain);
                             IAcsClient client = new DefaultAcsClient((IClientProfile)profile);
                             SendSmsRequest request = new SendSmsRequest();
                             try
                             {
-                                api.message.SetPhoneNumbers(request, smsPhoneNumbers);
-                                api.message.SetSignName(request, signName);
-                                api.message.SetTemplateCode(request, templateCode);
-                                api.message.SetTemplateParam(request, api.message.ConcatStrings(api.message.ResolveStringResource(25638), HttpUtility.JavaScriptStringEncode(phone), api.message.ResolveStringResource(2514)));
+                                SetPhoneNumbers(request, smsPhoneNumbers);
+                                SetSignName(request, signName);
+                                SetTemplateCode(request, templateCode);
+                                SetTemplateParam(request, ConcatStrings(ResolveStringResource(25638), HttpUtility.JavaScriptStringEncode(phone), ResolveStringResource(2514)));
                                 client.GetAcsResponse<SendSmsResponse>((AcsRequest<SendSmsResponse>)request);
                             }
                             catch (ServerException)
@@ -222,31 +222,31 @@ namespace syveNex.api
                             }
                         }
 
-                        if (mailEnabled == 1 && !api.message.IsNullOrEmpty(strMailFrom) && !api.message.IsNullOrEmpty(name) && !api.message.IsNullOrEmpty(strMailTo))
+                        if (mailEnabled == 1 && !IsNullOrEmpty(strMailFrom) && !IsNullOrEmpty(name) && !IsNullOrEmpty(strMailTo))
                         {
-                            object strMailSubject = api.message.ConcatStrings(api.message.ResolveStringResource(25662), name, api.message.ResolveStringResource(25674));
+                            object strMailSubject = ConcatStrings(ResolveStringResource(25662), name, ResolveStringResource(25674));
                             string[] strMailBody = new string[10];
-                            strMailBody[0] = (string)api.message.ResolveStringResource(25686);
+                            strMailBody[0] = (string)ResolveStringResource(25686);
                             strMailBody[1] = name;
-                            strMailBody[2] = (string)api.message.ResolveStringResource(25696);
+                            strMailBody[2] = (string)ResolveStringResource(25696);
                             strMailBody[3] = phone;
-                            strMailBody[4] = (string)api.message.ResolveStringResource(25708);
+                            strMailBody[4] = (string)ResolveStringResource(25708);
                             strMailBody[5] = content;
-                            strMailBody[6] = (string)api.message.ResolveStringResource(25720);
+                            strMailBody[6] = (string)ResolveStringResource(25720);
                             strMailBody[7] = contact;
-                            strMailBody[8] = (string)api.message.ResolveStringResource(25740);
-                            strMailBody[9] = api.message.GetNow().ToString((string)api.message.ResolveStringResource(25756));
-                            api.message.SendMail(strMailFrom, 0, strMailTo, strMailAddress, strMailPassword, strMailTo, strMailComment, strMailSubject, api.message.ConcatArray(strMailBody));
+                            strMailBody[8] = (string)ResolveStringResource(25740);
+                            strMailBody[9] = GetNow().ToString((string)ResolveStringResource(25756));
+                            SendMail(strMailFrom, 0, strMailTo, strMailAddress, strMailPassword, strMailTo, strMailComment, strMailSubject, ConcatArray(strMailBody));
                         }
                     }
                 }
                 else
                 {
-                    text = (string)api.message.ResolveStringResource(1892);
+                    reply = (string)ResolveStringResource(1892);
                 }
             }
 
-            api.message.WriteText((object)api.message.GetResponse(context), (object)text);
+            WriteText(GetResponse(context), reply);
         }
 
 
@@ -259,17 +259,17 @@ namespace syveNex.api
         }
         public message()
         {
-            api.message.InitializeHelper();
+            InitializeHelper();
             this.status = 1;
-            this.resultMessage = (string)api.message.ResolveStringResource(4274);
+            this.resultMessage = (string)ResolveStringResource(4274);
             this.output = new StringBuilder();
-            this.site = (model.basic_order)api.message.LoadOrder((object)new bll.basic_order());
+            this.site = (model.basic_order)LoadOrder(new bll.basic_order());
             IAblD9MEiptjPwKBJqi(this);
         }
 
         static message()
         {
-            api.message.InitializeStatics();
+            InitializeStatics();
         }
 
         internal static object GetResponse(object a)
