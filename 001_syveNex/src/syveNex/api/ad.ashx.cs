@@ -71,10 +71,10 @@ namespace syveNex.api
             DataTable dataTable = DBUtility.DbHelperSQL.Query("SELECT * FROM [KS_ADClass] ORDER BY [class_id]").Tables[0];
             this.json1 = Common.JsonHelper.DataTableToJSON(dataTable);
             this.code = 1;
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void GetADInfo(HttpContext context)
@@ -96,10 +96,10 @@ namespace syveNex.api
                 int index = this.json1.IndexOf("\"id\"");
                 this.json1 = this.json1.Insert(index, string.Concat("\"classList\":", classJson, ","));
             }
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void GetNewAD(HttpContext context)
@@ -116,10 +116,10 @@ namespace syveNex.api
             this.json1 = this.json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
             int index = this.json1.IndexOf("\"id\"");
             this.json1 = this.json1.Insert(index, string.Concat("\"classList\":", classJson, ","));
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void UpdateAD(HttpContext context)
@@ -154,13 +154,13 @@ namespace syveNex.api
           new OleDbParameter("@sort", OleDbType.Integer, 4),
           new OleDbParameter("@id", OleDbType.Integer, 4)
             };
-            parameterArray[0].Value = (object)class_id;
-            parameterArray[1].Value = (object)name;
-            parameterArray[2].Value = (object)pic;
-            parameterArray[3].Value = (object)url;
-            parameterArray[4].Value = (object)content;
-            parameterArray[5].Value = (object)sort;
-            parameterArray[6].Value = (object)id;
+            parameterArray[0].Value = class_id;
+            parameterArray[1].Value = name;
+            parameterArray[2].Value = pic;
+            parameterArray[3].Value = url;
+            parameterArray[4].Value = content;
+            parameterArray[5].Value = sort;
+            parameterArray[6].Value = id;
             // Without a class or an ad id nothing is written, and the reply says it failed.
             int output = class_id == 0 || id == 0 ? 0 : DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
             if (output > 0)
@@ -175,10 +175,10 @@ namespace syveNex.api
                 this.code = 0;
                 this.msg = "修改失败";
             }
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void AddAD(HttpContext context)
@@ -206,12 +206,12 @@ namespace syveNex.api
           new OleDbParameter("@content", OleDbType.LongVarChar),
           new OleDbParameter("@sort", OleDbType.Integer, 4)
             };
-            parameterArray[0].Value = (object)class_id;
-            parameterArray[1].Value = (object)name;
-            parameterArray[2].Value = (object)pic;
-            parameterArray[3].Value = (object)url;
-            parameterArray[4].Value = (object)content;
-            parameterArray[5].Value = (object)sort;
+            parameterArray[0].Value = class_id;
+            parameterArray[1].Value = name;
+            parameterArray[2].Value = pic;
+            parameterArray[3].Value = url;
+            parameterArray[4].Value = content;
+            parameterArray[5].Value = sort;
             // Without a class nothing is written, and the reply says it failed.
             int output = class_id == 0 ? 0 : DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
             if (output > 0)
@@ -226,10 +226,10 @@ namespace syveNex.api
                 this.code = 0;
                 this.msg = "添加失败";
             }
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void GetADList(HttpContext context)
@@ -237,10 +237,10 @@ namespace syveNex.api
             DataTable dataTable = DBUtility.DbHelperSQL.Query("SELECT a.*, b.class_name FROM [KS_AD] AS a LEFT JOIN [KS_ADClass] AS b ON a.class_id=b.class_id ORDER BY a.sort").Tables[0];
             this.json1 = Common.JsonHelper.DataTableToJSON(dataTable);
             this.code = 1;
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void GetClassInfo(HttpContext context)
@@ -254,10 +254,10 @@ namespace syveNex.api
                 this.code = 0;
                 this.json1 = "null";
             }
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void UpdateClass(HttpContext context)
@@ -277,8 +277,8 @@ namespace syveNex.api
           new OleDbParameter("@name", OleDbType.VarChar, 255),
           new OleDbParameter("@class_id", OleDbType.Integer, 4)
             };
-            parameterArray[0].Value = (object)name;
-            parameterArray[1].Value = (object)class_id;
+            parameterArray[0].Value = name;
+            parameterArray[1].Value = class_id;
             int output = class_id == 0 ? 0 : DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
             if (output > 0)
             {
@@ -292,10 +292,10 @@ namespace syveNex.api
                 this.code = 0;
                 this.msg = "修改失败";
             }
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void AddClass(HttpContext context)
@@ -308,7 +308,7 @@ namespace syveNex.api
             int class_id = Common.Utils.StrToInt(Common.Utils.Number(2), 99);
             // A drawn id that a class already has gives way to the one after the highest id.
             OleDbParameter[] idParameter = { new OleDbParameter("@class_id", OleDbType.Integer, 4) };
-            idParameter[0].Value = (object)class_id;
+            idParameter[0].Value = class_id;
             if (DBUtility.DbHelperSQL.GetSingle("SELECT [class_id] FROM [KS_ADClass] WHERE [class_id]=?", idParameter) != null)
                 class_id = Convert.ToInt32(DBUtility.DbHelperSQL.GetSingle("SELECT MAX([class_id]) FROM [KS_ADClass]")) + 1;
             StringBuilder strSql = new StringBuilder();
@@ -321,8 +321,8 @@ namespace syveNex.api
           new OleDbParameter("@name", OleDbType.VarChar, 255),
           new OleDbParameter("@class_id", OleDbType.Integer, 4)
             };
-            parameterArray[0].Value = (object)name;
-            parameterArray[1].Value = (object)class_id;
+            parameterArray[0].Value = name;
+            parameterArray[1].Value = class_id;
             int output = DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray);
             if (output > 0)
             {
@@ -336,10 +336,10 @@ namespace syveNex.api
                 this.code = 0;
                 this.msg = "添加失败";
             }
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
             this.strJson.Append(string.Concat("\"json\":", this.json1, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void DeleteAD(HttpContext context)
@@ -356,7 +356,7 @@ namespace syveNex.api
             {
           new OleDbParameter("@id", OleDbType.Integer, 4)
             };
-            parameterArray[0].Value = (object)id;
+            parameterArray[0].Value = id;
             if (DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray) > 0)
             {
                 this.json1 = Convert.ToString(id);
@@ -367,10 +367,10 @@ namespace syveNex.api
                 this.msg = "删除失败";
                 this.code = 0;
             }
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
-            this.strJson.Append(string.Concat("\"id\":", (object)id, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
+            this.strJson.Append(string.Concat("\"id\":", id, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         private void DeleteClass(HttpContext context)
@@ -380,7 +380,7 @@ namespace syveNex.api
                 return;
             }
             int class_id = Common.Utils.StrToInt(Common.KRequest.GetString("class_id").Trim(), 0);
-            if (DBUtility.DbHelperSQL.Query(string.Concat("SELECT [id] FROM [KS_AD] WHERE [class_id]=", (object)class_id, " ORDER BY [id]")).Tables[0].Rows.Count != 0)
+            if (DBUtility.DbHelperSQL.Query(string.Concat("SELECT [id] FROM [KS_AD] WHERE [class_id]=", class_id, " ORDER BY [id]")).Tables[0].Rows.Count != 0)
             {
                 this.msg = "该分类下存在广告，不能删除";
                 this.code = 0;
@@ -394,7 +394,7 @@ namespace syveNex.api
             {
           new OleDbParameter("@class_id", OleDbType.Integer, 4)
             };
-                parameterArray[0].Value = (object)class_id;
+                parameterArray[0].Value = class_id;
                 if (DBUtility.DbHelperSQL.ExecuteSql(strSql.ToString(), parameterArray) > 0)
                 {
                     this.json1 = Convert.ToString(class_id);
@@ -406,10 +406,10 @@ namespace syveNex.api
                     this.code = 0;
                 }
             }
-            this.strJson.Append(string.Concat("{\"ret\":", (object)this.code, ","));
-            this.strJson.Append(string.Concat("\"id\":", (object)class_id, ","));
+            this.strJson.Append(string.Concat("{\"ret\":", this.code, ","));
+            this.strJson.Append(string.Concat("\"id\":", class_id, ","));
             this.strJson.Append(string.Concat("\"msg\":\"", this.msg, "\"}"));
-            context.Response.Write((object)this.strJson);
+            context.Response.Write(this.strJson);
         }
 
         public bool IsReusable
