@@ -68,7 +68,7 @@ namespace syveNex.api
             }
         }
 
-        private void GetItemList(HttpContext a)
+        private void GetItemList(HttpContext context)
         {
             DataTable dt = DbHelperSQL.Query(LookupText(23300)).Tables[0];
             json1 = JsonHelper.DataTableToJSON(dt);
@@ -76,10 +76,10 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void GetItem(HttpContext a)
+        private void GetItem(HttpContext context)
         {
             int id = KRequest.GetQueryInt(LookupText(1884));
             DataTable categories = DbHelperSQL.Query(LookupText(23680)).Tables[0];
@@ -102,10 +102,10 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void NewItem(HttpContext a)
+        private void NewItem(HttpContext context)
         {
             string categoryJson = JsonHelper.DataTableToJSON(DbHelperSQL.Query(LookupText(23680)).Tables[0]);
             DataTable dt = DbHelperSQL.Query(LookupText(23800)).Tables[0];
@@ -122,10 +122,10 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void UpdateItem(HttpContext a)
+        private void UpdateItem(HttpContext context)
         {
             if (!global::Core.CookieAuth.CheckLogin())
             {
@@ -178,10 +178,10 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void AddItem(HttpContext a)
+        private void AddItem(HttpContext context)
         {
             if (!global::Core.CookieAuth.CheckLogin())
             {
@@ -225,10 +225,10 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void GetCategoryList(HttpContext a)
+        private void GetCategoryList(HttpContext context)
         {
             DataTable dt = DbHelperSQL.Query(LookupText(24084)).Tables[0];
             json1 = JsonHelper.DataTableToJSON(dt);
@@ -236,10 +236,10 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void GetCategory(HttpContext a)
+        private void GetCategory(HttpContext context)
         {
             int categoryId = KRequest.GetQueryInt(LookupText(2522));
             DataTable dt = DbHelperSQL.Query(LookupText(24172) + categoryId).Tables[0];
@@ -248,10 +248,10 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void UpdateCategory(HttpContext a)
+        private void UpdateCategory(HttpContext context)
         {
             if (!global::Core.CookieAuth.CheckLogin())
             {
@@ -288,17 +288,17 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void AddCategory(HttpContext a)
+        private void AddCategory(HttpContext context)
         {
             if (!global::Core.CookieAuth.CheckLogin())
             {
                 return;
             }
             string name = KRequest.GetFormString(LookupText(2878)).Trim();
-            int number = Utils.StrToInt(Utils.Number(2), 99);
+            int categoryId = Utils.StrToInt(Utils.Number(2), 99);
             StringBuilder sql = new StringBuilder();
             sql.Append(LookupText(24336));
             sql.Append(LookupText(3940));
@@ -309,7 +309,7 @@ namespace syveNex.api
                 new OleDbParameter(LookupText(3196), OleDbType.Integer, 4)
             };
             param[0].Value = name;
-            param[1].Value = number;
+            param[1].Value = categoryId;
             int rows = DbHelperSQL.ExecuteSql(sql.ToString(), param);
             if (rows > 0)
             {
@@ -325,10 +325,10 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(2478) + json1 + LookupText(2472));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void DeleteItem(HttpContext a)
+        private void DeleteItem(HttpContext context)
         {
             if (!global::Core.CookieAuth.CheckLogin())
             {
@@ -355,10 +355,10 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(4058) + id + LookupText(4078));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
-        private void DeleteCategory(HttpContext a)
+        private void DeleteCategory(HttpContext context)
         {
             if (!global::Core.CookieAuth.CheckLogin())
             {
@@ -393,7 +393,7 @@ namespace syveNex.api
             jsonBuilder.Append(LookupText(2452) + afterNums + LookupText(2472));
             jsonBuilder.Append(LookupText(4058) + categoryId + LookupText(4078));
             jsonBuilder.Append(LookupText(2496) + message + LookupText(2514));
-            a.Response.Write(jsonBuilder);
+            context.Response.Write(jsonBuilder);
         }
 
         public bool IsReusable
