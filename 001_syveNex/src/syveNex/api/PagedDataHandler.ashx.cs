@@ -86,8 +86,8 @@ namespace syveNex.api
         private void listone(HttpContext context)
         {
             int id = KRequest.GetQueryInt("id");
-            DataTable dr = DbHelperSQL.Query("Select * from companySys Where order_company=" + id).Tables[0];
-            json1 = JsonHelper.DataTableToJSON(dr);
+            DataTable table = DbHelperSQL.Query("Select * from companySys Where order_company=" + id).Tables[0];
+            json1 = JsonHelper.DataTableToJSON(table);
             json1 = json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
             sb.Append("{\"success\":\"" + success + "\"");
 
@@ -118,10 +118,10 @@ namespace syveNex.api
                 parameters[1].Value = passwordsha256;
                 parameters[2].Value = user_level;
 
-                int n = DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
-                if (n > 0)
+                int rows = DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
+                if (rows > 0)
                 {
-                    json1 = Convert.ToString(n);
+                    json1 = Convert.ToString(rows);
                     success = 1;
                     msg = "";
                 }
@@ -163,10 +163,10 @@ namespace syveNex.api
                 parameters[2].Value = user_level;
                 parameters[3].Value = id;
                 // Without a user id nothing is written, and the reply says it failed.
-                int n = id == 0 ? 0 : DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
-                if (n > 0)
+                int rows = id == 0 ? 0 : DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
+                if (rows > 0)
                 {
-                    json1 = Convert.ToString(n);
+                    json1 = Convert.ToString(rows);
                     success = 1;
                     msg = "";
                 }
