@@ -12,7 +12,7 @@ public class OrderHandler2 : IHttpHandler
     public int order_id;
     public string json1;
     StringBuilder sb;
-    int userType;
+    int code;
     string showh;
     public string order_company;
     public string userName;
@@ -20,7 +20,7 @@ public class OrderHandler2 : IHttpHandler
     public OrderHandler2()
     {
         sb = new StringBuilder();
-        userType = 1;
+        code = 1;
         showh = LookupString(4274);
     }
 
@@ -58,7 +58,7 @@ public class OrderHandler2 : IHttpHandler
     {
         DataTable dataTable = DBUtility.DbHelperSQL.Query(LookupString(22528)).Tables[0];
         this.json1 = Common.JsonHelper.DataTableToJSON(dataTable);
-        this.sb.Append(string.Concat(LookupString(2452), this.userType, LookupString(2472)));
+        this.sb.Append(string.Concat(LookupString(2452), this.code, LookupString(2472)));
         this.sb.Append(LookupString(2478) + this.json1 + LookupString(2472));
         this.sb.Append(LookupString(2496) + this.showh + LookupString(2514));
         context.Response.Write(this.sb);
@@ -70,7 +70,7 @@ public class OrderHandler2 : IHttpHandler
         DataTable dataTable = DBUtility.DbHelperSQL.Query(LookupString(22572) + id).Tables[0];
         this.json1 = Common.JsonHelper.DataTableToJSON(dataTable);
         this.json1 = this.json1.TrimStart('[').TrimEnd(']');
-        this.sb.Append(string.Concat(LookupString(2452), this.userType, LookupString(2472)));
+        this.sb.Append(string.Concat(LookupString(2452), this.code, LookupString(2472)));
         this.sb.Append(LookupString(2478) + this.json1 + LookupString(2472));
         this.sb.Append(LookupString(2496) + this.showh + LookupString(2514));
         context.Response.Write(this.sb);
@@ -107,15 +107,15 @@ public class OrderHandler2 : IHttpHandler
         if (rows > 0)
         {
             this.json1 = Convert.ToString(rows);
-            this.userType = 1;
+            this.code = 1;
             this.showh = LookupString(3304);
         }
         else
         {
-            this.userType = 0;
+            this.code = 0;
             this.showh = LookupString(3318);
         }
-        this.sb.Append(string.Concat(LookupString(2452), this.userType, LookupString(2472)));
+        this.sb.Append(string.Concat(LookupString(2452), this.code, LookupString(2472)));
         this.sb.Append(LookupString(2478) + this.json1 + LookupString(2472));
         this.sb.Append(LookupString(2496) + this.showh + LookupString(2514));
         context.Response.Write(this.sb);
@@ -148,15 +148,15 @@ public class OrderHandler2 : IHttpHandler
         if (rows > 0)
         {
             this.json1 = Convert.ToString(rows);
-            this.userType = 1;
+            this.code = 1;
             this.showh = LookupString(3572);
         }
         else
         {
-            this.userType = 0;
+            this.code = 0;
             this.showh = LookupString(3586);
         }
-        this.sb.Append(string.Concat(LookupString(2452), this.userType, LookupString(2472)));
+        this.sb.Append(string.Concat(LookupString(2452), this.code, LookupString(2472)));
         this.sb.Append(LookupString(2478) + this.json1 + LookupString(2472));
         this.sb.Append(LookupString(2496) + this.showh + LookupString(2514));
         context.Response.Write(this.sb);
@@ -185,9 +185,9 @@ public class OrderHandler2 : IHttpHandler
         else
         {
             this.showh = LookupString(4044);
-            this.userType = 0;
+            this.code = 0;
         }
-        this.sb.Append(string.Concat(LookupString(2452), this.userType, LookupString(2472)));
+        this.sb.Append(string.Concat(LookupString(2452), this.code, LookupString(2472)));
         this.sb.Append(string.Concat(LookupString(4058), id, LookupString(4078)));
         this.sb.Append(LookupString(2496) + this.showh + LookupString(2514));
         context.Response.Write(this.sb);
