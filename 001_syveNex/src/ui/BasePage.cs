@@ -25,13 +25,13 @@ namespace ui
         {
             // site is static, so every page instance and every request reads and writes this same
             // object.
-            site = (model.basic_order)new bll.basic_order().loadConfig();
+            site = new bll.basic_order().loadConfig();
         }
         public BasePage()
         {
             // A second copy of the config, loaded per instance. It is the source the site fields
             // are refreshed from below.
-            loadedConfig = (model.basic_order)new bll.basic_order().loadConfig();
+            loadedConfig = new bll.basic_order().loadConfig();
             orderBySql = "order_displayorder,order_id DESC";
             orderBySqlkwf = "displayorder ASC";
             orderBySqldesc = "order_top DESC, order_displayorder,  order_id DESC";
@@ -45,10 +45,10 @@ namespace ui
             serviceHost = ConfigurationManager.AppSettings["kdn"];
             // These tables come from syveNex.Core.DataCache.cachetodt. The city rewrites further down change
             // rows of dtcategory and dtcontent in place.
-            customFieldTable = (DataTable)syveNex.Core.DataCache.cachetodt("diy");
-            dtcategory = (DataTable)syveNex.Core.DataCache.cachetodt("basic_ordercategory");
-            dtcontent = (DataTable)syveNex.Core.DataCache.cachetodt(LookupText(7894));
-            fieldTable = (DataTable)syveNex.Core.DataCache.cachetodt(LookupText(32424));
+            customFieldTable = syveNex.Core.DataCache.cachetodt("diy");
+            dtcategory = syveNex.Core.DataCache.cachetodt("basic_ordercategory");
+            dtcontent = syveNex.Core.DataCache.cachetodt(LookupText(7894));
+            fieldTable = syveNex.Core.DataCache.cachetodt(LookupText(32424));
             cityname = "";
             spareText = "";
             requestCity = Common.KRequest.GetString(LookupText(920));
@@ -104,45 +104,43 @@ namespace ui
                 // cities "A,B", current city "A" and stored name "Bshop", the result is "Ashop".
                 for (int i = 0; i < dtcategory.Rows.Count; i++)
                 {
-                    int num = Convert.ToInt32(dtcategory.Rows[i]["order_parent_id"]);
-                    string text = dtcategory.Rows[i][LookupText(8352)].ToString();
-                    bool flag = num == 2;
-                    if (flag)
+                    int parentId = Convert.ToInt32(dtcategory.Rows[i]["order_parent_id"]);
+                    string name = dtcategory.Rows[i][LookupText(8352)].ToString();
+                    if (parentId == 2)
                     {
-                        string[] array = chengshi.Split(new char[]
+                        string[] cities = chengshi.Split(new char[]
                         {
                             ','
                         }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j <= array.Length - 1; j++)
+                        for (int j = 0; j <= cities.Length - 1; j++)
                         {
-                            if (text.Contains(array[j]))
+                            if (name.Contains(cities[j]))
                             {
-                                text = text.Replace(array[j], "");
+                                name = name.Replace(cities[j], "");
                             }
                         }
-                        dtcategory.Rows[i][LookupText(8352)] = cityname + text;
+                        dtcategory.Rows[i][LookupText(8352)] = cityname + name;
                     }
                 }
                 // Same rule for content rows under parent 2, applied to the content title column.
                 for (int i = 0; i < dtcontent.Rows.Count; i++)
                 {
-                    int num2 = Convert.ToInt32(dtcontent.Rows[i]["order_parent_id"]);
-                    string text2 = dtcontent.Rows[i][LookupText(2878)].ToString();
-                    bool flag2 = num2 == 2;
-                    if (flag2)
+                    int parentId = Convert.ToInt32(dtcontent.Rows[i]["order_parent_id"]);
+                    string title = dtcontent.Rows[i][LookupText(2878)].ToString();
+                    if (parentId == 2)
                     {
-                        string[] array2 = chengshi.Split(new char[]
+                        string[] cities = chengshi.Split(new char[]
                         {
                             ','
                         }, StringSplitOptions.RemoveEmptyEntries);
-                        for (int j = 0; j <= array2.Length - 1; j++)
+                        for (int j = 0; j <= cities.Length - 1; j++)
                         {
-                            if (text2.Contains(array2[j]))
+                            if (title.Contains(cities[j]))
                             {
-                                text2 = text2.Replace(array2[j], "");
+                                title = title.Replace(cities[j], "");
                             }
                         }
-                        dtcontent.Rows[i][LookupText(2878)] = cityname + text2;
+                        dtcontent.Rows[i][LookupText(2878)] = cityname + title;
                     }
                 }
             }
@@ -151,18 +149,18 @@ namespace ui
             // suffix is added to every category and content row.
             if (requestCity == LookupText(932))
             {
-                string text3 = loadedConfig.order_url;
+                string configuredUrl = loadedConfig.order_url;
                 // The URL suffix is appended only when the configured URL does not already contain
                 // the marker text. This prevents a doubled suffix.
-                if (!text3.Contains(LookupText(32760)))
+                if (!configuredUrl.Contains(LookupText(32760)))
                 {
                     if (requestType == LookupText(970))
                     {
-                        site.order_url = text3 + LookupText(32440);
+                        site.order_url = configuredUrl + LookupText(32440);
                     }
                     else
                     {
-                        site.order_url = text3 + LookupText(32462);
+                        site.order_url = configuredUrl + LookupText(32462);
                     }
                 }
                 site.freecall = LookupText(32772) + site.freecall + LookupText(32790);
@@ -182,20 +180,20 @@ namespace ui
                 {
                     DataRow dataRow = dtcategory.Rows[i];
                     Convert.ToInt32(dataRow["order_parent_id"]);
-                    string text4 = dataRow[LookupText(8352)].ToString() + LookupText(34272) + dataRow[LookupText(34296)] + LookupText(34306);
-                    dataRow[LookupText(8352)] = text4;
+                    string name = dataRow[LookupText(8352)].ToString() + LookupText(34272) + dataRow[LookupText(34296)] + LookupText(34306);
+                    dataRow[LookupText(8352)] = name;
                 }
                 // For content rows, three columns each get the row's order_type inserted between
                 // fixed texts.
                 for (int i = 0; i < dtcontent.Rows.Count; i++)
                 {
-                    DataRow dataRow2 = dtcontent.Rows[i];
-                    string text5 = dataRow2[LookupText(2878)].ToString() + LookupText(34272) + dataRow2["order_type"] + LookupText(34384);
-                    string text6 = dataRow2[LookupText(20386)].ToString() + LookupText(34458) + dataRow2["order_type"] + LookupText(34478);
-                    string text7 = dataRow2[LookupText(20486)].ToString() + LookupText(34272) + dataRow2["order_type"] + LookupText(34542);
-                    dataRow2[LookupText(2878)] = text5;
-                    dataRow2[LookupText(20486)] = text7;
-                    dataRow2[LookupText(20386)] = text6;
+                    DataRow dataRow = dtcontent.Rows[i];
+                    string title = dataRow[LookupText(2878)].ToString() + LookupText(34272) + dataRow["order_type"] + LookupText(34384);
+                    string thumb = dataRow[LookupText(20386)].ToString() + LookupText(34458) + dataRow["order_type"] + LookupText(34478);
+                    string summary = dataRow[LookupText(20486)].ToString() + LookupText(34272) + dataRow["order_type"] + LookupText(34542);
+                    dataRow[LookupText(2878)] = title;
+                    dataRow[LookupText(20486)] = summary;
+                    dataRow[LookupText(20386)] = thumb;
                 }
             }
             // ShowPage runs from inside the base constructor. A derived override executes before
@@ -249,29 +247,27 @@ namespace ui
         protected DataTable get_category_info(int catid)
         {
             DataTable dataTable;
-            dataTable = (DataTable)syveNex.Core.DataCache.cachetodt("basic_ordercategory");
+            dataTable = syveNex.Core.DataCache.cachetodt("basic_ordercategory");
             // catid is an int, so the filter is always a numeric comparison.
-            DataRow[] array = dataTable.Select("order_id=" + catid, orderBySql);
+            DataRow[] rows = dataTable.Select("order_id=" + catid, orderBySql);
             // Clone copies only the schema. The rows are added one by one through ImportRow.
-            DataTable dataTable2 = dataTable.Clone();
-            for (int i = 0; i < array.Length; i++)
+            DataTable result = dataTable.Clone();
+            for (int i = 0; i < rows.Length; i++)
             {
-                DataRow row = array[i];
-                string text = row["order_picture"].ToString();
-                string text2 = row["order_picture2"].ToString();
-                bool flag = !text.Contains("http") && !string.IsNullOrEmpty(text);
-                if (flag)
+                DataRow row = rows[i];
+                string picture = row["order_picture"].ToString();
+                string picture2 = row["order_picture2"].ToString();
+                if (!picture.Contains("http") && !string.IsNullOrEmpty(picture))
                 {
-                    row["order_picture"] = imgurl + text;
+                    row["order_picture"] = imgurl + picture;
                 }
-                bool flag2 = !text2.Contains("http") && !string.IsNullOrEmpty(text2);
-                if (flag2)
+                if (!picture2.Contains("http") && !string.IsNullOrEmpty(picture2))
                 {
-                    row["order_picture2"] = imgurl + text2;
+                    row["order_picture2"] = imgurl + picture2;
                 }
-                dataTable2.ImportRow(row);
+                result.ImportRow(row);
             }
-            return dataTable2;
+            return result;
         }
         /// <summary>
         /// Direct children of parent_id, sorted by displayorder, with no row limit.
@@ -279,22 +275,20 @@ namespace ui
         protected DataTable get_category_list(int parent_id)
         {
             DataTable dataTable = null;
-            DataRow[] array = dtcategory.Select("order_parent_id=" + parent_id, this.orderBySqlkwf);
-            dataTable = (DataTable)dtcategory.Clone();
-            for (int i = 0; i < array.Length; i++)
+            DataRow[] rows = dtcategory.Select("order_parent_id=" + parent_id, this.orderBySqlkwf);
+            dataTable = dtcategory.Clone();
+            for (int i = 0; i < rows.Length; i++)
             {
-                DataRow row = array[i];
-                string text = row["order_picture"].ToString();
-                string text2 = row["order_picture2"].ToString();
-                bool flag = !text.Contains("http") && !string.IsNullOrEmpty(text);
-                if (flag)
+                DataRow row = rows[i];
+                string picture = row["order_picture"].ToString();
+                string picture2 = row["order_picture2"].ToString();
+                if (!picture.Contains("http") && !string.IsNullOrEmpty(picture))
                 {
-                    row["order_picture"] = this.imgurl + text;
+                    row["order_picture"] = this.imgurl + picture;
                 }
-                bool flag2 = !text2.Contains("http") && !string.IsNullOrEmpty(text2);
-                if (flag2)
+                if (!picture2.Contains("http") && !string.IsNullOrEmpty(picture2))
                 {
-                    row["order_picture2"] = this.imgurl + text2;
+                    row["order_picture2"] = this.imgurl + picture2;
                 }
                 dataTable.ImportRow(row);
             }
@@ -311,22 +305,20 @@ namespace ui
             {
                 top = 100;
             }
-            DataRow[] array = dtcategory.Select("order_parent_id=" + parent_id, orderBySqlkwf);
-            dataTable = (DataTable)dtcategory.Clone();
-            for (int i = 0; i < array.Length; i++)
+            DataRow[] rows = dtcategory.Select("order_parent_id=" + parent_id, orderBySqlkwf);
+            dataTable = dtcategory.Clone();
+            for (int i = 0; i < rows.Length; i++)
             {
-                DataRow dataRow = array[i];
-                string text = dataRow["order_picture"].ToString();
-                string text2 = dataRow["order_picture2"].ToString();
-                bool flag3 = !text.Contains("http") && !string.IsNullOrEmpty(text);
-                if (flag3)
+                DataRow dataRow = rows[i];
+                string picture = dataRow["order_picture"].ToString();
+                string picture2 = dataRow["order_picture2"].ToString();
+                if (!picture.Contains("http") && !string.IsNullOrEmpty(picture))
                 {
-                    dataRow["order_picture"] = this.imgurl + text;
+                    dataRow["order_picture"] = this.imgurl + picture;
                 }
-                bool flag4 = !text2.Contains("http") && !string.IsNullOrEmpty(text2);
-                if (flag4)
+                if (!picture2.Contains("http") && !string.IsNullOrEmpty(picture2))
                 {
-                    dataRow["order_picture2"] = this.imgurl + text2;
+                    dataRow["order_picture2"] = this.imgurl + picture2;
                 }
                 dataTable.ImportRow(dataRow);
             }
@@ -344,22 +336,20 @@ namespace ui
             {
                 top = 100;
             }
-            DataRow[] array = dtcategory.Select("order_parent_id=" + parent_id + " and " + strwhere, orderBySqlkwf);
-            dataTable = (DataTable)dtcategory.Clone();
-            for (int i = 0; i < array.Length; i++)
+            DataRow[] rows = dtcategory.Select("order_parent_id=" + parent_id + " and " + strwhere, orderBySqlkwf);
+            dataTable = dtcategory.Clone();
+            for (int i = 0; i < rows.Length; i++)
             {
-                DataRow dataRow = array[i];
-                string text = dataRow["order_picture"].ToString();
-                string text2 = dataRow["order_picture2"].ToString();
-                bool flag = !text.Contains("http") && !string.IsNullOrEmpty(text);
-                if (flag)
+                DataRow dataRow = rows[i];
+                string picture = dataRow["order_picture"].ToString();
+                string picture2 = dataRow["order_picture2"].ToString();
+                if (!picture.Contains("http") && !string.IsNullOrEmpty(picture))
                 {
-                    dataRow["order_picture"] = this.imgurl + text;
+                    dataRow["order_picture"] = this.imgurl + picture;
                 }
-                bool flag2 = !text2.Contains("http") && !string.IsNullOrEmpty(text2);
-                if (flag2)
+                if (!picture2.Contains("http") && !string.IsNullOrEmpty(picture2))
                 {
-                    dataRow["order_picture2"] = this.imgurl + text2;
+                    dataRow["order_picture2"] = this.imgurl + picture2;
                 }
                 dataTable.ImportRow(dataRow);
             }
@@ -373,42 +363,38 @@ namespace ui
         /// </summary>
         protected DataTable get_category_list(int parent_id, int top, string strwhere, string orderBySqlkwf)
         {
-            DataRow[] array;
+            DataRow[] rows;
             if (top == 0)
             {
                 top = 10;
             }
-            bool flag = string.IsNullOrEmpty(strwhere);
-            if (flag)
+            if (string.IsNullOrEmpty(strwhere))
             {
                 strwhere = LookupText(34660);
             }
             if (parent_id == -1)
             {
-                array = (DataRow[])dtcategory.Select(strwhere, orderBySqlkwf);
+                rows = dtcategory.Select(strwhere, orderBySqlkwf);
             }
             else
             {
-                array = (DataRow[])dtcategory.Select("order_parent_id=" + parent_id + " and " + strwhere, orderBySqlkwf);
+                rows = dtcategory.Select("order_parent_id=" + parent_id + " and " + strwhere, orderBySqlkwf);
             }
             DataTable dataTable = dtcategory.Clone();
 
-            DataRow[] array2 = array;
             int k = 0;
-            while (k < array2.Length)
+            while (k < rows.Length)
             {
-                DataRow dataRow = array2[k];
-                string text = dataRow["order_picture"].ToString();
-                string text2 = dataRow["order_picture2"].ToString();
-                bool flag2 = !text.Contains("http") && !string.IsNullOrEmpty(text);
-                if (flag2)
+                DataRow dataRow = rows[k];
+                string picture = dataRow["order_picture"].ToString();
+                string picture2 = dataRow["order_picture2"].ToString();
+                if (!picture.Contains("http") && !string.IsNullOrEmpty(picture))
                 {
-                    dataRow["order_picture"] = this.imgurl + text;
+                    dataRow["order_picture"] = this.imgurl + picture;
                 }
-                bool flag3 = !text2.Contains("http") && !string.IsNullOrEmpty(text2);
-                if (flag3)
+                if (!picture2.Contains("http") && !string.IsNullOrEmpty(picture2))
                 {
-                    dataRow["order_picture2"] = this.imgurl + text2;
+                    dataRow["order_picture2"] = this.imgurl + picture2;
                 }
                 dataTable.ImportRow(dataRow);
                 k++;
@@ -426,70 +412,65 @@ namespace ui
             {
                 top = 10;
             }
-            string text = "";
-            string text2 = "";
-            DataTable dataTable2 = (DataTable)syveNex.Core.DataCache.cachetodt("basic_ordercategory");
+            string filter = "";
+            string categoryIds = "";
+            DataTable categories = syveNex.Core.DataCache.cachetodt("basic_ordercategory");
             // GetAllNodes returns ids with a trailing comma. The comma is trimmed so the IN list
             // parses.
-            text2 = Common.label.GetAllNodes(catid, dataTable2).TrimEnd(new char[]
+            categoryIds = Common.label.GetAllNodes(catid, categories).TrimEnd(new char[]
             {
                 ','
             });
-            text = "order_category in (" + text2 + ") and order_ishidden=0";
-            DataRow[] array4 = this.dtcontent.Select(text, this.orderBySqldesc);
+            filter = "order_category in (" + categoryIds + ") and order_ishidden=0";
+            DataRow[] rows = this.dtcontent.Select(filter, this.orderBySqldesc);
             DataTable dataTable = this.dtcontent.Clone();
-            ArrayList arrayList = new ArrayList();
-            bool flag12 = this.fieldTable != null;
-            if (flag12)
+            ArrayList fieldNames = new ArrayList();
+            if (this.fieldTable != null)
             {
                 // Each custom field becomes a column on both the result and dtcontent. Without the
                 // dtcontent column, the row[item] assignment below would fail on the source row,
                 // and ImportRow would not carry the value.
                 for (int i = 0; i < this.fieldTable.Rows.Count; i++)
                 {
-                    string text3 = this.fieldTable.Rows[i][LookupText(20364)].ToString();
-                    arrayList.Add(text3);
-                    if (!dataTable.Columns.Contains(text3))
+                    string fieldName = this.fieldTable.Rows[i][LookupText(20364)].ToString();
+                    fieldNames.Add(fieldName);
+                    if (!dataTable.Columns.Contains(fieldName))
                     {
-                        dataTable.Columns.Add(text3, Type.GetType(LookupText(13036)));
+                        dataTable.Columns.Add(fieldName, Type.GetType(LookupText(13036)));
                     }
-                    if (!dtcontent.Columns.Contains(text3))
+                    if (!dtcontent.Columns.Contains(fieldName))
                     {
-                        dtcontent.Columns.Add(text3, Type.GetType(LookupText(13036)));
+                        dtcontent.Columns.Add(fieldName, Type.GetType(LookupText(13036)));
                     }
                 }
             }
-            DataRow[] array5 = array4;
-            for (int i = 0; i < array5.Length; i++)
+            for (int i = 0; i < rows.Length; i++)
             {
-                DataRow row = array5[i];
-                string text5 = row[LookupText(20386)].ToString();
-                string text6 = row[LookupText(32424)].ToString();
-                bool flag19 = !string.IsNullOrEmpty(text6);
-                if (flag19)
+                DataRow row = rows[i];
+                string thumb = row[LookupText(20386)].ToString();
+                string fields = row[LookupText(32424)].ToString();
+                if (!string.IsNullOrEmpty(fields))
                 {
                     // The stored custom-field text is wrapped into JSON for a table. Only its
                     // first row is read, for each configured field name.
-                    DataTable dataTable3 = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(LookupText(34702) + text6 + LookupText(34708));
-                    IEnumerator enumerator2 = arrayList.GetEnumerator();
-                    while (enumerator2.MoveNext())
+                    DataTable fieldValues = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(LookupText(34702) + fields + LookupText(34708));
+                    IEnumerator enumerator = fieldNames.GetEnumerator();
+                    while (enumerator.MoveNext())
                     {
-                        string item = enumerator2.Current.ToString();
+                        string item = enumerator.Current.ToString();
                         // Every configured field must exist in the stored JSON. A field missing
                         // from it fails on the column lookup.
-                        row[item] = dataTable3.Rows[0][item].ToString();
+                        row[item] = fieldValues.Rows[0][item].ToString();
                     }
                 }
-                bool flag20 = !text5.Contains("http") && !string.IsNullOrEmpty(text5);
-                if (flag20)
+                if (!thumb.Contains("http") && !string.IsNullOrEmpty(thumb))
                 {
-                    row[LookupText(20386)] = this.imgurl + text5;
+                    row[LookupText(20386)] = this.imgurl + thumb;
                 }
                 DateTime dateTime = Common.Utils.StrToDateTime(row["order_addtime"].ToString());
                 // Strictly earlier than now. Rows dated in the future stay hidden until that time
                 // passes.
-                bool flag30 = DateTime.Compare(DateTime.Now, dateTime) > 0;
-                if (flag30)
+                if (DateTime.Compare(DateTime.Now, dateTime) > 0)
                 {
                     dataTable.ImportRow(row);
                 }
@@ -509,69 +490,64 @@ namespace ui
             {
                 top = 10;
             }
-            string text = "";
-            string text2 = "";
-            bool flag = catid.Contains(LookupText(29414));
-            if (flag)
+            string filter = "";
+            string categoryIds = "";
+            if (catid.Contains(LookupText(29414)))
             {
-                text2 = catid.Replace(LookupText(29414), LookupText(2472));
-                text = "order_category in (" + text2 + ") and order_ishidden=0";
+                categoryIds = catid.Replace(LookupText(29414), LookupText(2472));
+                filter = "order_category in (" + categoryIds + ") and order_ishidden=0";
             }
             else
             {
-                DataTable dataTable2 = (DataTable)syveNex.Core.DataCache.cachetodt("basic_ordercategory");
-                text2 = Common.label.GetAllNodes(Convert.ToInt32(catid), dataTable2).TrimEnd(new char[]
+                DataTable categories = syveNex.Core.DataCache.cachetodt("basic_ordercategory");
+                categoryIds = Common.label.GetAllNodes(Convert.ToInt32(catid), categories).TrimEnd(new char[]
                 {
                     ','
                 });
-                text = "order_category in (" + text2 + ") and order_ishidden=0";
+                filter = "order_category in (" + categoryIds + ") and order_ishidden=0";
             }
-            DataRow[] array2 = dtcontent.Select(text, orderBySqldesc);
+            DataRow[] rows = dtcontent.Select(filter, orderBySqldesc);
             DataTable dataTable = dtcontent.Clone();
-            ArrayList arrayList = new ArrayList();
-            bool flag2 = this.fieldTable != null;
-            if (flag2)
+            ArrayList fieldNames = new ArrayList();
+            if (this.fieldTable != null)
             {
                 for (int i = 0; i < this.fieldTable.Rows.Count; i++)
                 {
-                    string text3 = this.fieldTable.Rows[i][LookupText(20364)].ToString();
-                    arrayList.Add(text3);
-                    if (!dataTable.Columns.Contains(text3))
+                    string fieldName = this.fieldTable.Rows[i][LookupText(20364)].ToString();
+                    fieldNames.Add(fieldName);
+                    if (!dataTable.Columns.Contains(fieldName))
                     {
-                        dataTable.Columns.Add(text3, Type.GetType(LookupText(13036)));
+                        dataTable.Columns.Add(fieldName, Type.GetType(LookupText(13036)));
                     }
-                    if (!dtcontent.Columns.Contains(text3))
+                    if (!dtcontent.Columns.Contains(fieldName))
                     {
-                        dtcontent.Columns.Add(text3, Type.GetType(LookupText(13036)));
+                        dtcontent.Columns.Add(fieldName, Type.GetType(LookupText(13036)));
                     }
                 }
             }
-            for (int num = 0; num < array2.Length; num++)
+            for (int i = 0; i < rows.Length; i++)
             {
-                DataRow dataRow3 = array2[num];
-                string text9 = dataRow3[LookupText(20386)].ToString();
-                string text4 = dataRow3[LookupText(32424)].ToString();
-                bool flag3 = !string.IsNullOrEmpty(text4);
-                if (flag3)
+                DataRow row = rows[i];
+                string thumb = row[LookupText(20386)].ToString();
+                string fields = row[LookupText(32424)].ToString();
+                if (!string.IsNullOrEmpty(fields))
                 {
-                    DataTable dataTable3 = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(LookupText(34702) + text4 + LookupText(34708));
-                    IEnumerator enumerator = arrayList.GetEnumerator();
+                    DataTable fieldValues = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(LookupText(34702) + fields + LookupText(34708));
+                    IEnumerator enumerator = fieldNames.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
-                        string text5 = enumerator.Current.ToString();
-                        dataRow3[text5] = dataTable3.Rows[0][text5].ToString();
+                        string item = enumerator.Current.ToString();
+                        row[item] = fieldValues.Rows[0][item].ToString();
                     }
                 }
-                bool flag15 = !text9.Contains("http") && !string.IsNullOrEmpty(text9);
-                if (flag15)
+                if (!thumb.Contains("http") && !string.IsNullOrEmpty(thumb))
                 {
-                    dataRow3[LookupText(20386)] = this.imgurl + text9;
+                    row[LookupText(20386)] = this.imgurl + thumb;
                 }
-                DateTime dateTime = Common.Utils.StrToDateTime(dataRow3["order_addtime"].ToString());
-                bool flag9 = DateTime.Compare(DateTime.Now, dateTime) > 0;
-                if (flag9)
+                DateTime dateTime = Common.Utils.StrToDateTime(row["order_addtime"].ToString());
+                if (DateTime.Compare(DateTime.Now, dateTime) > 0)
                 {
-                    dataTable.ImportRow(dataRow3);
+                    dataTable.ImportRow(row);
                 }
             }
             dataTable = Common.label.SelectTop(top, dataTable);
@@ -584,71 +560,66 @@ namespace ui
         /// </summary>
         protected DataTable get_content_list(int catid, int top, string strwhere, string orderBySqlkwf)
         {
-            string text = "";
-            string text2 = "";
+            string filter = "";
+            string categoryIds = "";
             if (top == 0)
             {
                 top = 10;
             }
-            text2 = Common.label.GetAllNodes(catid, this.dtcategory).TrimEnd(new char[]
+            categoryIds = Common.label.GetAllNodes(catid, this.dtcategory).TrimEnd(new char[]
             {
                 ','
             });
-            text = "order_category in (" + text2 + ") and order_ishidden=0";
+            filter = "order_category in (" + categoryIds + ") and order_ishidden=0";
             if (string.IsNullOrEmpty(strwhere))
             {
                 strwhere = LookupText(34714);
-                text = text + strwhere;
+                filter = filter + strwhere;
             }
             else
             {
-                text = text + LookupText(34734) + strwhere;
+                filter = filter + LookupText(34734) + strwhere;
             }
-            DataRow[] array = this.dtcontent.Select(text, orderBySqlkwf);
+            DataRow[] rows = this.dtcontent.Select(filter, orderBySqlkwf);
             DataTable dataTable = this.dtcontent.Clone();
-            ArrayList arrayList = new ArrayList();
-            bool flag = this.fieldTable != null;
-            if (flag)
+            ArrayList fieldNames = new ArrayList();
+            if (this.fieldTable != null)
             {
                 for (int i = 0; i < this.fieldTable.Rows.Count; i++)
                 {
-                    string text3 = this.fieldTable.Rows[i][LookupText(20364)].ToString();
-                    arrayList.Add(text3);
-                    if (!dataTable.Columns.Contains(text3))
+                    string fieldName = this.fieldTable.Rows[i][LookupText(20364)].ToString();
+                    fieldNames.Add(fieldName);
+                    if (!dataTable.Columns.Contains(fieldName))
                     {
-                        dataTable.Columns.Add(text3, Type.GetType(LookupText(13036)));
+                        dataTable.Columns.Add(fieldName, Type.GetType(LookupText(13036)));
                     }
-                    if (!dtcontent.Columns.Contains(text3))
+                    if (!dtcontent.Columns.Contains(fieldName))
                     {
-                        dtcontent.Columns.Add(text3, Type.GetType(LookupText(13036)));
+                        dtcontent.Columns.Add(fieldName, Type.GetType(LookupText(13036)));
                     }
                 }
             }
-            DataRow[] array4 = array;
-            for (int i = 0; i < array4.Length; i++)
+            for (int i = 0; i < rows.Length; i++)
             {
-                DataRow row = array4[i];
-                string text5 = row[LookupText(20386)].ToString();
-                string text6 = row[LookupText(32424)].ToString();
-                bool flag7 = !string.IsNullOrEmpty(text6);
-                if (flag7)
+                DataRow row = rows[i];
+                string thumb = row[LookupText(20386)].ToString();
+                string fields = row[LookupText(32424)].ToString();
+                if (!string.IsNullOrEmpty(fields))
                 {
-                    DataTable dataTable2 = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(LookupText(34702) + text6 + LookupText(34708));
-                    IEnumerator enumerator3 = arrayList.GetEnumerator();
-                    while (enumerator3.MoveNext())
+                    DataTable fieldValues = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(LookupText(34702) + fields + LookupText(34708));
+                    IEnumerator enumerator = fieldNames.GetEnumerator();
+                    while (enumerator.MoveNext())
                     {
-                        string text7 = enumerator3.Current.ToString();
-                        row[text7] = dataTable2.Rows[0][text7].ToString();
+                        string item = enumerator.Current.ToString();
+                        row[item] = fieldValues.Rows[0][item].ToString();
                     }
                 }
-                bool flag8 = !text5.Contains("http") && !string.IsNullOrEmpty(text5);
-                if (flag8)
+                if (!thumb.Contains("http") && !string.IsNullOrEmpty(thumb))
                 {
-                    row[LookupText(20386)] = this.imgurl + text5;
+                    row[LookupText(20386)] = this.imgurl + thumb;
                 }
                 DateTime dateTime = Common.Utils.StrToDateTime(row["order_addtime"].ToString());
-                bool flag9 = DateTime.Compare(DateTime.Now, dateTime) > 0;
-                if (flag9)
+                if (DateTime.Compare(DateTime.Now, dateTime) > 0)
                 {
                     dataTable.ImportRow(row);
                 }
@@ -661,52 +632,49 @@ namespace ui
         /// </summary>
         protected DataTable get_article_list(int catid, int page_size, int page_index, string strwhere, string orderby, out string pagelist, string _key, params object[] _params)
         {
-            string text = "";
-            string text2 = "";
-            int num = 0;
+            string filter = "";
+            string categoryIds = "";
+            int totalCount = 0;
             DataTable dataTable = this.dtcontent.Clone();
-            bool flag = catid <= 0;
-            if (flag)
+            if (catid <= 0)
             {
                 pagelist = "";
                 return dataTable;
             }
-            text2 = Common.label.GetAllNodes(catid, this.dtcategory).TrimEnd(new char[]
+            categoryIds = Common.label.GetAllNodes(catid, this.dtcategory).TrimEnd(new char[]
             {
                 ','
             });
-            text = "order_category in (" + text2 + ") and order_ishidden=0";
+            filter = "order_category in (" + categoryIds + ") and order_ishidden=0";
             // Sorted by the caller's orderby. strwhere, _key and _params are not read.
-            DataRow[] array = this.dtcontent.Select(text, orderby);
-            DataTable dataTable2 = this.dtcontent.Clone();
-            for (int i = 0; i < array.Length; i++)
+            DataRow[] rows = this.dtcontent.Select(filter, orderby);
+            DataTable visibleRows = this.dtcontent.Clone();
+            for (int i = 0; i < rows.Length; i++)
             {
-                DataRow row = array[i];
+                DataRow row = rows[i];
                 DateTime dateTime = Common.Utils.StrToDateTime(row["order_addtime"].ToString());
-                bool flag2 = DateTime.Compare(DateTime.Now, dateTime) > 0;
-                if (flag2)
+                if (DateTime.Compare(DateTime.Now, dateTime) > 0)
                 {
-                    dataTable2.ImportRow(row);
+                    visibleRows.ImportRow(row);
                 }
             }
             // The total is counted after the date filter and before paging, so the page list
             // reflects only visible rows.
-            num = dataTable2.Rows.Count;
-            dataTable = this.GetPagedTable(dataTable2, page_index, page_size);
+            totalCount = visibleRows.Rows.Count;
+            dataTable = this.GetPagedTable(visibleRows, page_index, page_size);
             // The image prefix is applied only to rows on the returned page.
             for (int i = 0; i < dataTable.Rows.Count; i++)
             {
-                string text3 = dataTable.Rows[i][LookupText(20386)].ToString();
-                bool flag3 = !text3.Contains("http") && !string.IsNullOrEmpty(text3);
-                if (flag3)
+                string thumb = dataTable.Rows[i][LookupText(20386)].ToString();
+                if (!thumb.Contains("http") && !string.IsNullOrEmpty(thumb))
                 {
-                    dataTable.Rows[i][LookupText(20386)] = this.imgurl + text3;
+                    dataTable.Rows[i][LookupText(20386)] = this.imgurl + thumb;
                 }
             }
-            string text4 = this.citypinyin();
+            string cityPinyin = this.citypinyin();
             // The current city pinyin is passed into the pager links, together with a fixed width
             // of 8.
-            pagelist = Common.Utils.OutPageList(catid, page_size, page_index, num, text4, 8);
+            pagelist = Common.Utils.OutPageList(catid, page_size, page_index, totalCount, cityPinyin, 8);
             return dataTable;
         }
 
@@ -718,36 +686,34 @@ namespace ui
         public DataTable GetPagedTable(DataTable dt, int PageIndex, int PageSize)
         {
             DataTable dataTable;
-            bool flag2 = PageIndex != 0;
-            if (!flag2)
+            if (PageIndex == 0)
                 return dt;
             // Copy followed by Clear keeps the columns and drops the rows, so the values copied by
             // name always find their columns.
             dataTable = dt.Copy();
             dataTable.Clear();
-            int num = (PageIndex - 1) * PageSize;
-            int num2 = PageIndex * PageSize;
-            if (num >= dt.Rows.Count)
+            int start = (PageIndex - 1) * PageSize;
+            int end = PageIndex * PageSize;
+            if (start >= dt.Rows.Count)
             {
                 return dataTable;
             }
             // The last page is cut to the row count.
-            bool flag = num2 > dt.Rows.Count;
-            if (flag)
+            if (end > dt.Rows.Count)
             {
-                num2 = dt.Rows.Count;
+                end = dt.Rows.Count;
             }
-            for (int i = num; i <= num2 - 1; i++)
+            for (int i = start; i <= end - 1; i++)
             {
                 DataRow dataRow = dataTable.NewRow();
-                DataRow dataRow2 = dt.Rows[i];
+                DataRow source = dt.Rows[i];
                 IEnumerator enumerator = dt.Columns.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
                         DataColumn dataColumn = (DataColumn)enumerator.Current;
-                        dataRow[dataColumn.ColumnName] = dataRow2[dataColumn.ColumnName];
+                        dataRow[dataColumn.ColumnName] = source[dataColumn.ColumnName];
                     }
                 }
                 finally
@@ -772,20 +738,19 @@ namespace ui
             {
                 top = 10;
             }
-            DataTable dataTable = (DataTable)syveNex.Core.DataCache.cachetodt("basic_orderlinktype");
-            bool flag = dataTable == null || dataTable.Rows.Count <= 0;
-            if (flag)
+            DataTable dataTable = syveNex.Core.DataCache.cachetodt("basic_orderlinktype");
+            if (dataTable == null || dataTable.Rows.Count <= 0)
             {
                 return dataTable;
             }
-            DataRow[] array = dataTable.Select("order_columnid=" + catid, orderBySql);
-            DataTable dataTable2 = dataTable.Clone();
-            for (int i = 0; i < array.Length; i++)
+            DataRow[] rows = dataTable.Select("order_columnid=" + catid, orderBySql);
+            DataTable result = dataTable.Clone();
+            for (int i = 0; i < rows.Length; i++)
             {
-                dataTable2.ImportRow(array[i]);
+                result.ImportRow(rows[i]);
             }
-            dataTable2 = Common.label.SelectTop(top, dataTable2);
-            return dataTable2;
+            result = Common.label.SelectTop(top, result);
+            return result;
         }
         /// <summary>
         /// 获取广告列表
@@ -800,27 +765,26 @@ namespace ui
                 top = 10;
             }
             // The ad picture gets the same imgurl prefix rule as category pictures.
-            DataTable dataTable = (DataTable)syveNex.Core.DataCache.cachetodt("basic_orderad");
-            DataRow[] array = dataTable.Select("order_columnid=" + catid, orderBySql);
-            DataTable dataTable2 = dataTable.Clone();
-            for (int i = 0; i < array.Length; i++)
+            DataTable dataTable = syveNex.Core.DataCache.cachetodt("basic_orderad");
+            DataRow[] rows = dataTable.Select("order_columnid=" + catid, orderBySql);
+            DataTable result = dataTable.Clone();
+            for (int i = 0; i < rows.Length; i++)
             {
-                DataRow row2 = array[i];
-                string text2 = row2["order_picture"].ToString();
-                bool flag3 = !text2.Contains("http") && !string.IsNullOrEmpty(text2);
-                if (flag3)
+                DataRow row = rows[i];
+                string picture = row["order_picture"].ToString();
+                if (!picture.Contains("http") && !string.IsNullOrEmpty(picture))
                 {
-                    row2["order_picture"] = imgurl + text2;
+                    row["order_picture"] = imgurl + picture;
                 }
-                dataTable2.ImportRow(row2);
+                result.ImportRow(row);
             }
-            dataTable2 = Common.label.SelectTop(top, dataTable2);
-            return dataTable2;
+            result = Common.label.SelectTop(top, result);
+            return result;
         }
         public string linkurl(int city, int catid)
         {
-            string text = Convert.ToString(catid);
-            return this.linkurl(city, text);
+            string categoryId = Convert.ToString(catid);
+            return this.linkurl(city, categoryId);
         }
         /// <summary>
         /// Builds a category URL from its wurl. If the category is not found, wurl is empty and the
@@ -828,46 +792,44 @@ namespace ui
         /// </summary>
         public string linkurl(int city, string catid)
         {
-            string text = "";
-            string text2 = "";
-            int num = 0;
-            string text3 = this.citypinyin();
-            DataRow[] array = dtcategory.Select("order_id=" + catid, orderBySqlkwf);
-            bool flag4 = array.Length == 0;
-            if (!flag4)
+            string url = "";
+            string wurl = "";
+            int parentId = 0;
+            string cityPinyin = this.citypinyin();
+            DataRow[] rows = dtcategory.Select("order_id=" + catid, orderBySqlkwf);
+            if (rows.Length != 0)
             {
-                num = Convert.ToInt32(array[0]["order_parent_id"].ToString());
-                text2 = array[0]["wurl"].ToString();
+                parentId = Convert.ToInt32(rows[0]["order_parent_id"].ToString());
+                wurl = rows[0]["wurl"].ToString();
             }
             // In the special city mode the path takes a fixed suffix, and a further suffix when
             // the request type also matches.
             if (requestCity == LookupText(932))
             {
-                text = "/" + text2 + LookupText(34754);
+                url = "/" + wurl + LookupText(34754);
                 if (requestType == LookupText(970))
                 {
-                    text = text + LookupText(34770);
+                    url = url + LookupText(34770);
                 }
             }
             else
             {
-                text = "/" + text2 + "/";
+                url = "/" + wurl + "/";
             }
             // The city-specific form is used only when city is 1, a city pinyin is present in the
             // URL, and the category's parent is 2. It replaces the mode-specific form entirely.
-            bool flag6 = city == 1 && !string.IsNullOrEmpty(text3) && num == 2;
-            if (flag6)
+            if (city == 1 && !string.IsNullOrEmpty(cityPinyin) && parentId == 2)
             {
-                text = string.Concat(new string[]
+                url = string.Concat(new string[]
                 {
                     "/",
-                    text2,
+                    wurl,
                     "/",
-                    text3,
+                    cityPinyin,
                     LookupText(34782)
                 });
             }
-            return text;
+            return url;
         }
         public string linkurl(int city, int catid, int id)
         {
@@ -880,55 +842,54 @@ namespace ui
         public string linkurl(int city, string catid, string id)
         {
 
-            string text = "";
-            string text2 = "";
-            DataRow[] array = dtcategory.Select("order_id=" + catid, orderBySqlkwf);
-            if (array.Length != 0)
+            string url = "";
+            string wurl = "";
+            DataRow[] rows = dtcategory.Select("order_id=" + catid, orderBySqlkwf);
+            if (rows.Length != 0)
             {
-                text2 = array[0]["wurl"].ToString();
+                wurl = rows[0]["wurl"].ToString();
             }
-            string text3 = this.citypinyin();
+            string cityPinyin = this.citypinyin();
             if (requestCity == LookupText(932))
             {
-                text = string.Concat(new string[]
+                url = string.Concat(new string[]
                 {
                     "/",
-                    text2,
+                    wurl,
                     "/",
                     id,
                     LookupText(34808)
                 });
                 if (requestType == LookupText(970))
                 {
-                    text = text + LookupText(34770);
+                    url = url + LookupText(34770);
                 }
             }
             else
             {
-                text = string.Concat(new string[]
+                url = string.Concat(new string[]
                 {
                     "/",
-                    text2,
+                    wurl,
                     "/",
                     id,
                     ".html"
                 });
             }
-            bool flag5 = city == 1 && !string.IsNullOrEmpty(text3);
-            if (flag5)
+            if (city == 1 && !string.IsNullOrEmpty(cityPinyin))
             {
-                text = string.Concat(new string[]
+                url = string.Concat(new string[]
                 {
                     "/",
-                    text2,
+                    wurl,
                     "/",
-                    text3,
+                    cityPinyin,
                     LookupText(34832),
                     id,
                     ".html"
                 });
             }
-            return text;
+            return url;
         }
         /// <summary>
         /// Builds the city menu. The Chinese names and their pinyin are indexed together, so both
@@ -937,11 +898,11 @@ namespace ui
         public string citylist(int _key)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            string[] array = this.chengshi.Split(new char[]
+            string[] cities = this.chengshi.Split(new char[]
             {
                 ','
             });
-            string[] array2 = ChineseToSpell.ConvertToAllSpell(this.chengshi).ToLower().Split(new char[]
+            string[] cityPinyins = ChineseToSpell.ConvertToAllSpell(this.chengshi).ToLower().Split(new char[]
             {
                 ','
             });
@@ -949,22 +910,22 @@ namespace ui
             // by exact element match.
             if (this.chengshi.Contains(LookupText(34838)))
             {
-                int num2 = Array.IndexOf<string>(array, LookupText(34838));
+                int cityIndex = Array.IndexOf<string>(cities, LookupText(34838));
                 // The name may stand only inside a longer one, which is no entry of its own.
-                if (num2 >= 0)
+                if (cityIndex >= 0)
                 {
-                    array2[num2] = LookupText(34846);
+                    cityPinyins[cityIndex] = LookupText(34846);
                 }
             }
-            for (int num = 0; num <= array.Length - 1; num++)
+            for (int i = 0; i <= cities.Length - 1; i++)
             {
-                stringBuilder.Append(LookupText(34864) + array2[num] + "/\">" + array[num] + "</a></li>");
+                stringBuilder.Append(LookupText(34864) + cityPinyins[i] + "/\">" + cities[i] + "</a></li>");
                 // With _key 1, an extra city-choice item follows each city link.
                 if (_key == 1)
                 {
                     stringBuilder.Append("<li class=\"chengshi\" id=\"city-choice\"></li>");
                 }
-                stringBuilder.Append(LookupText(34966) + array[num]);
+                stringBuilder.Append(LookupText(34966) + cities[i]);
                 stringBuilder.Append(LookupText(34972));
             }
             return stringBuilder.ToString();
@@ -976,21 +937,21 @@ namespace ui
         public string hotword(int _key)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            string[] array = this.hotwords.Split(new char[]
+            string[] words = this.hotwords.Split(new char[]
             {
                 ','
             });
-            for (int i = 0; i <= array.Length - 1; i++)
+            for (int i = 0; i <= words.Length - 1; i++)
             {
                 if (_key == 1)
                 {
-                    stringBuilder.Append("<li><a href=\"/" + array[i] + "/\">" + array[i] + "</a></li>");
+                    stringBuilder.Append("<li><a href=\"/" + words[i] + "/\">" + words[i] + "</a></li>");
                 }
                 else
                 {
-                    stringBuilder.Append(LookupText(35020) + this.siteurl + LookupText(35056) + array[i] + "</a></li>");
+                    stringBuilder.Append(LookupText(35020) + this.siteurl + LookupText(35056) + words[i] + "</a></li>");
                 }
-                stringBuilder.Append(LookupText(34966) + array[i]);
+                stringBuilder.Append(LookupText(34966) + words[i]);
                 stringBuilder.Append(LookupText(34972));
             }
             return stringBuilder.ToString();
@@ -1002,18 +963,16 @@ namespace ui
         public string GetCustomField(string _key)
         {
             string result = "";
-            DataRow[] array = customFieldTable.Select("order_alias='diy_" + _key + "'");
-            bool flag = array == null;
-            if (flag)
+            DataRow[] rows = customFieldTable.Select("order_alias='diy_" + _key + "'");
+            if (rows == null)
             {
                 result = "";
             }
             else
             {
-                bool flag2 = array.Length == 0;
-                if (!flag2)
+                if (rows.Length != 0)
                 {
-                    result = array[0][LookupText(7894)].ToString();
+                    result = rows[0][LookupText(7894)].ToString();
                 }
             }
             return result;
@@ -1043,28 +1002,27 @@ namespace ui
         /// </summary>
         public string jishuzhichi(int _key)
         {
-            string a = LookupText(35392);
-            string text = LookupText(35404);
-            DataTable dataTable = (DataTable)syveNex.Core.DataCache.cachetodt("basic_orderctype");
-            int num = site.order_agenuserid;
+            string linkText = LookupText(35392);
+            string linkUrl = LookupText(35404);
+            DataTable dataTable = syveNex.Core.DataCache.cachetodt("basic_orderctype");
+            int agentId = site.order_agenuserid;
             for (int i = 0; i < dataTable.Rows.Count; i++)
             {
-                bool flag2 = Convert.ToInt32(dataTable.Rows[i]["order_type"]) != num;
-                if (!flag2)
+                if (Convert.ToInt32(dataTable.Rows[i]["order_type"]) == agentId)
                 {
-                    a = dataTable.Rows[i]["order_content"].ToString();
-                    text = dataTable.Rows[i]["wurl"].ToString();
+                    linkText = dataTable.Rows[i]["order_content"].ToString();
+                    linkUrl = dataTable.Rows[i]["wurl"].ToString();
                     break;
                 }
             }
             return string.Concat(new string[]
             {
                 LookupText(35464),
-                text,
+                linkUrl,
                 LookupText(35496),
-                a,
+                linkText,
                 LookupText(35550),
-                a,
+                linkText,
                 LookupText(34972)
             });
         }
@@ -1098,11 +1056,10 @@ namespace ui
         /// </summary>
         public string CustomerService(int _key)
         {
-            string text = this.imgurl;
-            bool flag = this.serviceHost == LookupText(1892);
-            if (flag)
+            string baseUrl = this.imgurl;
+            if (this.serviceHost == LookupText(1892))
             {
-                text = this.serviceUrl.TrimEnd(new char[]
+                baseUrl = this.serviceUrl.TrimEnd(new char[]
                 {
                     '/'
                 });
@@ -1110,7 +1067,7 @@ namespace ui
             return string.Concat(new object[]
             {
                 LookupText(36394),
-                text,
+                baseUrl,
                 LookupText(28702),
                 site.order_id,
                 LookupText(36470),
@@ -1120,7 +1077,7 @@ namespace ui
         }
         public string tongji(int _key)
         {
-            string text = LookupText(36530) + Common.Utils.MD5(site.order_id.ToString()) + LookupText(36504);
+            string code = LookupText(36530) + Common.Utils.MD5(site.order_id.ToString()) + LookupText(36504);
             return "";
         }
         /// <summary>
@@ -1130,21 +1087,21 @@ namespace ui
         public string keysearch(int _key)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            string[] array = this.hotwords.Split(new char[]
+            string[] words = this.hotwords.Split(new char[]
             {
                 ','
             });
-            for (int num = 0; num <= array.Length - 1; num++)
+            for (int i = 0; i <= words.Length - 1; i++)
             {
                 if (_key == 1)
                 {
-                    stringBuilder.Append("<li><a href=\"/" + array[num] + "/\">" + array[num] + "</a></li>");
+                    stringBuilder.Append("<li><a href=\"/" + words[i] + "/\">" + words[i] + "</a></li>");
                 }
                 else
                 {
-                    stringBuilder.Append(LookupText(35020) + this.siteurl + LookupText(36698) + array[num] + "</a></li>");
+                    stringBuilder.Append(LookupText(35020) + this.siteurl + LookupText(36698) + words[i] + "</a></li>");
                 }
-                stringBuilder.Append(LookupText(34966) + array[num]);
+                stringBuilder.Append(LookupText(34966) + words[i]);
                 stringBuilder.Append(LookupText(34972));
             }
             return stringBuilder.ToString();
@@ -1155,68 +1112,66 @@ namespace ui
         /// </summary>
         public string citypinyin()
         {
-            string text = "";
-            string text2 = this.Request.RawUrl.ToString().ToLower();
-            string[] array = this.chengshi.Split(new char[]
+            string pinyin = "";
+            string rawUrl = this.Request.RawUrl.ToString().ToLower();
+            string[] cities = this.chengshi.Split(new char[]
             {
                 ','
             });
-            string[] array2 = ChineseToSpell.ConvertToAllSpell(this.chengshi).ToLower().Split(new char[]
+            string[] cityPinyins = ChineseToSpell.ConvertToAllSpell(this.chengshi).ToLower().Split(new char[]
             {
                 ','
             });
             if (this.chengshi.Contains(LookupText(34838)))
             {
-                int num2 = Array.IndexOf<string>(array, LookupText(34838));
+                int cityIndex = Array.IndexOf<string>(cities, LookupText(34838));
                 // The name may stand only inside a longer one, which is no entry of its own.
-                if (num2 >= 0)
+                if (cityIndex >= 0)
                 {
-                    array2[num2] = LookupText(34846);
+                    cityPinyins[cityIndex] = LookupText(34846);
                 }
             }
-            for (int num = 0; num <= array2.Length - 1; num++)
+            for (int i = 0; i <= cityPinyins.Length - 1; i++)
             {
-                bool flag3 = text2.Contains(array2[num]);
-                if (flag3)
+                if (rawUrl.Contains(cityPinyins[i]))
                 {
-                    text = array2[num];
+                    pinyin = cityPinyins[i];
                 }
             }
-            return text;
+            return pinyin;
         }
         /// <summary>
         /// Same matching as citypinyin, but returns the Chinese name at the matched index.
         /// </summary>
         public string cityhanziname()
         {
-            string cityname = "";
-            string text = this.Request.RawUrl.ToString().ToLower();
-            string[] array = this.chengshi.Split(new char[]
+            string name = "";
+            string rawUrl = this.Request.RawUrl.ToString().ToLower();
+            string[] cities = this.chengshi.Split(new char[]
             {
                 ','
             });
-            string[] array2 = ChineseToSpell.ConvertToAllSpell(this.chengshi).ToLower().Split(new char[]
+            string[] cityPinyins = ChineseToSpell.ConvertToAllSpell(this.chengshi).ToLower().Split(new char[]
             {
                 ','
             });
             if (this.chengshi.Contains(LookupText(34838)))
             {
-                int num2 = Array.IndexOf<string>(array, LookupText(34838));
+                int cityIndex = Array.IndexOf<string>(cities, LookupText(34838));
                 // The name may stand only inside a longer one, which is no entry of its own.
-                if (num2 >= 0)
+                if (cityIndex >= 0)
                 {
-                    array2[num2] = LookupText(34846);
+                    cityPinyins[cityIndex] = LookupText(34846);
                 }
             }
-            for (int num = 0; num <= array2.Length - 1; num++)
+            for (int i = 0; i <= cityPinyins.Length - 1; i++)
             {
-                bool flag3 = text.Contains(array2[num]);
-                if (flag3)
+                if (rawUrl.Contains(cityPinyins[i]))
                 {
-                    cityname = array[num];
+                    name = cities[i];
                 }
             }
-            return cityname;
+            return name;
         }
         /// <summary>
         /// Same as cityhanziname, but reads HttpContext.Current. The base constructor calls it, so
@@ -1224,34 +1179,33 @@ namespace ui
         /// </summary>
         public string cityhanzinamek()
         {
-            string text = "";
-            string text2 = HttpContext.Current.Request.RawUrl.ToString().ToLower();
-            string[] array = this.chengshi.Split(new char[]
+            string name = "";
+            string rawUrl = HttpContext.Current.Request.RawUrl.ToString().ToLower();
+            string[] cities = this.chengshi.Split(new char[]
             {
                 ','
             });
-            string[] array2 = ChineseToSpell.ConvertToAllSpell(this.chengshi).ToLower().Split(new char[]
+            string[] cityPinyins = ChineseToSpell.ConvertToAllSpell(this.chengshi).ToLower().Split(new char[]
             {
                 ','
             });
             if (this.chengshi.Contains(LookupText(34838)))
             {
-                int num2 = Array.IndexOf<string>(array, LookupText(34838));
+                int cityIndex = Array.IndexOf<string>(cities, LookupText(34838));
                 // The name may stand only inside a longer one, which is no entry of its own.
-                if (num2 >= 0)
+                if (cityIndex >= 0)
                 {
-                    array2[num2] = LookupText(34846);
+                    cityPinyins[cityIndex] = LookupText(34846);
                 }
             }
-            for (int num = 0; num <= array2.Length - 1; num++)
+            for (int i = 0; i <= cityPinyins.Length - 1; i++)
             {
-                bool flag3 = text2.Contains(array2[num]);
-                if (flag3)
+                if (rawUrl.Contains(cityPinyins[i]))
                 {
-                    text = array[num];
+                    name = cities[i];
                 }
             }
-            return text;
+            return name;
         }
         /// <summary>
         /// The first character of a request value is turned into an offset from a fixed base
@@ -1261,13 +1215,13 @@ namespace ui
         public string CityInitial()
         {
             string result = "";
-            string text = Common.KRequest.GetString(LookupText(36722));
-            if (string.IsNullOrEmpty(text))
+            string initial = Common.KRequest.GetString(LookupText(36722));
+            if (string.IsNullOrEmpty(initial))
             {
                 return result;
             }
-            int num = char.ConvertToUtf32(LookupText(920), 0);
-            int num2 = char.ConvertToUtf32(text, 0) - num;
+            int baseChar = char.ConvertToUtf32(LookupText(920), 0);
+            int offset = char.ConvertToUtf32(initial, 0) - baseChar;
             // Without the separator text, exterwrods is returned whole for any offset.
             if (!exterwrods.Contains(LookupText(2472)))
             {
@@ -1275,13 +1229,13 @@ namespace ui
             }
             else
             {
-                string[] array = exterwrods.Split(new char[]
+                string[] words = exterwrods.Split(new char[]
                 {
                     ','
                 });
-                if (num2 >= 0 && num2 < array.Length)
+                if (offset >= 0 && offset < words.Length)
                 {
-                    result = array[num2];
+                    result = words[offset];
                 }
             }
             return result;
