@@ -269,13 +269,13 @@ namespace ui.page
             // The names and their spelled forms are parallel arrays. This relies on
             // ConvertToAllSpell keeping the commas, so index i refers to the same city in both.
             string[] chengshiarray = chengshi.Split(',');
-            string[] chengshiarray1 = ChineseToSpell.ConvertToAllSpell(chengshi).ToLower().Split(',');
+            string[] cityPinyins = ChineseToSpell.ConvertToAllSpell(chengshi).ToLower().Split(',');
 
             // This city's spelled form is replaced by a fixed value instead of the converted one.
             if (chengshi.Contains(LookupText2(34838)))
             {
                 int index = Array.IndexOf(chengshiarray, LookupText2(34838));
-                chengshiarray1[index] = LookupText2(34846);
+                cityPinyins[index] = LookupText2(34846);
             }
 
             title = Utils.NoHTML(title);
@@ -297,7 +297,7 @@ namespace ui.page
                 {
                     continue;
                 }
-                cat.Append(LookupText2(37726) + chengshiarray1[i] + LookupText2(34832) + articleId + LookupText2(37748));
+                cat.Append(LookupText2(37726) + cityPinyins[i] + LookupText2(34832) + articleId + LookupText2(37748));
                 // _key of 1 adds extra text inside the opening tag; any other value omits it.
                 if (_key == 1)
                 {
@@ -323,17 +323,17 @@ namespace ui.page
             int articleId = model.id;
             StringBuilder cat = new StringBuilder();
             string[] chengshiarray = chengshi.Split(',');
-            string[] chengshiarray1 = ChineseToSpell.ConvertToAllSpell(chengshi).ToLower().Split(',');
+            string[] cityPinyins = ChineseToSpell.ConvertToAllSpell(chengshi).ToLower().Split(',');
 
             if (chengshi.Contains(LookupText2(34838)))
             {
                 int cityIndex = Array.IndexOf(chengshiarray, LookupText2(34838));
-                chengshiarray1[cityIndex] = LookupText2(34846);
+                cityPinyins[cityIndex] = LookupText2(34846);
             }
 
             // This is -1 when the current city's spelling is not in the list. In that case the
             // links carry no city path and the text carries no city name.
-            int index = Array.IndexOf(chengshiarray1, cityPinyin);
+            int index = Array.IndexOf(cityPinyins, cityPinyin);
             string restTitle = title;
             for (int i = 0; i <= chengshiarray.Length - 1; i++)
             {
@@ -443,16 +443,16 @@ namespace ui.page
             // prepended, so the path reads from the top category down.
             while (parentId != LookupText2(1892))
             {
-                DataRow[] dr1 = dtcategory.Select(LookupText2(36890) + parentId + LookupText2(1878));
-                if (dr1 == null || dr1.Length == 0)
+                DataRow[] parentRows = dtcategory.Select(LookupText2(36890) + parentId + LookupText2(1878));
+                if (parentRows == null || parentRows.Length == 0)
                 {
                     break;
                 }
-                DataRow parent = dr1[0];
+                DataRow parent = parentRows[0];
                 string parentName = parent[LookupText2(8352)].ToString();
                 string parentUrl = LookupText2(1128) + parent[LookupText2(1932)].ToString() + LookupText2(1128);
                 path = string.Format(LookupText2(37886), parentUrl, parentName, cityPath) + path;
-                parentId = dr1[0][LookupText2(8404)].ToString();
+                parentId = parentRows[0][LookupText2(8404)].ToString();
             }
 
             // Removes 4 characters at the last occurrence of the separator text in the ancestor
