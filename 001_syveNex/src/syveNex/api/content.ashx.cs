@@ -310,12 +310,12 @@ namespace syveNex.api
                 extraTable.Rows[0][fieldName] = fieldValue;
             }
             string extraJson = JsonHelper.DataTableToJSON(extraTable).TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
-            string text1 = KRequest.GetFormString(LookupResource(2878)).Trim();
-            string text2 = KRequest.GetFormString(LookupResource(20386)).Trim();
+            string title = KRequest.GetFormString(LookupResource(2878)).Trim();
+            string thumb = KRequest.GetFormString(LookupResource(20386)).Trim();
             string text3 = KRequest.GetFormString(LookupResource(20400)).Trim();
             string text4 = KRequest.GetFormString(LookupResource(13150)).Trim();
-            string text5 = KRequest.GetFormString(LookupResource(13170)).Trim();
-            text5 = Utils.strvalue(text5, 100);
+            string description = KRequest.GetFormString(LookupResource(13170)).Trim();
+            description = Utils.strvalue(description, 100);
             int listOrder = KRequest.GetFormInt(LookupResource(2922));
             string text6 = KRequest.GetFormString(LookupResource(20420));
             int flag1 = KRequest.GetFormInt(LookupResource(8436));
@@ -377,11 +377,11 @@ namespace syveNex.api
             };
             parameters[0].Value = catid;
             parameters[1].Value = modelId;
-            parameters[2].Value = text1;
-            parameters[3].Value = text2;
+            parameters[2].Value = title;
+            parameters[3].Value = thumb;
             parameters[4].Value = text3;
             parameters[5].Value = text4;
-            parameters[6].Value = text5;
+            parameters[6].Value = description;
             parameters[7].Value = listOrder;
             parameters[8].Value = text6;
             parameters[9].Value = flag1;
@@ -444,12 +444,12 @@ namespace syveNex.api
                 extraTable.Rows[0][fieldName] = fieldValue;
             }
             string extraJson = JsonHelper.DataTableToJSON(extraTable).TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
-            string text1 = KRequest.GetFormString(LookupResource(2878)).Trim();
-            string text2 = KRequest.GetFormString(LookupResource(20386)).Trim();
+            string title = KRequest.GetFormString(LookupResource(2878)).Trim();
+            string thumb = KRequest.GetFormString(LookupResource(20386)).Trim();
             string text3 = KRequest.GetFormString(LookupResource(20400)).Trim();
             string text4 = KRequest.GetFormString(LookupResource(13150)).Trim();
-            string text5 = KRequest.GetFormString(LookupResource(13170)).Trim();
-            text5 = Utils.strvalue(text5, 100);
+            string description = KRequest.GetFormString(LookupResource(13170)).Trim();
+            description = Utils.strvalue(description, 100);
             int listOrder = KRequest.GetFormInt(LookupResource(2922));
             string text6 = KRequest.GetFormString(LookupResource(20420));
             int flag1 = KRequest.GetFormInt(LookupResource(8436));
@@ -532,11 +532,11 @@ namespace syveNex.api
                 new OleDbParameter(LookupResource(3294), OleDbType.Integer, 4)
             };
             parameters[0].Value = modelId;
-            parameters[1].Value = text1;
-            parameters[2].Value = text2;
+            parameters[1].Value = title;
+            parameters[2].Value = thumb;
             parameters[3].Value = text3;
             parameters[4].Value = text4;
-            parameters[5].Value = text5;
+            parameters[5].Value = description;
             parameters[6].Value = listOrder;
             parameters[7].Value = text6;
             parameters[8].Value = flag1;
