@@ -20,7 +20,7 @@ namespace syveNex.api
 
         public string json1 = null;
         private StringBuilder builder = new StringBuilder();
-        private int count_num = 0;
+        private int status = 0;
         private string message = ResolveString(4274);
         public string order_company;
         public string userName;
@@ -84,14 +84,14 @@ namespace syveNex.api
                 }
 
                 json1 = JsonHelper.DataTableToJSON(dt);
-                count_num = 1;
+                status = 1;
             }
             else
             {
                 message = ResolveString(13106);
             }
 
-            builder.Append(ResolveString(2452) + count_num + ResolveString(2472));
+            builder.Append(ResolveString(2452) + status + ResolveString(2472));
             builder.Append(ResolveString(2478) + json1 + ResolveString(2472));
             builder.Append(ResolveString(2496) + message + ResolveString(2514));
             context.Response.Write(builder.ToString());
@@ -103,8 +103,8 @@ namespace syveNex.api
 
             string other_projectname = "";
 
-            string[] NonexistentProject = projectname.Trim(',').Split(',');
-            for (int i = 0; i < NonexistentProject.Length; i++)
+            string[] projectNames = projectname.Trim(',').Split(',');
+            for (int i = 0; i < projectNames.Length; i++)
             {
                 other_projectname += KRequest.GetFormString(ResolveString(13094) + i).Trim(',') + ResolveString(13962);
             }
@@ -116,7 +116,7 @@ namespace syveNex.api
                 strSql.Append(ResolveString(part));
             }
 
-            OleDbParameter[] parms1 = {
+            OleDbParameter[] parameters = {
                                 new OleDbParameter(ResolveString(16422),OleDbType.VarChar,250),
                                   new OleDbParameter(ResolveString(16446),OleDbType.VarChar,250),
                                   new OleDbParameter(ResolveString(16464),OleDbType.VarChar,50),
@@ -173,64 +173,64 @@ namespace syveNex.api
                                   new OleDbParameter(ResolveString(3208),OleDbType.VarChar,250),
                                   new OleDbParameter(ResolveString(17630),OleDbType.VarChar,250),
                                   new OleDbParameter(ResolveString(17652),OleDbType.VarChar,250)};
-            parms1[0].Value = FormText(5986);
-            parms1[1].Value = FormText(5958);
-            parms1[2].Value = FormText(6120);
-            parms1[3].Value = FormText(6162);
-            parms1[4].Value = FormText(6190);
-            parms1[5].Value = FormText(6218);
-            parms1[6].Value = FormText(6068);
-            parms1[7].Value = FormText(6248);
-            parms1[8].Value = FormText(6280);
-            parms1[9].Value = FormText(6308);
-            parms1[10].Value = FormText(6346);
-            parms1[11].Value = FormText(6396);
-            parms1[12].Value = FormText(13114);
-            parms1[13].Value = FormText(6434);
-            parms1[14].Value = FormText(13130);
-            parms1[15].Value = FormText(6468);
-            parms1[16].Value = FormText(13170);
-            parms1[17].Value = other_projectname;
-            parms1[18].Value = FormText(13216);
-            parms1[19].Value = FormInt(13258, 0);
-            parms1[20].Value = FormText(13282);
-            parms1[21].Value = FormText(13308);
-            parms1[22].Value = FormText(13328);
-            parms1[23].Value = FormInt(8478, 2);
-            parms1[24].Value = FormText(6552);
-            parms1[25].Value = FormText(13346);
-            parms1[26].Value = FormText(13368);
-            parms1[27].Value = FormInt(13392, 1);
-            parms1[28].Value = FormText(13410);
-            parms1[29].Value = FormInt(13432, 350);
-            parms1[30].Value = FormInt(13448, 280);
-            parms1[31].Value = FormInt(13466, 100);
-            parms1[32].Value = FormInt(13484, 100);
-            parms1[33].Value = FormInt(13504, 9);
-            parms1[34].Value = FormInt(13530, 9);
-            parms1[35].Value = FormInt(13560, 9);
-            parms1[36].Value = FormText(13582);
-            parms1[37].Value = FormText(13606);
-            parms1[38].Value = FormText(13626);
-            parms1[39].Value = FormText(13196);
-            parms1[40].Value = FormInt(13654, 0);
-            parms1[41].Value = FormText(13678);
-            parms1[42].Value = FormText(13712);
-            parms1[43].Value = FormText(13754);
-            parms1[44].Value = FormText(13776);
-            parms1[45].Value = FormText(13804);
-            parms1[46].Value = FormText(13822);
-            parms1[47].Value = FormText(13846);
-            parms1[48].Value = FormText(13240);
-            parms1[49].Value = FormText(13868);
-            parms1[50].Value = FormText(13888);
-            parms1[51].Value = FormText(6522);
-            parms1[52].Value = FormText(13914);
-            parms1[53].Value = FormText(2878);
-            parms1[54].Value = projectname;
-            parms1[55].Value = FormText(6022);
+            parameters[0].Value = FormText(5986);
+            parameters[1].Value = FormText(5958);
+            parameters[2].Value = FormText(6120);
+            parameters[3].Value = FormText(6162);
+            parameters[4].Value = FormText(6190);
+            parameters[5].Value = FormText(6218);
+            parameters[6].Value = FormText(6068);
+            parameters[7].Value = FormText(6248);
+            parameters[8].Value = FormText(6280);
+            parameters[9].Value = FormText(6308);
+            parameters[10].Value = FormText(6346);
+            parameters[11].Value = FormText(6396);
+            parameters[12].Value = FormText(13114);
+            parameters[13].Value = FormText(6434);
+            parameters[14].Value = FormText(13130);
+            parameters[15].Value = FormText(6468);
+            parameters[16].Value = FormText(13170);
+            parameters[17].Value = other_projectname;
+            parameters[18].Value = FormText(13216);
+            parameters[19].Value = FormInt(13258, 0);
+            parameters[20].Value = FormText(13282);
+            parameters[21].Value = FormText(13308);
+            parameters[22].Value = FormText(13328);
+            parameters[23].Value = FormInt(8478, 2);
+            parameters[24].Value = FormText(6552);
+            parameters[25].Value = FormText(13346);
+            parameters[26].Value = FormText(13368);
+            parameters[27].Value = FormInt(13392, 1);
+            parameters[28].Value = FormText(13410);
+            parameters[29].Value = FormInt(13432, 350);
+            parameters[30].Value = FormInt(13448, 280);
+            parameters[31].Value = FormInt(13466, 100);
+            parameters[32].Value = FormInt(13484, 100);
+            parameters[33].Value = FormInt(13504, 9);
+            parameters[34].Value = FormInt(13530, 9);
+            parameters[35].Value = FormInt(13560, 9);
+            parameters[36].Value = FormText(13582);
+            parameters[37].Value = FormText(13606);
+            parameters[38].Value = FormText(13626);
+            parameters[39].Value = FormText(13196);
+            parameters[40].Value = FormInt(13654, 0);
+            parameters[41].Value = FormText(13678);
+            parameters[42].Value = FormText(13712);
+            parameters[43].Value = FormText(13754);
+            parameters[44].Value = FormText(13776);
+            parameters[45].Value = FormText(13804);
+            parameters[46].Value = FormText(13822);
+            parameters[47].Value = FormText(13846);
+            parameters[48].Value = FormText(13240);
+            parameters[49].Value = FormText(13868);
+            parameters[50].Value = FormText(13888);
+            parameters[51].Value = FormText(6522);
+            parameters[52].Value = FormText(13914);
+            parameters[53].Value = FormText(2878);
+            parameters[54].Value = projectname;
+            parameters[55].Value = FormText(6022);
 
-            if (DbHelperSQL.ExecuteSql(strSql.ToString(), parms1) > 0)
+            if (DbHelperSQL.ExecuteSql(strSql.ToString(), parameters) > 0)
             {
                 context.Response.Write(ResolveString(17678));
             }
