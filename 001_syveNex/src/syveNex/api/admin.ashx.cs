@@ -18,9 +18,9 @@ namespace syveNex.api
     {
         public int order_id = 0;
         public string json1;
-        StringBuilder strSql = new StringBuilder();
-        int kid = 1;
-        string eid = LookupString(4274);
+        StringBuilder responseBuilder = new StringBuilder();
+        int status = 1;
+        string message = LookupString(4274);
         public string order_company;
         public string userName;
 
@@ -87,28 +87,28 @@ namespace syveNex.api
             if (count > 0)
             {
                 json1 = Convert.ToString(count);
-                eid = LookupString(3572);
+                message = LookupString(3572);
             }
             else
             {
-                kid = 0;
-                eid = LookupString(3586);
+                status = 0;
+                message = LookupString(3586);
             }
-            strSql.Append(string.Concat(LookupString(2452), kid, LookupString(2472)));
-            strSql.Append(LookupString(2478) + json1 + LookupString(2472));
-            strSql.Append(LookupString(2496) + eid + LookupString(2514));
-            context.Response.Write(strSql);
+            responseBuilder.Append(string.Concat(LookupString(2452), status, LookupString(2472)));
+            responseBuilder.Append(LookupString(2478) + json1 + LookupString(2472));
+            responseBuilder.Append(LookupString(2496) + message + LookupString(2514));
+            context.Response.Write(responseBuilder);
         }
 
         private void GetList(HttpContext context)
         {
             DataTable dt = DbHelperSQL.Query(LookupString(4658)).Tables[0];
             json1 = JsonHelper.DataTableToJSON(dt);
-            kid = 1;
-            strSql.Append(string.Concat(LookupString(2452), kid, LookupString(2472)));
-            strSql.Append(LookupString(2478) + json1 + LookupString(2472));
-            strSql.Append(LookupString(2496) + eid + LookupString(2514));
-            context.Response.Write(strSql);
+            status = 1;
+            responseBuilder.Append(string.Concat(LookupString(2452), status, LookupString(2472)));
+            responseBuilder.Append(LookupString(2478) + json1 + LookupString(2472));
+            responseBuilder.Append(LookupString(2496) + message + LookupString(2514));
+            context.Response.Write(responseBuilder);
         }
 
         private void GetMenuTree(HttpContext context)
@@ -136,11 +136,11 @@ namespace syveNex.api
             }
 
             string data = serializer.Serialize(menus);
-            kid = 1;
-            strSql.Append(string.Concat(LookupString(2452), kid, LookupString(2472)));
-            strSql.Append(LookupString(2478) + data + LookupString(2472));
-            strSql.Append(LookupString(2496) + eid + LookupString(2514));
-            context.Response.Write(strSql);
+            status = 1;
+            responseBuilder.Append(string.Concat(LookupString(2452), status, LookupString(2472)));
+            responseBuilder.Append(LookupString(2478) + data + LookupString(2472));
+            responseBuilder.Append(LookupString(2496) + message + LookupString(2514));
+            context.Response.Write(responseBuilder);
         }
 
         private void GetItem(HttpContext context)
@@ -191,10 +191,10 @@ namespace syveNex.api
             }
             data = data.TrimStart('[').TrimEnd(']');
 
-            strSql.Append(string.Concat(LookupString(2452), kid, LookupString(2472)));
-            strSql.Append(LookupString(2478) + data + LookupString(2472));
-            strSql.Append(LookupString(2496) + eid + LookupString(2514));
-            context.Response.Write(strSql);
+            responseBuilder.Append(string.Concat(LookupString(2452), status, LookupString(2472)));
+            responseBuilder.Append(LookupString(2478) + data + LookupString(2472));
+            responseBuilder.Append(LookupString(2496) + message + LookupString(2514));
+            context.Response.Write(responseBuilder);
         }
 
         private void UpdateItem(HttpContext context)
@@ -241,17 +241,17 @@ namespace syveNex.api
             if (count > 0)
             {
                 json1 = Convert.ToString(count);
-                eid = LookupString(3304);
+                message = LookupString(3304);
             }
             else
             {
-                kid = 0;
-                eid = LookupString(3318);
+                status = 0;
+                message = LookupString(3318);
             }
-            strSql.Append(string.Concat(LookupString(2452), kid, LookupString(2472)));
-            strSql.Append(LookupString(2478) + json1 + LookupString(2472));
-            strSql.Append(LookupString(2496) + eid + LookupString(2514));
-            context.Response.Write(strSql);
+            responseBuilder.Append(string.Concat(LookupString(2452), status, LookupString(2472)));
+            responseBuilder.Append(LookupString(2478) + json1 + LookupString(2472));
+            responseBuilder.Append(LookupString(2496) + message + LookupString(2514));
+            context.Response.Write(responseBuilder);
         }
 
         private void DeleteItem(HttpContext context)
@@ -268,17 +268,17 @@ namespace syveNex.api
             if (DbHelperSQL.ExecuteSql(sql.ToString(), parameters) > 0)
             {
                 json1 = Convert.ToString(id);
-                eid = LookupString(4030);
+                message = LookupString(4030);
             }
             else
             {
-                eid = LookupString(4044);
-                kid = 0;
+                message = LookupString(4044);
+                status = 0;
             }
-            strSql.Append(string.Concat(LookupString(2452), kid, LookupString(2472)));
-            strSql.Append(string.Concat(LookupString(4058), id, LookupString(4078)));
-            strSql.Append(LookupString(2496) + eid + LookupString(2514));
-            context.Response.Write(strSql);
+            responseBuilder.Append(string.Concat(LookupString(2452), status, LookupString(2472)));
+            responseBuilder.Append(string.Concat(LookupString(4058), id, LookupString(4078)));
+            responseBuilder.Append(LookupString(2496) + message + LookupString(2514));
+            context.Response.Write(responseBuilder);
         }
 
         public bool IsReusable
