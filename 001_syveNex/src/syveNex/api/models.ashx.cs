@@ -25,36 +25,36 @@ namespace syveNex.api
 
         public void ProcessRequest(HttpContext context)
         {
-            string str = Common.KRequest.GetString(GetResourceString(2012));
-            if (str == GetResourceString(2068))
+            string action = Common.KRequest.GetString(GetResourceString(2012));
+            if (action == GetResourceString(2068))
             {
                 this.GetList(context);
             }
-            else if (str == GetResourceString(2126))
+            else if (action == GetResourceString(2126))
             {
                 this.Save(context);
             }
-            else if (str == GetResourceString(25818))
+            else if (action == GetResourceString(25818))
             {
                 this.GetFilteredList(context);
             }
-            else if (str == GetResourceString(18278))
+            else if (action == GetResourceString(18278))
             {
                 this.GetItem(context);
             }
-            else if (str == GetResourceString(25840))
+            else if (action == GetResourceString(25840))
             {
                 this.UpdateById(context);
             }
-            else if (str == GetResourceString(2196))
+            else if (action == GetResourceString(2196))
             {
                 this.DeleteById(context);
             }
-            else if (str == GetResourceString(12908))
+            else if (action == GetResourceString(12908))
             {
                 this.GetDetail(context);
             }
-            else if (str == GetResourceString(25798))
+            else if (action == GetResourceString(25798))
             {
                 this.SaveExtended(context);
             }
@@ -73,7 +73,7 @@ namespace syveNex.api
             {
                 return;
             }
-            string fieldA = Common.KRequest.GetFormString(GetResourceString(12860)).Trim();
+            string modelName = Common.KRequest.GetFormString(GetResourceString(12860)).Trim();
             string fieldB = Common.KRequest.GetFormString(GetResourceString(1840)).Trim();
             string fieldC = Common.KRequest.GetFormString(GetResourceString(1912)).Trim();
             int id = Common.Utils.StrToInt(Common.KRequest.GetString(GetResourceString(1884)).Trim(), 0);
@@ -93,7 +93,7 @@ namespace syveNex.api
                     new OleDbParameter(GetResourceString(26244), OleDbType.Integer, 4),
                     new OleDbParameter(GetResourceString(3294), OleDbType.Integer, 4)
                 };
-                commandParameters[0].Value = fieldA;
+                commandParameters[0].Value = modelName;
                 commandParameters[1].Value = fieldB;
                 commandParameters[2].Value = fieldC;
                 commandParameters[3].Value = this.order_id;
@@ -123,7 +123,7 @@ namespace syveNex.api
                     new OleDbParameter(GetResourceString(9760), OleDbType.VarChar, 150),
                     new OleDbParameter(GetResourceString(26478), OleDbType.Integer, 4)
                 };
-                commandParameters[0].Value = fieldA;
+                commandParameters[0].Value = modelName;
                 commandParameters[1].Value = fieldB;
                 commandParameters[2].Value = fieldC;
                 commandParameters[3].Value = Convert.ToInt32(Common.Utils.Number(5));
@@ -175,10 +175,10 @@ namespace syveNex.api
                 return;
             }
             string fieldA = Common.KRequest.GetFormString(GetResourceString(26672)).Trim();
-            string fieldB = Common.KRequest.GetFormString(GetResourceString(12860)).Trim();
+            string modelName = Common.KRequest.GetFormString(GetResourceString(12860)).Trim();
             string fieldC = Common.KRequest.GetFormString(GetResourceString(26692)).Trim();
-            string fieldD = Common.KRequest.GetFormString(GetResourceString(26716)).Trim();
-            string fieldE = Common.KRequest.GetFormString(GetResourceString(20364)).Trim();
+            string fieldLabel = Common.KRequest.GetFormString(GetResourceString(26716)).Trim();
+            string fieldName = Common.KRequest.GetFormString(GetResourceString(20364)).Trim();
             string fieldF = Common.KRequest.GetFormString(GetResourceString(26740)).Trim();
             int id = Common.Utils.StrToInt(Common.KRequest.GetString(GetResourceString(1884)).Trim(), 0);
             StringBuilder builder = new StringBuilder();
@@ -194,7 +194,7 @@ namespace syveNex.api
                     new OleDbParameter(GetResourceString(26942), OleDbType.VarChar, 50),
                     new OleDbParameter(GetResourceString(3294), OleDbType.Integer, 4)
                 };
-                commandParameters[0].Value = fieldD;
+                commandParameters[0].Value = fieldLabel;
                 commandParameters[1].Value = fieldF;
                 commandParameters[2].Value = id;
                 int rows = DBUtility.DbHelperSQL.ExecuteSql(builder.ToString(), commandParameters);
@@ -225,10 +225,10 @@ namespace syveNex.api
                     new OleDbParameter(GetResourceString(26942), OleDbType.VarChar, 50)
                 };
                 commandParameters[0].Value = fieldA;
-                commandParameters[1].Value = fieldB;
+                commandParameters[1].Value = modelName;
                 commandParameters[2].Value = fieldC;
-                commandParameters[3].Value = fieldD;
-                commandParameters[4].Value = fieldE;
+                commandParameters[3].Value = fieldLabel;
+                commandParameters[4].Value = fieldName;
                 commandParameters[5].Value = fieldF;
                 object result = DBUtility.DbHelperSQL.GetSingle(builder.ToString(), commandParameters);
                 if (result == null)
