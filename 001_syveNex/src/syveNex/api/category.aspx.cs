@@ -22,7 +22,7 @@ namespace syveNex.api
         public int order_id;
         public string json1;
         private StringBuilder sb = new StringBuilder();
-        private int IsAdd = 0;
+        private int done = 0;
         private string msg = "操作成功";
         public string order_company;
         public string userName;
@@ -68,7 +68,7 @@ namespace syveNex.api
         /// </summary>
         private void back(HttpContext context, string data)
         {
-            sb.Append("{\"done\":" + IsAdd + ",");
+            sb.Append("{\"done\":" + done + ",");
             sb.Append("\"data\":" + data + ",");
             sb.Append("\"msg\":\"" + msg + "\"}");
             context.Response.Write(sb.ToString());
@@ -108,13 +108,13 @@ namespace syveNex.api
             {
                 category.kcategory _category = withLink ? ReadLinkCategory(row) : ReadCategory(row);
                 _category.list = new List<category.kcategory>();
-                foreach (DataRow row2 in dt.Select("parentid=" + row["catid"]))
+                foreach (DataRow childRow in dt.Select("parentid=" + row["catid"]))
                 {
-                    category.kcategory _child = withLink ? ReadLinkCategory(row2) : ReadCategory(row2);
+                    category.kcategory _child = withLink ? ReadLinkCategory(childRow) : ReadCategory(childRow);
                     _child.list = new List<category.kcategory>();
-                    foreach (DataRow row3 in dt.Select("parentid=" + row2["catid"]))
+                    foreach (DataRow grandChildRow in dt.Select("parentid=" + childRow["catid"]))
                     {
-                        _child.list.Add(withLink ? ReadLinkCategory(row3) : ReadCategory(row3));
+                        _child.list.Add(withLink ? ReadLinkCategory(grandChildRow) : ReadCategory(grandChildRow));
                     }
                     _category.list.Add(_child);
                 }
@@ -151,10 +151,10 @@ namespace syveNex.api
                     dt.Rows[i]["url"] = "/" + url + "/";
                 }
             }
-            var jsonString = new System.Web.Script.Serialization.JavaScriptSerializer();
+            var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             List<category.kcategory> list = BuildTree(dt, true);
-            IsAdd = 1;
-            string data = jsonString.Serialize(list);
+            done = 1;
+            string data = serializer.Serialize(list);
             back(context, data);
         }
 
@@ -172,12 +172,12 @@ namespace syveNex.api
             }
             json1 = Common.JsonHelper.DataTableToJSON(one);
             json1 = json1.TrimStart(new char[] { '[' }).TrimEnd(new char[] { ']' });
-            var jsonString = new System.Web.Script.Serialization.JavaScriptSerializer();
+            var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             List<category.kcategory> list = BuildTree(dt, false);
-            string tree = jsonString.Serialize(list);
+            string tree = serializer.Serialize(list);
             json1 = json1.Insert(json1.IndexOf("\"catname\""), "\"model\":" + models + ",");
             json1 = json1.Insert(json1.IndexOf("\"catid\""), "\"category\":" + tree + ",");
-            IsAdd = 1;
+            done = 1;
             back(context, json1);
         }
 
@@ -186,12 +186,12 @@ namespace syveNex.api
             DataTable dt = DbHelperSQL.Query("select * from v_category order by parentid,listorder desc").Tables[0];
             string models = Common.JsonHelper.DataTableToJSON(DbHelperSQL.Query("select * from jalvator_model").Tables[0]);
             json1 = BlankCategory(dt);
-            var jsonString = new System.Web.Script.Serialization.JavaScriptSerializer();
+            var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             List<category.kcategory> list = BuildTree(dt, false);
-            string tree = jsonString.Serialize(list);
+            string tree = serializer.Serialize(list);
             json1 = json1.Insert(json1.IndexOf("\"catname\""), "\"model\":" + models + ",");
             json1 = json1.Insert(json1.IndexOf("\"catid\""), "\"category\":" + tree + ",");
-            IsAdd = 1;
+            done = 1;
             back(context, json1);
         }
 
@@ -210,11 +210,11 @@ namespace syveNex.api
             int modelid = Convert.ToInt32(rows[0]["modelid"]);
             DataTable modelTable = DataRowToTable(dt.Select("modelid=" + modelid));
             json1 = BlankCategory(dt);
-            var jsonString = new System.Web.Script.Serialization.JavaScriptSerializer();
+            var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             List<category.kcategory> list = BuildTree(modelTable, false);
-            string tree = jsonString.Serialize(list);
+            string tree = serializer.Serialize(list);
             json1 = json1.Insert(json1.IndexOf("\"catid\""), "\"category\":" + tree + ",");
-            IsAdd = 1;
+            done = 1;
             back(context, json1);
         }
 
@@ -338,13 +338,13 @@ namespace syveNex.api
 			int rows = parentid == 0 ? 0 : DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
             if (rows > 0)
             {
-                IsAdd = 1;
+                done = 1;
                 json1 = Convert.ToString(rows);
                 msg = "添加成功";
             }
             else
             {
-                IsAdd = 0;
+                done = 0;
                 json1 = "0";
                 msg = "添加失败";
             }
@@ -474,13 +474,13 @@ namespace syveNex.api
             int rows = DbHelperSQL.ExecuteSql(strSql.ToString(), parameters);
             if (rows > 0)
             {
-                IsAdd = 1;
+                done = 1;
                 json1 = Convert.ToString(rows);
                 msg = "修改成功";
             }
             else
             {
-                IsAdd = 0;
+                done = 0;
                 json1 = "0";
                 msg = "修改失败";
             }
@@ -498,9 +498,9 @@ namespace syveNex.api
             }
             int catid = Common.KRequest.GetInt("catid", 0);
             deletecategory(catid.ToString());
-            IsAdd = 1;
+            done = 1;
             json1 = catid.ToString();
-            sb.Append("{\"done\":" + IsAdd + ",");
+            sb.Append("{\"done\":" + done + ",");
             sb.Append("\"catid\":\"" + json1 + "\",");
             sb.Append("\"msg\":\"" + msg + "\"}");
             context.Response.Write(sb.ToString());
@@ -532,9 +532,9 @@ namespace syveNex.api
             parameters[0].Value = orders;
             parameters[1].Value = Common.Utils.StrToInt(catid, 0);
             DbHelperSQL.ExecuteSql("update jalvator_category set listorder=@listorder where catid=@catid", parameters);
-            IsAdd = 1;
+            done = 1;
             json1 = parameters[1].Value.ToString();
-            sb.Append("{\"done\":" + IsAdd + ",");
+            sb.Append("{\"done\":" + done + ",");
             sb.Append("\"catid\":\"" + json1 + "\",");
             sb.Append("\"msg\":\"" + msg + "\"}");
             context.Response.Write(sb.ToString());
@@ -583,10 +583,9 @@ namespace syveNex.api
             }
 
             dtResult = pRows[0].Table.Clone();
-            DataRow[] dataRowArray = pRows;
-            for (int i = 0; i < dataRowArray.Length; ++i)
+            for (int i = 0; i < pRows.Length; ++i)
             {
-                DataRow row = dataRowArray[i];
+                DataRow row = pRows[i];
                 dtResult.ImportRow(row);
             }
             return dtResult;
