@@ -18,7 +18,7 @@ namespace syveNex.api
     {
         public int order_id;
         public string json1;
-        private StringBuilder Result = new StringBuilder();//定义一个StringBuilder对象stringBuilder
+        private StringBuilder Result = new StringBuilder();//定义一个StringBuilder对象Result
         private int status;
         private string message;
         public string order_company;
