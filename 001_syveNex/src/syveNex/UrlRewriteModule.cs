@@ -273,8 +273,8 @@ namespace syveNex
             }
             // Levels 2 and 3 return catdir, and any other level returns catname. A non-numeric
             // levels value throws here.
-            int num = Convert.ToInt32(ro[0]["levels"]);
-            if (num == 2)
+            int levels = Convert.ToInt32(ro[0]["levels"]);
+            if (levels == 2)
             {
                 strs = Convert.ToString(ro[0]["catdir"]);
             }
@@ -282,7 +282,7 @@ namespace syveNex
             {
                 strs = Convert.ToString(ro[0]["catname"]);
             }
-            if (num == 3)
+            if (levels == 3)
             {
                 strs = Convert.ToString(ro[0]["catdir"]);
             }
@@ -302,8 +302,8 @@ namespace syveNex
                 id = "";
                 return string.Empty;
             }
-            int num = Convert.ToInt32(ro[0]["levels"]);
-            if (num == 2)
+            int levels = Convert.ToInt32(ro[0]["levels"]);
+            if (levels == 2)
             {
                 strs = Convert.ToString(ro[0]["catdir"]);
             }
@@ -311,7 +311,7 @@ namespace syveNex
             {
                 strs = Convert.ToString(ro[0]["catname"]);
             }
-            if (num == 3)
+            if (levels == 3)
             {
                 strs = Convert.ToString(ro[0]["catdir"]);
             }
