@@ -7,11 +7,6 @@ namespace ResourceHost
 {
     public static class StringTable
     {
-        public static object ol99ukmDA(int id)
-        {
-            return string.Empty;
-        }
-
         public static object GetString(int id)
         {
             return string.Empty;
@@ -24,7 +19,7 @@ namespace Bootstrap
     /// <summary>The obfuscator's start-up hook: nothing to start here.</summary>
     public static class Initializer
     {
-        public static void tucHAajzsJlU5()
+        public static void Run()
         {
         }
     }
@@ -35,7 +30,7 @@ namespace Bootstrapper
     /// <summary>The obfuscator's static-initialiser hook: nothing to start here.</summary>
     public static class StaticInitializer
     {
-        public static void kLjw4iIsCLsZtxc4lksN0j()
+        public static void Run()
         {
         }
     }
@@ -49,7 +44,7 @@ namespace RuntimeTypeResolver
     /// </summary>
     public static class TypeHandleResolver
     {
-        public static RuntimeTypeHandle z8XHAa0uEv9Uf(int token)
+        public static RuntimeTypeHandle Resolve(int token)
         {
             return typeof(object).TypeHandle;
         }
@@ -61,14 +56,14 @@ namespace syveNex.api
     // The obfuscator's per-instance hooks that two handlers call from their constructors: no work here.
     public partial class OrderHandler3
     {
-        internal static void JWb4wQrUsEW0eHlQ41x(object self)
+        internal static void InitializeInstance(object self)
         {
         }
     }
 
     public partial class message
     {
-        internal static void IAblD9MEiptjPwKBJqi(object self)
+        internal static void InitializeInstance(object self)
         {
         }
     }

@@ -195,7 +195,7 @@ public class OrderHandler2 : IHttpHandler
 
     private static string LookupString(int id)
     {
-        return (string)ResourceHost.StringTable.ol99ukmDA(id);
+        return (string)ResourceHost.StringTable.GetString(id);
     }
 
     public bool IsReusable

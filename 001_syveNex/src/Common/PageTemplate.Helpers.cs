@@ -10,7 +10,7 @@ namespace Common
     {
         internal static object BoxValue(int a)
         {
-            return ResourceHost.StringTable.ol99ukmDA(a);
+            return ResourceHost.StringTable.GetString(a);
         }
 
         /// <summary>

@@ -375,7 +375,7 @@ namespace syveNex
 
         private static string GetResourceText(int offset)
         {
-            return (string)ResourceHost.StringTable.ol99ukmDA(offset);
+            return (string)ResourceHost.StringTable.GetString(offset);
         }
     } 
 }

@@ -1242,7 +1242,7 @@ namespace ui
         }
         internal static string LookupText(int id)
         {
-            return (string)ResourceHost.StringTable.ol99ukmDA(id);
+            return (string)ResourceHost.StringTable.GetString(id);
         }
     }
 }

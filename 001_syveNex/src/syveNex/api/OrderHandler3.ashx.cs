@@ -410,7 +410,7 @@ namespace syveNex.api
             jsonBuilder = new StringBuilder();
             afterNums = 1;
             message = LookupText(4274);
-            JWb4wQrUsEW0eHlQ41x(this);
+            InitializeInstance(this);
         }
 
         static OrderHandler3()
@@ -420,17 +420,17 @@ namespace syveNex.api
 
         internal static string LookupText(int id)
         {
-            return (string)ResourceHost.StringTable.ol99ukmDA(id);
+            return (string)ResourceHost.StringTable.GetString(id);
         }
 
         internal static void RunStartup()
         {
-            Bootstrap.Initializer.tucHAajzsJlU5();
+            Bootstrap.Initializer.Run();
         }
 
         internal static void RunTypeInit()
         {
-            Bootstrapper.StaticInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            Bootstrapper.StaticInitializer.Run();
         }
     }
 }

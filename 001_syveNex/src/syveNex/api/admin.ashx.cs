@@ -291,7 +291,7 @@ namespace syveNex.api
 
         private static string LookupString(int id)
         {
-            return (string)ResourceHost.StringTable.ol99ukmDA(id);
+            return (string)ResourceHost.StringTable.GetString(id);
         }
 
         public class MenuNode

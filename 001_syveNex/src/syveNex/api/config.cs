@@ -380,7 +380,7 @@ namespace syveNex.api
 
         private static string ResolveString(int id)
         {
-            return (string)ResourceHost.StringTable.ol99ukmDA(id);
+            return (string)ResourceHost.StringTable.GetString(id);
         }
     }
 }

@@ -264,7 +264,7 @@ namespace syveNex.api
             this.resultMessage = (string)ResolveStringResource(4274);
             this.output = new StringBuilder();
             this.site = (model.basic_order)LoadOrder(new bll.basic_order());
-            IAblD9MEiptjPwKBJqi(this);
+            InitializeInstance(this);
         }
 
         static message()
@@ -279,7 +279,7 @@ namespace syveNex.api
 
         internal static object ResolveStringResource(int a)
         {
-            return ResourceHost.StringTable.ol99ukmDA(a);
+            return ResourceHost.StringTable.GetString(a);
         }
 
         internal static void SetContentType(object a, object b)
@@ -314,7 +314,7 @@ namespace syveNex.api
 
         internal static RuntimeTypeHandle GetTypeHandle(int token)
         {
-            return RuntimeTypeResolver.TypeHandleResolver.z8XHAa0uEv9Uf(token);
+            return RuntimeTypeResolver.TypeHandleResolver.Resolve(token);
         }
 
         internal static Type GetTypeFromHandle(RuntimeTypeHandle a)
@@ -494,7 +494,7 @@ namespace syveNex.api
 
         internal static void InitializeHelper()
         {
-            Bootstrap.Initializer.tucHAajzsJlU5();
+            Bootstrap.Initializer.Run();
         }
 
         internal static object LoadOrder(object a)
@@ -504,7 +504,7 @@ namespace syveNex.api
 
         internal static void InitializeStatics()
         {
-            Bootstrapper.StaticInitializer.kLjw4iIsCLsZtxc4lksN0j();
+            Bootstrapper.StaticInitializer.Run();
         }
     }
 }

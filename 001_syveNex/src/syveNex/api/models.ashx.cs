@@ -305,7 +305,7 @@ namespace syveNex.api
 
         private static string GetResourceString(int index)
         {
-            return (string) ResourceHost.StringTable.ol99ukmDA(index);
+            return (string) ResourceHost.StringTable.GetString(index);
         }
     }
 }

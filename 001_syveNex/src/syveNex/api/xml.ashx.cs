@@ -117,7 +117,7 @@ namespace syveNex.api
         /// </summary>
         private static string LookupString(int id)
         {
-            return (string)ResourceHost.StringTable.ol99ukmDA(id);
+            return (string)ResourceHost.StringTable.GetString(id);
         }
 
         public bool IsReusable

@@ -589,7 +589,7 @@ namespace ui.page
         /// </summary>
         private static string LookupText2(int index)
         {
-            return ResourceHost.StringTable.ol99ukmDA(index) as string;
+            return ResourceHost.StringTable.GetString(index) as string;
         }
     }
 }
