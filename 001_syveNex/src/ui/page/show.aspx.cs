@@ -30,9 +30,9 @@ namespace ui.page
             DataTable dtlink;
             string linkWord, linkUrl;
 
-            id = KRequest.GetQueryInt(LookupText2(1884));
+            id = KRequest.GetQueryInt(LookupText(1884));
             strOrder = CityInitial();
-            catid = KRequest.GetQueryInt(LookupText2(11846));
+            catid = KRequest.GetQueryInt(LookupText(11846));
 
             modelList = new List<model.s_content>();
             modelList.Add(model);
@@ -42,18 +42,18 @@ namespace ui.page
             // The first argument is the filter by article id and orderBySql is the sort. When
             // nothing matches, Response.Redirect ends the response by default, so the lines below
             // never run for a missing article.
-            dr = dtcontent.Select(LookupText2(1898) + id, orderBySql);
+            dr = dtcontent.Select(LookupText(1898) + id, orderBySql);
             if (dr.Length == 0)
             {
-                this.Response.Redirect(LookupText2(37282) + Utils.UrlEncode(LookupText2(37314)));
+                this.Response.Redirect(LookupText(37282) + Utils.UrlEncode(LookupText(37314)));
             }
 
-            template = DbHelperSQL.Query(LookupText2(37330) + id).Tables[0].Rows[0][LookupText2(7894)].ToString();
-            template = template.Replace(LookupText2(36742), LookupText2(36770) + imgurl + LookupText2(36784));
+            template = DbHelperSQL.Query(LookupText(37330) + id).Tables[0].Rows[0][LookupText(7894)].ToString();
+            template = template.Replace(LookupText(36742), LookupText(36770) + imgurl + LookupText(36784));
 
             if (dr.Length == 0)
             {
-                HttpContext.Current.Response.Redirect(LookupText2(37282) + Utils.UrlEncode(LookupText2(37556)));
+                HttpContext.Current.Response.Redirect(LookupText(37282) + Utils.UrlEncode(LookupText(37556)));
                 return;
             }
 
@@ -76,15 +76,15 @@ namespace ui.page
             }
             // A thumb is prefixed with imgurl only when there is one and it lacks the marker text.
             // This keeps a thumb that already carries it from being prefixed a second time.
-            if (!string.IsNullOrEmpty(pic) && !pic.Contains(LookupText2(8424)))
+            if (!string.IsNullOrEmpty(pic) && !pic.Contains(LookupText(8424)))
             {
                 model.thumb = imgurl + pic;
             }
             model.title = title;
 
-            if (requestCity == LookupText2(932))
+            if (requestCity == LookupText(932))
             {
-                model.content = template + LookupText2(37428) + id + LookupText2(37486);
+                model.content = template + LookupText(37428) + id + LookupText(37486);
             }
             else
             {
@@ -114,9 +114,9 @@ namespace ui.page
             }
             if (!string.IsNullOrEmpty(cityname))
             {
-                seotitle = cityname + LookupText2(36734) + seotitle;
+                seotitle = cityname + LookupText(36734) + seotitle;
             }
-            model.seotitle = seotitle + LookupText2(29414) + BasePage.site.order_company;
+            model.seotitle = seotitle + LookupText(29414) + BasePage.site.order_company;
 
             content = model.content;
             // Keyword linking runs only when neilian is exactly 1 and there is content. Returning
@@ -126,16 +126,16 @@ namespace ui.page
                 return;
             }
 
-            dtlink = syveNex.Core.DataCache.cachetodt(LookupText2(37528));
+            dtlink = syveNex.Core.DataCache.cachetodt(LookupText(37528));
             int iCount = 0;
             while (iCount < dtlink.Rows.Count)
             {
-                linkWord = dtlink.Rows[iCount][LookupText2(2878)].ToString();
-                linkUrl = dtlink.Rows[iCount][LookupText2(1932)].ToString();
+                linkWord = dtlink.Rows[iCount][LookupText(2878)].ToString();
+                linkUrl = dtlink.Rows[iCount][LookupText(1932)].ToString();
                 // This is checked before each keyword row. The loop stops once the content holds
                 // two or more occurrences of the marker, so later keywords are not linked after
                 // that point.
-                if (CountOccurrences(content, LookupText2(34972)) >= 2)
+                if (CountOccurrences(content, LookupText(34972)) >= 2)
                 {
                     break;
                 }
@@ -144,7 +144,7 @@ namespace ui.page
                 // ones.
                 if (!string.IsNullOrEmpty(linkUrl) && content.Contains(linkWord))
                 {
-                    content = Utils.GetInnertLink(content, linkWord, linkWord, linkUrl, LookupText2(37540), 1);
+                    content = Utils.GetInnertLink(content, linkWord, linkWord, linkUrl, LookupText(37540), 1);
                 }
                 iCount++;
             }
@@ -180,11 +180,11 @@ namespace ui.page
             {
                 return result;
             }
-            result.Columns.Add(LookupText2(37598), Type.GetType(LookupText2(13036)));
-            if (!photos.Contains(LookupText2(2472)))
+            result.Columns.Add(LookupText(37598), Type.GetType(LookupText(13036)));
+            if (!photos.Contains(LookupText(2472)))
             {
                 result.Rows.Add(new object[0]);
-                result.Rows[0][LookupText2(37598)] = imgurl + photos;
+                result.Rows[0][LookupText(37598)] = imgurl + photos;
                 return result;
             }
 
@@ -192,7 +192,7 @@ namespace ui.page
             for (int i = 0; i < arrphotos.Length; i++)
             {
                 result.Rows.Add(new object[0]);
-                result.Rows[i][LookupText2(37598)] = imgurl + arrphotos[i];
+                result.Rows[i][LookupText(37598)] = imgurl + arrphotos[i];
             }
             return result;
         }
@@ -202,14 +202,14 @@ namespace ui.page
             DataTable result = new DataTable();
             string field = "";
             string itemvalue = "";
-            result.Columns.Add(LookupText2(26716), Type.GetType(LookupText2(13036)));
-            result.Columns.Add(LookupText2(20364), Type.GetType(LookupText2(13036)));
-            result.Columns.Add(LookupText2(37628), Type.GetType(LookupText2(13036)));
-            DataTable ModelFieldsTable = syveNex.Core.DataCache.cachetodt(LookupText2(32424));
+            result.Columns.Add(LookupText(26716), Type.GetType(LookupText(13036)));
+            result.Columns.Add(LookupText(20364), Type.GetType(LookupText(13036)));
+            result.Columns.Add(LookupText(37628), Type.GetType(LookupText(13036)));
+            DataTable ModelFieldsTable = syveNex.Core.DataCache.cachetodt(LookupText(32424));
 
             // After wrapping, field is never null or empty, so only the length test can end the
             // method early.
-            field = LookupText2(34702) + model.fields + LookupText2(34708);
+            field = LookupText(34702) + model.fields + LookupText(34708);
             if (string.IsNullOrEmpty(field) || field.Length <= 2)
             {
                 return result;
@@ -220,12 +220,12 @@ namespace ui.page
             foreach (DataColumn item in jsonTable.Columns)
             {
                 string columnName = item.ColumnName;
-                DataRow[] drTemp = ModelFieldsTable.Select(LookupText2(37654) + columnName + LookupText2(1878), "");
+                DataRow[] drTemp = ModelFieldsTable.Select(LookupText(37654) + columnName + LookupText(1878), "");
                 // The last matching row sets itemvalue. When no row matches, itemvalue is empty.
                 itemvalue = "";
                 for (int j = 0; j < drTemp.Length; j++)
                 {
-                    itemvalue = drTemp[j][LookupText2(26716)].ToString();
+                    itemvalue = drTemp[j][LookupText(26716)].ToString();
                 }
                 DataRow dr = result.NewRow();
                 dr[0] = itemvalue;
@@ -242,20 +242,20 @@ namespace ui.page
         {
             // A type of -1 picks one comparison and sort direction; any other value picks the
             // other. The first row after sorting is the nearest article in the same category.
-            string nextOrPrevious = type == -1 ? LookupText2(37684) : LookupText2(34966);
-            string categoryFilter = LookupText2(37690) + model.catid;
-            string sortOrder = type == -1 ? LookupText2(1786) : LookupText2(23284);
+            string nextOrPrevious = type == -1 ? LookupText(37684) : LookupText(34966);
+            string categoryFilter = LookupText(37690) + model.catid;
+            string sortOrder = type == -1 ? LookupText(1786) : LookupText(23284);
 
-            DataRow[] dr = dtcontent.Select(LookupText2(37716) + nextOrPrevious + id + categoryFilter, sortOrder);
+            DataRow[] dr = dtcontent.Select(LookupText(37716) + nextOrPrevious + id + categoryFilter, sortOrder);
             if (dr == null || dr.Length == 0)
             {
                 return defaultvalue;
             }
-            return LookupText2(37726)
-                + linkurl(1, model.catid.ToString(), Convert.ToString(dr[0][LookupText2(1884)]))
-                + LookupText2(35550)
-                + dr[0][LookupText2(2878)]
-                + LookupText2(34972);
+            return LookupText(37726)
+                + linkurl(1, model.catid.ToString(), Convert.ToString(dr[0][LookupText(1884)]))
+                + LookupText(35550)
+                + dr[0][LookupText(2878)]
+                + LookupText(34972);
         }
 
         /// <summary>
@@ -272,10 +272,10 @@ namespace ui.page
             string[] cityPinyins = ChineseToSpell.ConvertToAllSpell(chengshi).ToLower().Split(',');
 
             // This city's spelled form is replaced by a fixed value instead of the converted one.
-            if (chengshi.Contains(LookupText2(34838)))
+            if (chengshi.Contains(LookupText(34838)))
             {
-                int index = Array.IndexOf(chengshiarray, LookupText2(34838));
-                cityPinyins[index] = LookupText2(34846);
+                int index = Array.IndexOf(chengshiarray, LookupText(34838));
+                cityPinyins[index] = LookupText(34846);
             }
 
             title = Utils.NoHTML(title);
@@ -297,14 +297,14 @@ namespace ui.page
                 {
                     continue;
                 }
-                cat.Append(LookupText2(37726) + cityPinyins[i] + LookupText2(34832) + articleId + LookupText2(37748));
+                cat.Append(LookupText(37726) + cityPinyins[i] + LookupText(34832) + articleId + LookupText(37748));
                 // _key of 1 adds extra text inside the opening tag; any other value omits it.
                 if (_key == 1)
                 {
-                    cat.Append(LookupText2(34932));
+                    cat.Append(LookupText(34932));
                 }
-                cat.Append(LookupText2(34966) + chengshiarray[i] + restTitle);
-                cat.Append(LookupText2(34972));
+                cat.Append(LookupText(34966) + chengshiarray[i] + restTitle);
+                cat.Append(LookupText(34972));
             }
 
             return cat.ToString();
@@ -318,17 +318,17 @@ namespace ui.page
             string title = model.yuantitle;
             // Link words are consecutive code points starting here. For example, the third extra
             // word (i = 2) uses firstChar + 2.
-            int firstChar = char.ConvertToUtf32(LookupText2(920), 0);
+            int firstChar = char.ConvertToUtf32(LookupText(920), 0);
             string cityPinyin = citypinyin();
             int articleId = model.id;
             StringBuilder cat = new StringBuilder();
             string[] chengshiarray = chengshi.Split(',');
             string[] cityPinyins = ChineseToSpell.ConvertToAllSpell(chengshi).ToLower().Split(',');
 
-            if (chengshi.Contains(LookupText2(34838)))
+            if (chengshi.Contains(LookupText(34838)))
             {
-                int cityIndex = Array.IndexOf(chengshiarray, LookupText2(34838));
-                cityPinyins[cityIndex] = LookupText2(34846);
+                int cityIndex = Array.IndexOf(chengshiarray, LookupText(34838));
+                cityPinyins[cityIndex] = LookupText(34846);
             }
 
             // This is -1 when the current city's spelling is not in the list. In that case the
@@ -348,24 +348,24 @@ namespace ui.page
             if (index > -1)
             {
                 cityName = chengshiarray[index];
-                cityPath = cityPinyin + LookupText2(34832);
+                cityPath = cityPinyin + LookupText(34832);
             }
 
             // A single extra word gets one link with no generated link word. An empty value gives
             // an empty string.
-            if (!exterwrods.Contains(LookupText2(2472)))
+            if (!exterwrods.Contains(LookupText(2472)))
             {
                 if (string.IsNullOrEmpty(exterwrods))
                 {
                     return cat.ToString();
                 }
-                cat.Append(LookupText2(37726) + cityPath + articleId + LookupText2(37796));
+                cat.Append(LookupText(37726) + cityPath + articleId + LookupText(37796));
                 if (_key == 1)
                 {
-                    cat.Append(LookupText2(34932));
+                    cat.Append(LookupText(34932));
                 }
-                cat.Append(LookupText2(34966) + cityName + restTitle + exterwrods);
-                cat.Append(LookupText2(34972));
+                cat.Append(LookupText(34966) + cityName + restTitle + exterwrods);
+                cat.Append(LookupText(34972));
                 return cat.ToString();
             }
 
@@ -373,13 +373,13 @@ namespace ui.page
             for (int i = 0; i <= exterwordsarray.Length - 1; i++)
             {
                 string linkword = char.ConvertFromUtf32(firstChar + i);
-                cat.Append(LookupText2(37726) + cityPath + articleId + LookupText2(34832) + linkword + LookupText2(37748));
+                cat.Append(LookupText(37726) + cityPath + articleId + LookupText(34832) + linkword + LookupText(37748));
                 if (_key == 1)
                 {
-                    cat.Append(LookupText2(34932));
+                    cat.Append(LookupText(34932));
                 }
-                cat.Append(LookupText2(34966) + cityName + restTitle + exterwordsarray[i]);
-                cat.Append(LookupText2(34972));
+                cat.Append(LookupText(34966) + cityName + restTitle + exterwordsarray[i]);
+                cat.Append(LookupText(34972));
             }
             return cat.ToString();
         }
@@ -393,20 +393,20 @@ namespace ui.page
             StringBuilder cat = new StringBuilder();
             // Tags produce links only when they contain the separator; a single tag yields an
             // empty string.
-            if (string.IsNullOrEmpty(tags) || !tags.Contains(LookupText2(2472)))
+            if (string.IsNullOrEmpty(tags) || !tags.Contains(LookupText(2472)))
             {
                 return cat.ToString();
             }
             string[] exterwordsarray = tags.Split(',');
             for (int i = 0; i <= exterwordsarray.Length - 1; i++)
             {
-                cat.Append(LookupText2(37848) + Utils.UrlEncode(exterwordsarray[i]) + LookupText2(37748));
+                cat.Append(LookupText(37848) + Utils.UrlEncode(exterwordsarray[i]) + LookupText(37748));
                 if (_key == 1)
                 {
-                    cat.Append(LookupText2(34932));
+                    cat.Append(LookupText(34932));
                 }
-                cat.Append(LookupText2(34966) + exterwordsarray[i]);
-                cat.Append(LookupText2(34972));
+                cat.Append(LookupText(34966) + exterwordsarray[i]);
+                cat.Append(LookupText(34972));
             }
             return cat.ToString();
         }
@@ -418,54 +418,54 @@ namespace ui.page
         {
             string temp = string.Empty;
             string cityPath = "";
-            if (requestCity == LookupText2(932))
+            if (requestCity == LookupText(932))
             {
-                cityPath = LookupText2(32462);
+                cityPath = LookupText(32462);
             }
-            if (requestType == LookupText2(970))
+            if (requestType == LookupText(970))
             {
-                cityPath = cityPath + LookupText2(34770);
+                cityPath = cityPath + LookupText(34770);
             }
-            temp = temp + string.Format(LookupText2(36802), cityPath);
+            temp = temp + string.Format(LookupText(36802), cityPath);
 
             string path = string.Empty;
             int categoryId = model.catid;
             // When the article's category is not found, only the home part of the breadcrumb is
             // returned.
-            DataRow[] dr = dtcategory.Select(LookupText2(36890) + categoryId + LookupText2(1878));
+            DataRow[] dr = dtcategory.Select(LookupText(36890) + categoryId + LookupText(1878));
             if (dr == null || dr.Length == 0)
             {
                 return temp;
             }
 
-            string parentId = dr[0][LookupText2(8404)].ToString();
+            string parentId = dr[0][LookupText(8404)].ToString();
             // Walks up the parents until the root id or a missing parent. Each parent is
             // prepended, so the path reads from the top category down.
-            while (parentId != LookupText2(1892))
+            while (parentId != LookupText(1892))
             {
-                DataRow[] parentRows = dtcategory.Select(LookupText2(36890) + parentId + LookupText2(1878));
+                DataRow[] parentRows = dtcategory.Select(LookupText(36890) + parentId + LookupText(1878));
                 if (parentRows == null || parentRows.Length == 0)
                 {
                     break;
                 }
                 DataRow parent = parentRows[0];
-                string parentName = parent[LookupText2(8352)].ToString();
-                string parentUrl = LookupText2(1128) + parent[LookupText2(1932)].ToString() + LookupText2(1128);
-                path = string.Format(LookupText2(37886), parentUrl, parentName, cityPath) + path;
-                parentId = parentRows[0][LookupText2(8404)].ToString();
+                string parentName = parent[LookupText(8352)].ToString();
+                string parentUrl = LookupText(1128) + parent[LookupText(1932)].ToString() + LookupText(1128);
+                path = string.Format(LookupText(37886), parentUrl, parentName, cityPath) + path;
+                parentId = parentRows[0][LookupText(8404)].ToString();
             }
 
             // Removes 4 characters at the last occurrence of the separator text in the ancestor
             // path.
-            int index = path.LastIndexOf(LookupText2(36986));
+            int index = path.LastIndexOf(LookupText(36986));
             if (index > -1)
             {
                 path = path.Remove(index, 4);
             }
             temp = temp + path;
-            temp = temp + string.Format(LookupText2(36998),
-                LookupText2(1128) + dr[0][LookupText2(1932)].ToString() + LookupText2(1128),
-                dr[0][LookupText2(8352)].ToString(),
+            temp = temp + string.Format(LookupText(36998),
+                LookupText(1128) + dr[0][LookupText(1932)].ToString() + LookupText(1128),
+                dr[0][LookupText(8352)].ToString(),
                 cityPath);
             return temp;
         }
@@ -481,25 +481,25 @@ namespace ui.page
                 top = 10;
             }
             string labelsql = "";
-            labelsql = LookupText2(37088) + modelid
-                + LookupText2(37112) + model.coreword
-                + LookupText2(37160) + model.coreword
-                + LookupText2(37202) + model.coreword
-                + LookupText2(37250);
+            labelsql = LookupText(37088) + modelid
+                + LookupText(37112) + model.coreword
+                + LookupText(37160) + model.coreword
+                + LookupText(37202) + model.coreword
+                + LookupText(37250);
 
             // coreword is put into the filter text three times.
-            DataRow[] datas = dtcontent.Select(labelsql, LookupText2(22482));
+            DataRow[] datas = dtcontent.Select(labelsql, LookupText(22482));
             DataTable result = dtcontent.Clone();
 
             for (int i = 0; i < datas.Length; i++)
             {
                 DataRow dr = datas[i];
-                string thumb = dr[LookupText2(20386)].ToString();
-                if (!thumb.Contains(LookupText2(8424)) && !string.IsNullOrEmpty(thumb))
+                string thumb = dr[LookupText(20386)].ToString();
+                if (!thumb.Contains(LookupText(8424)) && !string.IsNullOrEmpty(thumb))
                 {
                     // This assignment writes to the row inside dtcontent itself, so the prefixed
                     // thumb stays on the shared table too.
-                    dr[LookupText2(20386)] = imgurl + thumb;
+                    dr[LookupText(20386)] = imgurl + thumb;
                 }
                 result.ImportRow(dr);
             }
@@ -532,24 +532,24 @@ namespace ui.page
         {
             string urlstring = "";
             string cityPinyin = citypinyin();
-            if (requestCity == LookupText2(932))
+            if (requestCity == LookupText(932))
             {
-                urlstring = LookupText2(1128) + catid + LookupText2(34754);
-                if (requestType == LookupText2(970))
+                urlstring = LookupText(1128) + catid + LookupText(34754);
+                if (requestType == LookupText(970))
                 {
-                    urlstring = urlstring + LookupText2(34770);
+                    urlstring = urlstring + LookupText(34770);
                 }
             }
             else
             {
-                urlstring = LookupText2(1128) + catid + LookupText2(1128);
+                urlstring = LookupText(1128) + catid + LookupText(1128);
             }
 
             // With city 1 and a known city spelling, this form replaces whatever the branches
             // above built.
             if (city == 1 && !string.IsNullOrEmpty(cityPinyin))
             {
-                urlstring = LookupText2(1128) + catid + LookupText2(1128) + cityPinyin + LookupText2(34782);
+                urlstring = LookupText(1128) + catid + LookupText(1128) + cityPinyin + LookupText(34782);
             }
             return urlstring;
         }
@@ -560,24 +560,24 @@ namespace ui.page
         {
             string urlstring = "";
             string cityPinyin = citypinyin();
-            if (requestCity == LookupText2(932))
+            if (requestCity == LookupText(932))
             {
-                urlstring = LookupText2(1128) + catid + LookupText2(1128) + id + LookupText2(34808);
-                if (requestType == LookupText2(970))
+                urlstring = LookupText(1128) + catid + LookupText(1128) + id + LookupText(34808);
+                if (requestType == LookupText(970))
                 {
-                    urlstring = urlstring + LookupText2(34770);
+                    urlstring = urlstring + LookupText(34770);
                 }
             }
             else
             {
-                urlstring = LookupText2(1128) + catid + LookupText2(1128) + id + LookupText2(1262);
+                urlstring = LookupText(1128) + catid + LookupText(1128) + id + LookupText(1262);
             }
 
             // With city 1 and a known city spelling, the city path form replaces whatever the
             // branches above built.
             if (city == 1 && !string.IsNullOrEmpty(cityPinyin))
             {
-                urlstring = LookupText2(1128) + catid + LookupText2(1128) + cityPinyin + LookupText2(34832) + id + LookupText2(1262);
+                urlstring = LookupText(1128) + catid + LookupText(1128) + cityPinyin + LookupText(34832) + id + LookupText(1262);
             }
             return urlstring;
         }
@@ -587,7 +587,7 @@ namespace ui.page
         /// All literal text on this page, including filters, column names and markup, comes from
         /// this table by index.
         /// </summary>
-        private static string LookupText2(int index)
+        private new static string LookupText(int index)
         {
             return ResourceHost.StringTable.GetString(index) as string;
         }
